@@ -1,0 +1,10 @@
+/// <summary>
+/// Playback states for the help screen.
+/// </summary>
+public enum HelpScreenPlaybackState
+{
+    Ready,
+    Playing,
+    Paused,
+    Complete
+}

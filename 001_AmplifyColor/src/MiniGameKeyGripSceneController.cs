@@ -1,0 +1,6 @@
+/// <summary>
+/// Scene controller for the balance game; it adds nothing to its base.
+/// </summary>
+public class MiniGameKeyGripSceneController : MiniGameSceneController
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Screen size classes.
+/// </summary>
+public enum ScreenSize
+{
+    Small,
+    Medium,
+    Large
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TurnOnDepthBuffer : MonoBehaviour
+{
+	/// <summary>
+	/// Needs a Camera on the same object, and throws if there is none.
+	/// </summary>
+	public void Start()
+	{
+		Camera component = base.GetComponent<Camera>();
+		// Makes the camera render a depth texture that shaders can read.
+		component.depthTextureMode = DepthTextureMode.Depth;
+	}
+}
