@@ -24,25 +24,25 @@ public class InitSceneController : SceneController
 	{
 		// Loaded only for a first-time player, and kept hidden until needed.
 		if (!ApplicationModel.SaveData.hasViewedIntro) {
-			sceneLoadingOp=SceneManager.LoadSceneAsync("NarrativeIntroScene", LoadSceneMode.Additive); //load intro scene
+			sceneLoadingOp=UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("NarrativeIntroScene", LoadSceneMode.Additive); //load intro scene
 			// The intro loads without activating; yielding on an operation that is held like this
 			// may not finish before loading completes.
 			sceneLoadingOp.allowSceneActivation=false;
 			yield return sceneLoadingOp; //wait for unity to finish loading intro scene
 			
 			// Assumes the intro scene's first root object holds the whole intro.
-			GameObject narrativeIntroRoot=SceneManager.GetSceneByName("NarrativeIntroScene").GetRootGameObjects()[0];
+			GameObject narrativeIntroRoot=UnityEngine.SceneManagement.SceneManager.GetSceneByName("NarrativeIntroScene").GetRootGameObjects()[0];
 			narrativeIntroRoot.SetActive(false);
 		}
 
-		sceneLoadingOp=SceneManager.LoadSceneAsync("TitleScene", LoadSceneMode.Additive); //load title scene
+		sceneLoadingOp=UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("TitleScene", LoadSceneMode.Additive); //load title scene
 		yield return sceneLoadingOp; //wait for unity to finish loading title scene
 		
 		// Makes the title scene the active one, so its lighting and newly created objects belong
 		// to it before InitScene goes away.
-		SceneManager.SetActiveScene(SceneManager.GetSceneByName("TitleScene"));
+		UnityEngine.SceneManagement.SceneManager.SetActiveScene(UnityEngine.SceneManagement.SceneManager.GetSceneByName("TitleScene"));
 		
 		// Runs last, since unloading this scene destroys this controller and its coroutine.
-		SceneManager.UnloadScene("InitScene"); //unload this InitScene so it's not loaded in hierarchy at any time outside the init process
+		UnityEngine.SceneManagement.SceneManager.UnloadScene("InitScene"); //unload this InitScene so it's not loaded in hierarchy at any time outside the init process
 	}
 }

@@ -89,7 +89,7 @@ public class TitleSceneController : SceneController
 
 	private void OnQuitAppDialogResult(DialogueResult result)
 	{
-		if (result == DialogueResult.Affirm)
+		if (result == DialogueResult.Positive)
 		{
 			Application.Quit();
 		}

@@ -1,0 +1,92 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The game's shared helpers: delayed actions, enum lists and small collection and string helpers.
+/// </summary>
+public static class Utility
+{
+	private static Dictionary<string, Coroutine> keyedActions = new Dictionary<string, Coroutine>();
+
+#region Actions
+
+	/// <summary>
+	/// Runs the action once after the delay (on the next frame for a delay of 0 or less), as a
+	/// coroutine on the owner; a non-empty key lets CancelAction stop it.
+	/// </summary>
+	public static Coroutine PerformAction(MonoBehaviour owner, float delay, Action action, string key = "")
+	{
+		string fullKey = ActionKey(owner, key);
+		Coroutine coroutine = owner.StartCoroutine(PerformActionRoutine(delay, action, fullKey));
+		if (fullKey != null && coroutine != null)
+		{
+			keyedActions[fullKey] = coroutine;
+		}
+		return coroutine;
+	}
+
+	public static void CancelAction(MonoBehaviour owner, string key)
+	{
+		string fullKey = ActionKey(owner, key);
+		Coroutine coroutine;
+		if (fullKey != null && keyedActions.TryGetValue(fullKey, out coroutine))
+		{
+			keyedActions.Remove(fullKey);
+			owner.StopCoroutine(coroutine);
+		}
+	}
+
+	private static string ActionKey(MonoBehaviour owner, string key)
+	{
+		return string.IsNullOrEmpty(key) ? null : owner.GetInstanceID() + "/" + key;
+	}
+
+	private static IEnumerator PerformActionRoutine(float delay, Action action, string fullKey)
+	{
+		if (delay > 0f)
+		{
+			yield return new WaitForSeconds(delay);
+		}
+		else
+		{
+			yield return null;
+		}
+		if (fullKey != null)
+		{
+			keyedActions.Remove(fullKey);
+		}
+		action();
+	}
+
+#endregion
+
+#region Enums and collections
+
+	/// <summary>
+	/// Every value of the enum in declaration order, leaving out the excluded one.
+	/// </summary>
+	public static T[] GetEnumValues<T>(T excluded)
+	{
+		return Enum.GetValues(typeof(T)).Cast<T>().Where(v => !v.Equals(excluded)).ToArray();
+	}
+
+	public static T RandomElement<T>(this IEnumerable<T> source)
+	{
+		List<T> items = source.ToList();
+		if (items.Count == 0)
+		{
+			return default(T);
+		}
+		return items[UnityEngine.Random.Range(0, items.Count)];
+	}
+
+	public static string RemoveWhitespace(this string text)
+	{
+		return new string(text.Where(c => !char.IsWhiteSpace(c)).ToArray());
+	}
+
+#endregion
+}

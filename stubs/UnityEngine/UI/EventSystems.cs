@@ -1,0 +1,97 @@
+// Stand-in for the Unity engine: the UI event system (UnityEngine.EventSystems): EventSystem, pointer event data,
+// raycast results and the raycaster base. Input is not dispatched to UI handlers; game code asks raycasters itself.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive()
+        {
+            return isActiveAndEnabled;
+        }
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+        /// <summary>The first active and enabled EventSystem, as Unity's first one enabled.</summary>
+        public static EventSystem current
+        {
+            get { return FindObjectOfType<EventSystem>(); }
+        }
+    }
+
+    public abstract class AbstractEventData
+    {
+        protected bool m_Used;
+
+        public virtual void Reset()
+        {
+            m_Used = false;
+        }
+
+        public virtual void Use()
+        {
+            m_Used = true;
+        }
+
+        public virtual bool used
+        {
+            get { return m_Used; }
+        }
+    }
+
+    public class BaseEventData : AbstractEventData
+    {
+        public BaseEventData(EventSystem eventSystem)
+        {
+            eventSystemUsed = eventSystem;
+        }
+
+        internal EventSystem eventSystemUsed { get; private set; }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton
+        {
+            Left = 0,
+            Right = 1,
+            Middle = 2
+        }
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        public Vector2 position { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public InputButton button { get; set; }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+        public BaseRaycaster module;
+        public float distance;
+        public int index;
+        public int depth;
+        public int sortingOrder;
+        public Vector2 screenPosition;
+
+        public bool isValid
+        {
+            get { return module != null && gameObject != null; }
+        }
+
+        public void Clear()
+        {
+            this = new RaycastResult();
+        }
+    }
+
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+    }
+}
