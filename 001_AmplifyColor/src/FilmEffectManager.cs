@@ -2,14 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 
-[Serializable]
-public class FilmEffectByType
-{
-	public FilmEffectType type;
-	public AbstractFilmEffect filmEffect;
-
-}
-
 public class FilmEffectManager : MonoBehaviour
 {
 	public event Action<FilmEffectType> FilmEffectStartedEvent = delegate{};

@@ -212,7 +212,7 @@ public class HelpScreen : MonoBehaviour
 
     MiniGameType GetMiniGameTypeBySceneName()
     {
-        switch (SceneManager.GetActiveScene().name)
+        switch (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name)
         {
             case "MiniGame_AccountantScene":
                 return MiniGameType.Accountant;

@@ -14,7 +14,7 @@ public abstract class MiniGameController : MonoBehaviour
     /// Only these game types can be picked in the inspector; the value is used as an index into the
     /// save-data counter arrays.
     /// </summary>
-    [EnumSubset(typeof(MiniGameType), new int[] { (int)MiniGameType.ExplosivesExpert, (int)MiniGameType.SplitTheBill, (int)MiniGameType.NumberLemmings, (int)MiniGameType.FractionFlip, (int)MiniGameType.Blockout, (int)MiniGameType.EquationsBalance })]
+    [EnumSubset(typeof(MiniGameType), new int[] { (int)MiniGameType.ExplosivesExpert, (int)MiniGameType.Accountant, (int)MiniGameType.KeyGrip, (int)MiniGameType.StuntWoman })]
     public MiniGameType miniGameType = MiniGameType.None;
 
     public CharacterInstructionUI characterInstructionUi;

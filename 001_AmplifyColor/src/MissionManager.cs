@@ -73,7 +73,7 @@ public class MissionManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only Prop, MiniGame and SlideUnderTunnel progress is restored; every other type keeps the
+    /// Only Prop, MiniGame and DuckUnderObstacle progress is restored; every other type keeps the
     /// zero set by ResetAllMissionProgress. The saved list is indexed by enum value, so it must
     /// hold at least as many entries as the highest of these.
     /// </summary>
@@ -92,8 +92,8 @@ public class MissionManager : MonoBehaviour
             currentMissionProgress = missionProgressList[(int)MissionType.MiniGame];
             currentMissionProgress.progressValue = savedMissionProgress.progressValue;
 
-            savedMissionProgress = saveData.missionSaveData.missionProgress[(int)MissionType.SlideUnderTunnel];
-            currentMissionProgress = missionProgressList[(int)MissionType.SlideUnderTunnel];
+            savedMissionProgress = saveData.missionSaveData.missionProgress[(int)MissionType.DuckUnderObstacle];
+            currentMissionProgress = missionProgressList[(int)MissionType.DuckUnderObstacle];
             currentMissionProgress.progressValue = savedMissionProgress.progressValue;
 
 

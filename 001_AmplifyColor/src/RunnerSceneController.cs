@@ -142,13 +142,13 @@ public class RunnerSceneController : SceneController
 		gameObject.SetActive(false);
 
 		// Load saved settings into AudioManager
-		AudioChannelCategory bgmCategory = AudioManager.GetChannelCategory("music");
+		AudioChannelCategoryDef bgmCategory = AudioManager.GetChannelCategory("music");
 		
 		// Mute is all or nothing: volume is either 0 or 1.
 		bgmCategory.Volume = saveData.isMusicMute ? 0f : 1f;
 		
-		AudioChannelCategory sfxCategory = AudioManager.GetChannelCategory("sfx");
-		AudioChannelCategory voxCategory = AudioManager.GetChannelCategory("vox");
+		AudioChannelCategoryDef sfxCategory = AudioManager.GetChannelCategory("sfx");
+		AudioChannelCategoryDef voxCategory = AudioManager.GetChannelCategory("vox");
 
 		// One SFX flag mutes both the sfx and vox channels.
 		sfxCategory.Volume = saveData.isSFXmute ? 0f : 1f;

@@ -46,8 +46,8 @@ public class SettingsUIView : MonoBehaviour
   {
     sfxOn = !sfxOn;
     UpdateState("sfx", sfxMuteDisplay, sfxOn);
-    // The stored mute flag is set to the on state, so true here means the sound is on.
-    ApplicationModel.SaveData.isSFXmute = sfxOn;
+    // The stored flag is the mute state, so true here means the sound is off.
+    ApplicationModel.SaveData.isSFXmute = !sfxOn;
     ApplicationModel.SaveData.Save();
   }
 
@@ -55,7 +55,7 @@ public class SettingsUIView : MonoBehaviour
   {
     musicOn = !musicOn;
     UpdateState("music", musicMuteDisplay, musicOn);
-    ApplicationModel.SaveData.isMusicMute = musicOn;
+    ApplicationModel.SaveData.isMusicMute = !musicOn;
     ApplicationModel.SaveData.Save();
   }
 

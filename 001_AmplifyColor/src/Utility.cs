@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using UnityEngine;
 
@@ -86,6 +87,75 @@ public static class Utility
 	public static string RemoveWhitespace(this string text)
 	{
 		return new string(text.Where(c => !char.IsWhiteSpace(c)).ToArray());
+	}
+
+	public static void Shuffle<T>(List<T> list)
+	{
+		for (int i = list.Count - 1; i > 0; i--)
+		{
+			int j = UnityEngine.Random.Range(0, i + 1);
+			T swap = list[i];
+			list[i] = list[j];
+			list[j] = swap;
+		}
+	}
+
+	/// <summary>
+	/// The text of the value's Description attribute, else its name.
+	/// </summary>
+	public static string GetDescription(this Enum value)
+	{
+		DescriptionAttribute description = (DescriptionAttribute)Attribute.GetCustomAttribute(value.GetType().GetField(value.ToString()), typeof(DescriptionAttribute));
+		return description != null ? description.Description : value.ToString();
+	}
+
+#endregion
+
+#region Maths
+
+	/// <summary>
+	/// Maps value from the range inA..inB onto outA..outB, unclamped.
+	/// </summary>
+	public static float LerpRange(float outA, float outB, float inA, float inB, float value)
+	{
+		return outA + (outB - outA) * (value - inA) / (inB - inA);
+	}
+
+	/// <summary>
+	/// The nearest multiple of step.
+	/// </summary>
+	public static float ToNearest(float value, float step)
+	{
+		return Mathf.Round(value / step) * step;
+	}
+
+	/// <summary>
+	/// The multiple of step at or below value.
+	/// </summary>
+	public static int ToNearestFloor(int value, int step)
+	{
+		return Mathf.FloorToInt((float)value / step) * step;
+	}
+
+#endregion
+
+#region Objects
+
+	public static void SetLayerRecursive(GameObject target, int layer)
+	{
+		target.layer = layer;
+		foreach (Transform child in target.transform)
+		{
+			SetLayerRecursive(child.gameObject, layer);
+		}
+	}
+
+	/// <summary>
+	/// The components under the owner's object (itself included) that implement T.
+	/// </summary>
+	public static T[] GetComponentsInChildrenByInterface<T>(UnityEngine.Component owner)
+	{
+		return owner.GetComponentsInChildren<UnityEngine.Component>(true).OfType<T>().ToArray();
 	}
 
 #endregion
