@@ -593,7 +593,10 @@ namespace StandIn
             {
                 activeScene = loadedScenes.FirstOrDefault();
             }
-            Console.WriteLine("[scene] unloaded " + scene.name);
+            if (scene.name != "")
+            {
+                Console.WriteLine("[scene] unloaded " + scene.name);
+            }
         }
 
         #endregion
