@@ -1,0 +1,274 @@
+// The engine's part of RunnerScene: the objects the runner's scene holds, with the inspector's values.
+// Lanes at x -2, 0, 2; segments 30 long. The start segment holds three coins in the middle lane (z 8-12),
+// a prop in the left lane (z 15), two coins in the right lane (z 22) and a magnet-off trigger (z 28); the
+// easy segment a low obstacle in the right lane and a high one in the left lane (z 15), with their jump
+// and duck triggers; the hard segment (target speed 15 and up) and the others are bare floor.
+using System;
+using System.Linq;
+using System.Reflection;
+using StandIn;
+using UnityEngine;
+using Object = UnityEngine.Object;
+
+public class RunnerScene
+{
+    public static RunnerScene Current;
+    public RunnerSceneController controller;
+    public RunnerCharacterController character;
+    public CameraController cameraRig;
+    public TrackController track;
+    public MissionManager missions;
+    public FilmEffectManager effects;
+    public InGameUIView hud;
+    public ClipboardUIView clipboard;
+    public ContinueUIView continueView;
+    public ShareUIView shareView;
+    public Light light;
+    public GameObject shadowProjector;
+    static GameObject prefabs;
+
+    /// <summary>Registers the builder under "RunnerScene"; the missions default to one level of coins, distance and a cowboy hat.</summary>
+    public static void Register(MissionLevelCollection missionLevels = null)
+    {
+        Engine.Scenes["RunnerScene"] = () => Current = new RunnerScene(missionLevels ?? Levels(
+            new[] { new Mission { type = MissionType.Coins, value = 50 }, new Mission { type = MissionType.Distance, value = 500 }, new Mission { type = MissionType.Prop, value = 1, propType = PropType.CowboyHat } },
+            new[] { new Mission { type = MissionType.JumpOverObstacle, value = 1 }, new Mission { type = MissionType.DuckUnderObstacle, value = 1 }, new Mission { type = MissionType.Coins, value = 100 } }));
+    }
+
+    public static MissionLevelCollection Levels(params Mission[][] levels)
+    {
+        MissionLevelCollection collection = ScriptableObject.CreateInstance<MissionLevelCollection>();
+        collection.version = 1;
+        collection.missionLevels = levels.Select((m, i) => new MissionLevel { levelIndex = i, missions = m.ToList() }).ToArray();
+        return collection;
+    }
+
+    public static GameObject Child(GameObject parent, string name, Vector3 position = default(Vector3))
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        go.transform.localPosition = position;
+        return go;
+    }
+
+    static T Add<T>(GameObject parent, string name, Vector3 position = default(Vector3)) where T : Component
+    {
+        return Child(parent, name, position).AddComponent<T>();
+    }
+
+    static BoxCollider Box(GameObject parent, string name, Vector3 center, Vector3 size, string layer = "Default", bool trigger = false)
+    {
+        BoxCollider box = Add<BoxCollider>(parent, name, center);
+        box.size = size;
+        box.isTrigger = trigger;
+        box.gameObject.layer = LayerMask.NameToLayer(layer);
+        return box;
+    }
+
+    /// <summary>Gives every unset public object field of the component an object of its own (a child), down two levels.</summary>
+    public static T Fill<T>(T c, int depth = 2) where T : Component
+    {
+        foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+        {
+            Type t = f.FieldType;
+            if (t.IsArray && f.GetValue(c) == null)
+            {
+                f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+            }
+            if ((Object)(f.GetValue(c) as Object) != null || !(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) || t.IsAbstract)
+            {
+                continue;
+            }
+            GameObject go = Child(c.gameObject, f.Name);
+            Component added = t == typeof(GameObject) ? null : t == typeof(Transform) ? go.transform : go.AddComponent(t);
+            f.SetValue(c, (object)added ?? go);
+            if (depth > 1 && added is MonoBehaviour)
+            {
+                Fill(added, depth - 1);
+            }
+        }
+        return c;
+    }
+
+    /// <summary>A prefab: a trigger box holding T, kept under an inactive root as an asset is kept out of the scene.</summary>
+    static T Prefab<T>(string name, Vector3 center, Vector3 size) where T : Component
+    {
+        BoxCollider box = Box(prefabs, name, Vector3.zero, size, "Default", true);
+        box.center = center;
+        return box.gameObject.AddComponent<T>();
+    }
+
+    static AbstractSegment SegmentPrefab(string name, Action<GameObject> content = null)
+    {
+        GameObject go = Child(prefabs, name);
+        Segment segment = go.AddComponent<Segment>();
+        segment.startTransform = go.transform;
+        segment.endTransform = Child(go, "End", new Vector3(0f, 0f, 30f)).transform;
+        segment.floorTransform = Box(go, "Floor", new Vector3(0f, -0.5f, 15f), new Vector3(8f, 1f, 30f), "Floor").transform;
+        if (content != null)
+        {
+            content(go);
+        }
+        return segment;
+    }
+
+    static void Coin(GameObject segment, Vector3 at)
+    {
+        ScoreCollectable coin = Box(segment, "Coin", at, new Vector3(0.6f, 0.6f, 0.6f), "Default", true).gameObject.AddComponent<ScoreCollectable>();
+        coin.tag = "Coin";
+        coin.collectorLayerMask = 1;
+    }
+
+    static T Trigger<T>(GameObject segment, string name, Vector3 at, Vector3 size) where T : Triggerable
+    {
+        T trigger = Box(segment, name, at, size, "Default", true).gameObject.AddComponent<T>();
+        trigger.triggeredByLayerMask = 1;
+        return trigger;
+    }
+
+    static void Block(GameObject segment, Vector3 at, Vector3 size, MissionType counts, Vector3 triggerAt, Vector3 triggerSize)
+    {
+        Box(segment, "Obstacle", at, size, "Obstacle").gameObject.AddComponent<Obstacle>();
+        Trigger<MissionTrigger>(segment, counts + "Trigger", triggerAt, triggerSize).missionType = counts;
+    }
+
+    RunnerScene(MissionLevelCollection missionLevels)
+    {
+        AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
+        foreach (string clip in new[] { "mux_runner:music", "vo_game_load:vox", "sfx_runner_gameover:sfx", "sfx_runner_special:sfx", "vo_game_continue_group:vox", "vo_game_gameover_end_group:vox" })
+        {
+            audio.sceneAudio.Add(StartScenes.ClipDef(clip.Split(':')[0], clip.Split(':')[1], 5f));
+        }
+        // The scene's root holds the controller and everything else: hidden while the mini-games load and play.
+        GameObject root = new GameObject("RunnerScene");
+        controller = root.AddComponent<RunnerSceneController>();
+        prefabs = Child(root, "Prefabs");
+        prefabs.SetActive(false);
+        Add<TouchController>(root, "TouchController");
+        Add<LaneController>(root, "LaneController");
+        missions = Add<MissionManager>(root, "MissionManager");
+        missions.missionLevelCollectionAsset = missionLevels;
+        CollectableSFXController sfx = Add<CollectableSFXController>(root, "CollectableSFX");
+        sfx.scoreCollectableClips = new[] { StartScenes.Clip("sfx_coin", 0.3f) };
+
+        GameObject runner = Child(root, "Runner");
+        character = runner.AddComponent<RunnerCharacterController>();
+        runner.AddComponent<Rigidbody>().isKinematic = true;
+        BoxCollider body = runner.AddComponent<BoxCollider>();
+        body.center = new Vector3(0f, 1f, 0f);
+        body.size = new Vector3(0.8f, 2f, 0.8f);
+        character.forwardSpeeds = new[] { 10f, 15f, 20f };
+        character.forwardSpeedIncreaseTimes = new[] { 5f, 5f };
+        character.speedChangeOverTime = 1f;
+        character.horizontalSpeed = 10f;
+        character.jumpSpeed = 8f;
+        character.duckTime = 1f;
+        character.animator = runner.AddComponent<Animator>();
+        character.rayOrigin = Child(runner, "RayOrigin", new Vector3(0f, 0.5f, 0f)).transform;
+        Add<AnimationEventRelay>(runner, "CollideMidPoint");
+        character.coinMagnet = Box(runner, "CoinMagnet", new Vector3(0f, 1f, 0f), new Vector3(10f, 4f, 6f), "Ignore Raycast", true).gameObject.AddComponent<CoinMagnet>();
+        character.coinMagnet.collector = Child(runner, "Collector", new Vector3(0f, 1f, 0f)).transform;
+        character.coinMagnet.pullTime = 0.3f;
+        Fill(character, 1);
+
+        GameObject rig = Child(root, "CameraRig", new Vector3(0f, 3f, -6f));
+        cameraRig = rig.AddComponent<CameraController>();
+        cameraRig.followTarget = runner.transform;
+        cameraRig.xFollowModifier = 0.5f;
+        cameraRig.yFollowModifier = 0.5f;
+        Camera camera = Add<Camera>(rig, "MainCamera");
+        camera.tag = "MainCamera";
+        camera.farClipPlane = 60f;
+        Fill(cameraRig, 1);
+        cameraRig.firstPersonTransform.localPosition = new Vector3(0f, -1f, 5f);
+
+        effects = Add<FilmEffectManager>(root, "FilmEffects");
+        AmplifyColorEffect amplify = camera.gameObject.AddComponent<AmplifyColorEffect>();
+        effects.filmEffects = Enum.GetValues(typeof(FilmEffectType)).Cast<FilmEffectType>().Select(type =>
+        {
+            FilmEffect effect = Add<FilmEffect>(effects.gameObject, type.ToString());
+            effect.amplifyColour = amplify;
+            effect.lutTexture = new Texture2D(4, 4) { name = "lut_" + type };
+            effect.effectDuration = 2f;
+            return new FilmEffectByType { type = type, filmEffect = effect };
+        }).ToArray();
+
+        CurvedMaterialManager curves = Add<CurvedMaterialManager>(root, "CurvedMaterials");
+        curves.xCurveShift = curves.yCurveShift = curves.zCurveShift = new AnimationCurve(new Keyframe(0f, -1f), new Keyframe(1f, 1f), new Keyframe(2f, -1f));
+        curves.curvedMaterials.Add(new Material(Shader.Find("Custom/Curved/Diffuse")));
+
+        PropCollectable hat = Prefab<PropCollectable>("CowboyHat", Vector3.zero, Vector3.one);
+        PropCollectable gun = Prefab<PropCollectable>("RayGun", Vector3.zero, Vector3.one);
+        foreach (PropCollectable prop in new[] { hat, gun })
+        {
+            prop.collectorLayerMask = 1;
+        }
+        hat.type = PropType.CowboyHat;
+        gun.type = PropType.RayGun;
+        gun.effectType = FilmEffectType.BMovie;
+        MiniGameTrigger crewMember = Prefab<MiniGameTrigger>("ExplosivesExpert", new Vector3(0f, 1f, 0f), new Vector3(8f, 2f, 1f));
+        crewMember.triggeredByLayerMask = 1;
+        crewMember.miniGameType = MiniGameType.ExplosivesExpert;
+        crewMember.arrowAnimator = Add<Animator>(crewMember.gameObject, "Arrow");
+        crewMember.cameraTransform = Child(crewMember.gameObject, "Camera", new Vector3(0f, 2f, -4f)).transform;
+        crewMember.speechBubbleTransform = Child(crewMember.gameObject, "Speech", new Vector3(0f, 3f, 0f)).transform;
+        Add<Animator>(crewMember.gameObject, "Character");
+
+        track = Add<TrackController>(root, "Track");
+        track.poolSize = 3;
+        track.nextMiniGameRangeMin = track.nextMiniGameRangeMax = 4;
+        track.startSegmentPrefab = SegmentPrefab("Start", go =>
+        {
+            for (int z = 8; z <= 12; z += 2)
+            {
+                Coin(go, new Vector3(0f, 1f, z));
+            }
+            Coin(go, new Vector3(2f, 1f, 22f));
+            Coin(go, new Vector3(2f, 1f, 23f));
+            Add<PropSpawner>(go, "PropSpawner", new Vector3(-2f, 1f, 15f)).objectPrefabs = new[] { hat, gun };
+            Trigger<CoinMagnetDisableTrigger>(go, "MagnetOff", new Vector3(0f, 1f, 28f), new Vector3(8f, 2f, 0.5f));
+        });
+        track.continueSegmentPrefab = SegmentPrefab("Continue");
+        track.rewardSegmentPrefab = SegmentPrefab("Reward");
+        track.miniGameSegmentPrefabs = new[] { new MiniGameTypeSegment { miniGameType = MiniGameType.ExplosivesExpert, segmentPrefab = SegmentPrefab("MiniGame", go =>
+            Add<MiniGameTriggerSpawner>(go, "CrewSpawner", new Vector3(0f, 0f, 15f)).objectPrefabs = new[] { crewMember }) } };
+        track.segmentDifficultys = new[]
+        {
+            new SegmentDifficultyCollection { difficulty = 0f, segmentPrefabs = new[] { SegmentPrefab("Easy", go =>
+            {
+                Block(go, new Vector3(2f, 0.5f, 15f), new Vector3(1.6f, 1f, 1f), MissionType.JumpOverObstacle, new Vector3(2f, 3.1f, 15f), new Vector3(1.6f, 1.8f, 1f));
+                Block(go, new Vector3(-2f, 2.75f, 15f), new Vector3(1.6f, 2.5f, 1f), MissionType.DuckUnderObstacle, new Vector3(-2f, 0.6f, 15f), new Vector3(1.6f, 1.2f, 1f));
+            }) } },
+            new SegmentDifficultyCollection { difficulty = 15f, segmentPrefabs = new[] { SegmentPrefab("Hard") } }
+        };
+
+        GameObject ui = Child(root, "UI");
+        hud = Fill(Add<InGameUIView>(ui, "InGameUI"));
+        clipboard = Fill(Add<ClipboardUIView>(ui, "Clipboard"));
+        clipboard.toDoView.missionEntries = Enumerable.Range(0, 3).Select(i => new MissionEntryUI
+        {
+            missionText = Add<UnityEngine.UI.Text>(clipboard.toDoView.gameObject, "Entry" + i),
+            animator = clipboard.toDoView.gameObject.transform.Find("Entry" + i).gameObject.AddComponent<Animator>()
+        }).ToArray();
+        clipboard.toDoView.pageChangeCamera.gameObject.SetActive(false);
+        continueView = Fill(Add<ContinueUIView>(ui, "ContinueUI"));
+        shareView = Add<ShareUIView>(ui, "ShareUI");
+        shareView.twitterButton = Child(shareView.gameObject, "Twitter");
+        Add<Animator>(ui, "TaskComplete").gameObject.AddComponent<TaskCompleteUIView>().taskText = Add<UnityEngine.UI.Text>(ui, "TaskText");
+
+        light = Add<Light>(root, "DirectionalLight");
+        shadowProjector = Child(root, "ShadowProjector");
+        controller.directionalLight = light;
+        controller.characterShadowProjector = shadowProjector;
+        controller.inGameUi = hud;
+        controller.clipboardUi = clipboard;
+        controller.continueUi = continueView;
+        controller.settingsView = clipboard.settingsView;
+        controller.challengeView = clipboard.challengeView;
+        controller.shareView = shareView;
+        controller.taskCompleteUi = ui.GetComponentInChildren<TaskCompleteUIView>();
+        controller.mainTrackController = track;
+        controller.continueUiDelay = 1f;
+        Fill(controller, 2);
+    }
+}
