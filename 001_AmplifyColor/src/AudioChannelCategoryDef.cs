@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// A named group of channels sharing one volume and one enabled state, both kept in
-/// AudioManagerSettings so they survive scene loads.
+/// A named group of channels sharing one volume and one enabled state (a disabled category is
+/// silent), both kept in AudioManagerSettings so they survive scene loads.
 /// </summary>
 [System.Serializable]
 public class AudioChannelCategoryDef
@@ -21,15 +21,12 @@ public class AudioChannelCategoryDef
 
 	public float Volume
 	{
-		get { return volume; }
+		get { return enabled ? volume : 0f; }
 		set
 		{
 			volume = value;
 			AudioManagerSettings.categoryVolume[name] = value;
-			foreach (AudioChannelDef channel in channels)
-			{
-				channel.UpdateVolume();
-			}
+			UpdateChannels();
 		}
 	}
 
@@ -40,6 +37,15 @@ public class AudioChannelCategoryDef
 		{
 			enabled = value;
 			AudioManagerSettings.categoryEnabled[name] = value;
+			UpdateChannels();
+		}
+	}
+
+	private void UpdateChannels()
+	{
+		foreach (AudioChannelDef channel in channels)
+		{
+			channel.UpdateVolume();
 		}
 	}
 

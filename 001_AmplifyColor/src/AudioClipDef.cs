@@ -144,9 +144,9 @@ public class AudioClipDef
 						break;
 					case AudioSelectionMode.Random:
 						clipName = unplayedClips.RandomElement();
-						// In Single mode random picks forget history, so a child may repeat
+						// In Independent mode random picks forget history, so a child may repeat
 						// straight away.
-						if (sequenceMode == AudioSequenceMode.Single && playedIndices.Count() > 0)
+						if (sequenceMode == AudioSequenceMode.Independent && playedIndices.Count() > 0)
 						{
 							playedIndices.Clear();
 						}

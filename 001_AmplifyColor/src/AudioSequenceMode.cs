@@ -6,5 +6,6 @@ using System;
 public enum AudioSequenceMode
 {
     Single,
-    Group
+    Group,
+    Independent
 }

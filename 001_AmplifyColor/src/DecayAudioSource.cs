@@ -15,7 +15,7 @@ public class DecayAudioSource : MonoBehaviour
 	{
 		if (this.audioSource == null)
 		{
-			this.audioSource = this.gameObject.AddComponent<AudioSource>();
+			this.audioSource = this.gameObject.GetComponent<AudioSource>();
 		}
 
 		this.audioSource.rolloffMode = AudioRolloffMode.Linear;

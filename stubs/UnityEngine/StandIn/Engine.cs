@@ -51,6 +51,8 @@ namespace StandIn
         {
             Time.BeginFrame(dt);
             Input.BeginFrame();
+            // Objects made since the last frame had their Start before its end, as in Unity (so before a load).
+            RunStarts();
             ProcessSceneLoads();
             RunStarts();
             if (Time.deltaTime > 0f)
