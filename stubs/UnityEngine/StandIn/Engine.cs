@@ -640,6 +640,7 @@ namespace StandIn
             PlayerPrefs.Reset();
             AudioListener.Reset();
             PhysicsWorld.Reset();
+            TouchScreenKeyboard.Reset();
             DontDestroyScene = new SceneData("DontDestroyOnLoad", -1);
             activeScene = new SceneData("", -1);
             loadedScenes.Add(activeScene);

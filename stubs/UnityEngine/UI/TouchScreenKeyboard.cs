@@ -33,6 +33,12 @@ namespace UnityEngine
 
         public static bool hideInput { get; set; }
 
+        internal static void Reset()
+        {
+            lastOpened = null;
+            hideInput = false;
+        }
+
         public static bool isSupported
         {
             get { return true; }
