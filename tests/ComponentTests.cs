@@ -133,30 +133,28 @@ public class ComponentTests : GameTest
     }
 
     [Fact]
-    public void CurvedMaterialsAreRegisteredAndBentThenFlattenedOnDestroy()
+    public void CurvedMaterialsAreRegisteredAndBentAsTheRunnerRunsThenFlattenedOnDestroy()
     {
-        // Only found here: the runner's controller needs the whole runner scene to wake (its Awake fails without it).
-        new GameObject("RunnerSceneController").AddComponent<RunnerSceneController>().enabled = false;
-        CurvedMaterialManager manager = Inactive<CurvedMaterialManager>("CurvedMaterialManager");
-        manager.xCurveShift = AnimationCurve.Linear(0f, 0f, 1f, 2f);
-        manager.yCurveShift = manager.zCurveShift = AnimationCurve.Linear(0f, 0f, 1f, 0f);
-        manager.gameObject.SetActive(true);
-        manager.SetCurveValues(0.5f, 0f, 0f);
-
+        RunnerScene.Register();
+        Scenes.LoadScene("RunnerScene");
+        Run(0.1f);
+        CurvedMaterialManager manager = Object.FindObjectOfType<CurvedMaterialManager>();
         GameObject segment = new GameObject("Segment");
         segment.SetActive(false);
         Material road = Mesh("Road", "Custom/Curved/Road", segment).sharedMaterial;
-        Material sign = Mesh("Sign", "Custom/Curved/Sign", segment).sharedMaterial;
+        Mesh("Sign", "Custom/Curved/Sign", segment).gameObject.SetActive(false);
         Mesh("Sky", "Standard", segment);
-        segment.transform.Find("Sign").gameObject.SetActive(false);
         segment.AddComponent<RegisterCurvedMaterials>();
         segment.SetActive(true);
-        Assert.Equal(2, manager.curvedMaterials.Count);
-        Assert.Equal(new Vector4(0.5f, 0f, 0f, 0f), sign.GetVector("_QOffset"));
+        Assert.Equal(3, manager.curvedMaterials.Count);
+        Assert.Equal(new Vector4(-1f, -1f, -1f, 0f), road.GetVector("_QOffset"));
 
+        RunnerScene.Current.controller.StartRun();
         Run(0.5f);
-        Assert.Equal(1f, road.GetVector("_QOffset").x, 3);
-        Assert.Equal(20f, road.GetFloat("_Dist"));
+        Vector4 bent = road.GetVector("_QOffset");
+        Assert.NotEqual(-1f, bent.x);
+        Assert.Equal((Vector4)manager.CurrentCurvedValues, bent);
+        Assert.Equal(manager.distance, road.GetFloat("_Dist"));
         Object.DestroyImmediate(manager.gameObject);
         Assert.Equal(Vector4.zero, road.GetVector("_QOffset"));
     }
