@@ -101,12 +101,18 @@ public class SoundTests : GameTest
     }
 
     [Fact]
-    public void ARandomContainerPlaysEveryChildOnceBeforeAnyRepeats()
+    public void ARandomGroupPlaysEveryChildOnceBeforeAnyRepeats()
     {
-        Manager(Vox("a"), Vox("b"), Vox("c"), Container("any", AudioSelectionMode.Random, AudioSequenceMode.Single, "a", "b", "c"));
-        for (int round = 0; round < 10; round++)
+        Manager(Vox("a"), Vox("b"), Vox("c"), Container("any", AudioSelectionMode.Random, AudioSequenceMode.Group, "a", "b", "c"));
+        for (int round = 0; round < 5; round++)
         {
-            Assert.Equal(new[] { "a", "b", "c" }, Enumerable.Range(0, 3).Select(i => PlayOnVox("any")).OrderBy(n => n).ToArray());
+            string[] played = { PlayOnVox("any"), null, null };
+            Run(1.05f);
+            played[1] = OnVox();
+            Run(1f);
+            played[2] = OnVox();
+            Run(1f);
+            Assert.Equal(new[] { "a", "b", "c" }, played.OrderBy(n => n).ToArray());
         }
     }
 

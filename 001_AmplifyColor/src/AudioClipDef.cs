@@ -144,9 +144,9 @@ public class AudioClipDef
 						break;
 					case AudioSelectionMode.Random:
 						clipName = unplayedClips.RandomElement();
-						// In Independent mode random picks forget history, so a child may repeat
-						// straight away.
-						if (sequenceMode == AudioSequenceMode.Independent && playedIndices.Count() > 0)
+						// In Single mode random picks forget all but the last pick, so a child may
+						// come back before the others have played.
+						if (sequenceMode == AudioSequenceMode.Single && playedIndices.Count() > 0)
 						{
 							playedIndices.Clear();
 						}

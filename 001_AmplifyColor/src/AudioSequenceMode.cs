@@ -6,6 +6,5 @@ using System;
 public enum AudioSequenceMode
 {
     Single,
-    Group,
-    Independent
+    Group
 }
