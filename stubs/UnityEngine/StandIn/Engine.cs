@@ -180,7 +180,7 @@ namespace StandIn
             {
                 return AllGameObjects().Where(g => g.activeInHierarchy).Cast<UnityEngine.Object>();
             }
-            return components.Where(c => !c.destroyed && type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy && (!(c is Behaviour) || ((Behaviour)c).enabled)).ToArray();
+            return components.Where(c => !c.destroyed && type.IsInstanceOfType(c) && c.gameObject.activeInHierarchy).ToArray();
         }
 
         internal static void Activate(GameObject go)
