@@ -17,7 +17,7 @@ namespace UnityEngine.EventSystems
         /// <summary>The first active and enabled EventSystem, as Unity's first one enabled.</summary>
         public static EventSystem current
         {
-            get { return FindObjectOfType<EventSystem>(); }
+            get { return System.Array.Find(FindObjectsOfType<EventSystem>(), e => e.enabled); }
         }
     }
 
