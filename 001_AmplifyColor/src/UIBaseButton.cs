@@ -136,7 +136,8 @@ public abstract class UIBaseButton : BaseTouchReceiver
 	{
 
 		// Guards against a second end while end effects are still running, and against an end with
-		// no matching begin.
+		// no matching begin (such as the one TouchController.OnDisable sends when the action
+		// disables touch).
 		if (isExecutingEndEffect || !touchDown)
 		{
 			return;
@@ -157,8 +158,8 @@ public abstract class UIBaseButton : BaseTouchReceiver
 		}
 		else
 		{
-			ExecuteButtonAction();
 			touchDown = false;
+			ExecuteButtonAction();
 		}
 	}
 
