@@ -585,9 +585,13 @@ namespace StandIn
 
         internal static void Unload(SceneData scene)
         {
-            foreach (GameObject root in scene.roots.ToArray())
+            // Objects made by OnDestroy while the scene closes go with it, as Unity cleans them up.
+            while (scene.roots.Count > 0)
             {
-                root.DestroyNow();
+                foreach (GameObject root in scene.roots.ToArray())
+                {
+                    root.DestroyNow();
+                }
             }
             scene.isLoaded = false;
             loadedScenes.Remove(scene);
