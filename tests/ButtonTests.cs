@@ -17,18 +17,17 @@ public class ButtonTests : GameTest
 
     static bool ClickPlaying()
     {
-        GameObject sound = GameObject.Find("sfx_click");
-        return sound != null && sound.GetComponent<AudioSource>().isPlaying;
+        return Object.FindObjectsOfType<AudioSource>().Any(s => s.isPlaying && s.clip != null && s.clip.name == "sfx_click");
     }
 
     static UIOpenUrlButton UrlButton()
     {
-        Engine.Build(() => new GameObject("AudioManager").AddComponent<AudioManager>().sceneAudio.Add(StartScenes.ClipDef("sfx_click", "sfx", 1f)));
+        AudioClipDef click = StartScenes.ClipDef("sfx_click", "sfx", 1f);
+        click.intParam = 1; // how many sfx players may play it at once
+        Engine.Build(() => new GameObject("AudioManager").AddComponent<AudioManager>().sceneAudio.Add(click));
         UIOpenUrlButton button = Button<UIOpenUrlButton>();
         button.url = "https://example.com";
-        AudioOnClickButtonEffect sound = button.gameObject.AddComponent<AudioOnClickButtonEffect>();
-        sound.audioKey = "sfx_click";
-        sound.persistBetweenSceneLoad = true;
+        button.gameObject.AddComponent<AudioOnClickButtonEffect>().audioKey = "sfx_click";
         return button;
     }
 
