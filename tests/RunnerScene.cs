@@ -19,6 +19,7 @@ public class RunnerScene
     public TrackController track;
     public MissionManager missions;
     public FilmEffectManager effects;
+    public CurvedMaterialManager curves;
     public InGameUIView hud;
     public ClipboardUIView clipboard;
     public ContinueUIView continueView;
@@ -104,7 +105,8 @@ public class RunnerScene
         Segment segment = go.AddComponent<Segment>();
         segment.startTransform = go.transform;
         segment.endTransform = Child(go, "End", new Vector3(0f, 0f, 30f)).transform;
-        segment.floorTransform = Box(go, "Floor", new Vector3(0f, -0.5f, 15f), new Vector3(8f, 1f, 30f), "Floor").transform;
+        // The top sits above y 0: a jump ends once the runner dips below it. A trigger: the runner must not crash into it.
+        segment.floorTransform = Box(go, "Floor", new Vector3(0f, -0.4f, 15f), new Vector3(8f, 1f, 30f), "Floor", true).transform;
         if (content != null)
         {
             content(go);
@@ -149,9 +151,9 @@ public class RunnerScene
         missions = Add<MissionManager>(root, "MissionManager");
         missions.missionLevelCollectionAsset = missionLevels;
         CollectableSFXController sfx = Add<CollectableSFXController>(root, "CollectableSFX");
-        sfx.scoreCollectableClips = new[] { StartScenes.Clip("sfx_coin", 0.3f) };
+        sfx.scoreCollectableClips = new[] { StartScenes.Clip("sfx_coin", 2f) };
 
-        GameObject runner = Child(root, "Runner");
+        GameObject runner = Child(root, "Runner", new Vector3(0f, 0.1f, 0f));
         character = runner.AddComponent<RunnerCharacterController>();
         runner.AddComponent<Rigidbody>().isKinematic = true;
         BoxCollider body = runner.AddComponent<BoxCollider>();
@@ -189,11 +191,11 @@ public class RunnerScene
             FilmEffect effect = Add<FilmEffect>(effects.gameObject, type.ToString());
             effect.amplifyColour = amplify;
             effect.lutTexture = new Texture2D(4, 4) { name = "lut_" + type };
-            effect.effectDuration = 2f;
+            effect.effectDuration = 1f;
             return new FilmEffectByType { type = type, filmEffect = effect };
         }).ToArray();
 
-        CurvedMaterialManager curves = Add<CurvedMaterialManager>(root, "CurvedMaterials");
+        curves = Add<CurvedMaterialManager>(root, "CurvedMaterials");
         curves.xCurveShift = curves.yCurveShift = curves.zCurveShift = new AnimationCurve(new Keyframe(0f, -1f), new Keyframe(1f, 1f), new Keyframe(2f, -1f));
         curves.curvedMaterials.Add(new Material(Shader.Find("Custom/Curved/Diffuse")));
 

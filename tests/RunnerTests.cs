@@ -16,6 +16,34 @@ public class RunnerTests : GameTest
         return RunnerScene.Current;
     }
 
+    static RunnerScene StartRun(int savedCoins = 0)
+    {
+        ApplicationModel.SaveData.currency = savedCoins;
+        RunnerScene scene = Load();
+        scene.clipboard.OnClipboardHidePressed();
+        Run(0.6f);
+        return scene;
+    }
+
+    static void Swipe(float dx, float dy)
+    {
+        Input.SetTouches(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(dx, dy), deltaTime = 0.05f });
+        Engine.Step(0.05f);
+    }
+
+    static void RunTo(RunnerScene scene, float z)
+    {
+        for (int i = 0; i < 400 && scene.character.transform.position.z < z; i++)
+        {
+            Engine.Step(0.05f);
+        }
+    }
+
+    static int Progress(MissionType type)
+    {
+        return RunnerScene.Current.missions.MissionProgress[(int)type].progressValue;
+    }
+
     static AudioSource Playing(string clip)
     {
         return Object.FindObjectsOfType<AudioSource>().FirstOrDefault(s => s.isPlaying && s.clip != null && s.clip.name == clip);
@@ -45,12 +73,121 @@ public class RunnerTests : GameTest
         Assert.Equal(40, ApplicationModel.RunnerGameModel.TotalCurrency);
         Assert.Equal(0, ApplicationModel.RunnerGameModel.Currency);
         Assert.True(scene.cameraRig.IsFirstPerson);
-        Assert.Equal(Vector3.zero, scene.character.transform.position);
+        Assert.Equal(0f, scene.character.transform.position.z);
         Assert.True(scene.clipboard.IsShowing);
         Assert.True(scene.clipboard.toDoView.gameObject.activeSelf);
         Assert.False(scene.hud.distanceDisplay.activeSelf);
         Assert.False(scene.continueView.gameObject.activeSelf);
         Assert.False(scene.shareView.gameObject.activeSelf);
         Assert.NotNull(Playing("mux_runner"));
+    }
+
+    [Fact]
+    public void HidingTheClipboardStartsARunThatSpeedsUpAndCountsDistance()
+    {
+        RunnerScene scene = Load();
+        scene.clipboard.OnClipboardHidePressed();
+        Run(0.4f);
+        Assert.False(scene.character.IsRunning);
+        Run(0.2f);
+        Assert.True(scene.character.IsRunning);
+        Assert.Equal(1, SaveManager.Load<SaveData>().numberOfRuns);
+        Run(1.5f);
+        Assert.False(scene.cameraRig.IsFirstPerson);
+        Assert.Equal(10f, scene.character.Velocity.z);
+        float z = scene.character.transform.position.z;
+        Assert.InRange(z, 14f, 16f);
+        Assert.Equal(z - 6f, Camera.main.transform.position.z, 1);
+        Assert.Equal((int)z, Progress(MissionType.Distance));
+        Assert.Equal((int)z + " m", scene.hud.distanceText.text);
+        Assert.Equal("3", scene.hud.coinsCurrentText.text);
+        Assert.NotEqual(Vector4.zero, scene.curves.curvedMaterials[0].GetVector("_QOffset"));
+        Run(3.5f);
+        Assert.Equal(15f, scene.character.TargetForwardSpeed);
+        Run(1f);
+        Assert.Equal(15f, scene.character.Velocity.z);
+    }
+
+    [Fact]
+    public void SwipesChangeLaneWithinTheLanesJumpDuckAndFastFall()
+    {
+        RunnerScene scene = StartRun();
+        Swipe(-100f, 0f);
+        Run(0.3f);
+        Assert.Equal(-2f, scene.character.transform.position.x);
+        Swipe(-100f, 0f);
+        Run(0.3f);
+        Assert.Equal(-2f, scene.character.transform.position.x);
+        Swipe(100f, 0f);
+        Run(0.3f);
+        Assert.Equal(0f, scene.character.transform.position.x);
+
+        Swipe(0f, 100f);
+        Run(0.2f);
+        Assert.True(scene.character.transform.position.y > 1f);
+        Swipe(0f, -100f);
+        Run(0.2f);
+        Assert.Equal(0.1f, scene.character.transform.position.y, 3);
+        BoxCollider body = scene.character.GetComponent<BoxCollider>();
+        Assert.Equal(1f, body.size.y);
+        Run(1f);
+        Assert.Equal(2f, body.size.y);
+        Swipe(0f, -100f);
+        Assert.Equal(1f, body.size.y);
+    }
+
+    [Fact]
+    public void CoinsCountAndSoundTheMagnetPullsThemAndItsTriggerTurnsItOff()
+    {
+        RunnerScene scene = StartRun(10);
+        scene.character.EnableCoinMagnet(true);
+        RunTo(scene, 20f);
+        Assert.Equal(3, ApplicationModel.RunnerGameModel.Currency);
+        Assert.Equal(13, ApplicationModel.RunnerGameModel.TotalCurrency);
+        Assert.Equal(3, Progress(MissionType.Coins));
+        Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.GetComponent<CollectableAudioSource>());
+        RunTo(scene, 24f);
+        Assert.Equal(5, ApplicationModel.RunnerGameModel.Currency);
+        Collider magnet = scene.character.coinMagnet.GetComponent<Collider>();
+        Assert.True(magnet.enabled);
+        Swipe(100f, 0f);
+        RunTo(scene, 29f);
+        Assert.False(magnet.enabled);
+    }
+
+    [Fact]
+    public void APropCountsTurnsTheMagnetOnAndPlaysItsFilmEffectUntilItEnds()
+    {
+        RunnerScene scene = StartRun();
+        PropCollectable prop = scene.track.GetComponentsInChildren<PropCollectable>().Single();
+        Swipe(-100f, 0f);
+        RunTo(scene, 16f);
+        Assert.False(prop.gameObject.activeSelf);
+        Assert.Equal(1, ApplicationModel.RunnerGameModel.FilmPropCount);
+        Assert.Equal(prop.type == PropType.CowboyHat ? 1 : 0, Progress(MissionType.Prop));
+        AmplifyColorEffect amplify = Camera.main.GetComponent<AmplifyColorEffect>();
+        Run(0.6f);
+        Assert.True(amplify.enabled);
+        Assert.Equal("lut_" + prop.effectType, amplify.LutTexture.name);
+        Assert.Equal(1f, amplify.BlendAmount);
+        Assert.True(scene.character.coinMagnet.GetComponent<Collider>().enabled);
+        Run(1.6f);
+        Assert.False(amplify.enabled);
+        Assert.False(scene.character.coinMagnet.GetComponent<Collider>().enabled);
+    }
+
+    [Fact]
+    public void AFilmEffectStartedWhileOneRunsWaitsUntilTheFirstStops()
+    {
+        RunnerScene scene = StartRun();
+        AmplifyColorEffect amplify = Camera.main.GetComponent<AmplifyColorEffect>();
+        scene.controller.OnPropCollected(PropType.CowboyHat, FilmEffectType.Western);
+        Run(0.6f);
+        scene.controller.OnPropCollected(PropType.RayGun, FilmEffectType.BMovie);
+        Run(0.3f);
+        Assert.Equal("lut_Western", amplify.LutTexture.name);
+        Assert.True(amplify.BlendAmount < 1f);
+        Run(0.5f);
+        Assert.Equal("lut_BMovie", amplify.LutTexture.name);
     }
 }
