@@ -218,7 +218,7 @@ public class RunnerScene
 
         track = Add<TrackController>(root, "Track");
         track.poolSize = 3;
-        track.nextMiniGameRangeMin = track.nextMiniGameRangeMax = 4;
+        track.nextMiniGameRangeMin = track.nextMiniGameRangeMax = 5;
         track.startSegmentPrefab = SegmentPrefab("Start", go =>
         {
             for (int z = 8; z <= 12; z += 2)
@@ -228,7 +228,7 @@ public class RunnerScene
             Coin(go, new Vector3(2f, 1f, 22f));
             Coin(go, new Vector3(2f, 1f, 23f));
             Add<PropSpawner>(go, "PropSpawner", new Vector3(-2f, 1f, 15f)).objectPrefabs = new[] { hat, gun };
-            Trigger<CoinMagnetDisableTrigger>(go, "MagnetOff", new Vector3(0f, 1f, 28f), new Vector3(8f, 2f, 0.5f));
+            Trigger<CoinMagnetDisableTrigger>(go, "MagnetOff", new Vector3(2f, 1f, 28f), new Vector3(1.6f, 2f, 0.5f));
         });
         track.continueSegmentPrefab = SegmentPrefab("Continue");
         track.rewardSegmentPrefab = SegmentPrefab("Reward");

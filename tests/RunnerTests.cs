@@ -33,7 +33,7 @@ public class RunnerTests : GameTest
 
     static void RunTo(RunnerScene scene, float z)
     {
-        for (int i = 0; i < 400 && scene.character.transform.position.z < z; i++)
+        for (int i = 0; i < 400 && scene.character.IsRunning && scene.character.transform.position.z < z; i++)
         {
             Engine.Step(0.05f);
         }
@@ -189,5 +189,147 @@ public class RunnerTests : GameTest
         Assert.True(amplify.BlendAmount < 1f);
         Run(0.5f);
         Assert.Equal("lut_BMovie", amplify.LutTexture.name);
+    }
+
+    [Fact]
+    public void JumpsOverAndDucksUnderObstaclesCount()
+    {
+        RunnerScene scene = StartRun();
+        Swipe(100f, 0f);
+        RunTo(scene, 41f);
+        Swipe(0f, 100f);
+        RunTo(scene, 50f);
+        Assert.Equal(1, Progress(MissionType.JumpOverObstacle));
+        Swipe(-100f, 0f);
+        Run(0.3f);
+        Swipe(-100f, 0f);
+        RunTo(scene, 70f);
+        Swipe(0f, -100f);
+        RunTo(scene, 80f);
+        Assert.Equal(1, Progress(MissionType.DuckUnderObstacle));
+        Assert.True(scene.character.IsRunning);
+    }
+
+    static RunnerScene Crash(RunnerScene scene)
+    {
+        Swipe(100f, 0f);
+        RunTo(scene, 100f);
+        return scene;
+    }
+
+    [Fact]
+    public void ACrashSavesTheCoinsMovesTheCameraAndOffersAContinue()
+    {
+        RunnerScene scene = Crash(StartRun(100));
+        Assert.False(scene.character.IsRunning);
+        Assert.Equal(44.5f, scene.character.transform.position.z, 1);
+        Assert.Equal(102, SaveManager.Load<SaveData>().currency);
+        Assert.False(scene.continueView.gameObject.activeSelf);
+        Run(1.2f);
+        Assert.Same(scene.cameraRig.crashTransform, Camera.main.transform.parent);
+        Assert.True(scene.continueView.gameObject.activeSelf);
+        Assert.Equal(250, ApplicationModel.RunnerGameModel.continueCost);
+        Assert.False(scene.continueView.continueButtonCollider.enabled);
+        Assert.NotNull(Playing("vo_game_gameover_end_group"));
+    }
+
+    [Fact]
+    public void HittingAnObstacleMidLaneChangeIntoAFreeLaneOnlyStumbles()
+    {
+        RunnerScene scene = StartRun();
+        Swipe(100f, 0f);
+        RunTo(scene, 43f);
+        Swipe(-100f, 0f);
+        Run(0.5f);
+        Assert.True(scene.character.Velocity.z < 10f);
+        Run(1.5f);
+        Assert.True(scene.character.IsRunning);
+        Assert.Equal(0f, scene.character.transform.position.x);
+        Assert.False(scene.continueView.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AContinueCostsMoreEachTimeAndDecliningEndsTheRunAndReArmsTheTrack()
+    {
+        RunnerScene scene = Crash(StartRun(600));
+        Run(1.2f);
+        Assert.True(scene.continueView.continueButtonCollider.enabled);
+        scene.continueView.OnContinueConfirm();
+        Assert.Equal(352, ApplicationModel.RunnerGameModel.TotalCurrency);
+        SaveData saved = SaveManager.Load<SaveData>();
+        Assert.Equal(352, saved.currency);
+        Assert.Equal(1, saved.numberOfContinues);
+        Assert.False(scene.continueView.gameObject.activeSelf);
+        Assert.True(scene.character.IsRunning);
+        Assert.Equal(44.5f, scene.character.transform.position.z, 1);
+
+        RunTo(scene, 200f);
+        Run(1.2f);
+        Assert.Equal(500, ApplicationModel.RunnerGameModel.continueCost);
+        scene.continueView.OnContinueConfirm();
+        Assert.Equal(352, ApplicationModel.RunnerGameModel.TotalCurrency);
+        Assert.False(scene.character.IsRunning);
+
+        scene.continueView.OnContinueCancel();
+        Run(0.1f);
+        Assert.True(scene.clipboard.IsShowing);
+        Assert.Equal(0f, scene.character.transform.position.z);
+        Assert.Equal(0, ApplicationModel.RunnerGameModel.continueCount);
+        Assert.Equal(5, scene.track.GetComponentsInChildren<ScoreCollectable>().Length);
+        Assert.True(scene.track.GetComponentInChildren<CoinMagnetDisableTrigger>().IsEnabled);
+    }
+
+    [Fact]
+    public void TheBackButtonPausesTheRunAndHidingTheClipboardCountsDownAndResumes()
+    {
+        RunnerScene scene = StartRun();
+        Run(1f);
+        Input.PressKey(KeyCode.Escape);
+        Run(0.1f);
+        Assert.False(scene.character.IsRunning);
+        Assert.True(scene.clipboard.IsShowing);
+        float z = scene.character.transform.position.z;
+        Run(1f);
+        Assert.Equal(z, scene.character.transform.position.z);
+        Assert.True(scene.cameraRig.IsFirstPerson);
+        scene.clipboard.OnClipboardHidePressed();
+        Run(0.5f);
+        Assert.False(scene.character.IsRunning);
+        Run(1f);
+        Assert.True(scene.character.IsRunning);
+        Assert.False(scene.cameraRig.IsFirstPerson);
+    }
+
+    [Fact]
+    public void TheLightingSettingSwapsHardShadowsForTheShadowProjector()
+    {
+        RunnerScene scene = Load();
+        Assert.Equal(LightShadows.None, scene.light.shadows);
+        Assert.True(scene.shadowProjector.activeSelf);
+        scene.clipboard.settingsView.OnLightingPressed();
+        Assert.Equal(LightShadows.Hard, scene.light.shadows);
+        Assert.False(scene.shadowProjector.activeSelf);
+        Assert.True(SaveManager.Load<SaveData>().isLightingEnabled);
+    }
+
+    [Fact]
+    public void TheTrackSpawnsAheadRecyclesBehindHardensWithSpeedAndFavoursTheMissionsProp()
+    {
+        RunnerScene scene = StartRun();
+        System.Func<string> segments = () => string.Join(",", scene.track.GetComponentsInChildren<AbstractSegment>()
+            .OrderBy(s => s.transform.position.z).Select(s => s.name.Replace("(Clone)", "") + Mathf.Round(s.transform.position.z)));
+        Assert.Equal("Start0,Easy30,Easy60", segments());
+        PropSpawner spawner = scene.track.GetComponentInChildren<PropSpawner>(true);
+        int hats = 0;
+        for (int i = 0; i < 200; i++)
+        {
+            spawner.OnSpawned();
+            hats += scene.track.GetComponentsInChildren<PropCollectable>().Single().type == PropType.CowboyHat ? 1 : 0;
+        }
+        Assert.InRange(hats, 130, 170);
+        RunTo(scene, 90f);
+        Assert.Equal("Easy60,Easy90,Hard120,MiniGame150,Hard180", segments());
+        Assert.True(scene.track.GetComponentInChildren<MiniGameTrigger>().IsEnabled);
+
     }
 }
