@@ -32,8 +32,7 @@ public class RunnerScene
     public static void Register(MissionLevelCollection missionLevels = null)
     {
         Engine.Scenes["RunnerScene"] = () => Current = new RunnerScene(missionLevels ?? Levels(
-            new[] { new Mission { type = MissionType.Coins, value = 50 }, new Mission { type = MissionType.Distance, value = 500 }, new Mission { type = MissionType.Prop, value = 1, propType = PropType.CowboyHat } },
-            new[] { new Mission { type = MissionType.JumpOverObstacle, value = 1 }, new Mission { type = MissionType.DuckUnderObstacle, value = 1 }, new Mission { type = MissionType.Coins, value = 100 } }));
+            new[] { new Mission { type = MissionType.Coins, value = 50 }, new Mission { type = MissionType.Distance, value = 500 }, new Mission { type = MissionType.Prop, value = 1, propType = PropType.CowboyHat } }));
     }
 
     public static MissionLevelCollection Levels(params Mission[][] levels)
@@ -137,7 +136,7 @@ public class RunnerScene
     RunnerScene(MissionLevelCollection missionLevels)
     {
         AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
-        foreach (string clip in new[] { "mux_runner:music", "vo_game_load:vox", "sfx_runner_gameover:sfx", "sfx_runner_special:sfx", "vo_game_continue_group:vox", "vo_game_gameover_end_group:vox" })
+        foreach (string clip in new[] { "mux_runner:music", "vo_game_gameover_end_group:vox" })
         {
             audio.sceneAudio.Add(StartScenes.ClipDef(clip.Split(':')[0], clip.Split(':')[1], 5f));
         }
@@ -213,8 +212,6 @@ public class RunnerScene
         crewMember.miniGameType = MiniGameType.ExplosivesExpert;
         crewMember.arrowAnimator = Add<Animator>(crewMember.gameObject, "Arrow");
         crewMember.cameraTransform = Child(crewMember.gameObject, "Camera", new Vector3(0f, 2f, -4f)).transform;
-        crewMember.speechBubbleTransform = Child(crewMember.gameObject, "Speech", new Vector3(0f, 3f, 0f)).transform;
-        Add<Animator>(crewMember.gameObject, "Character");
 
         track = Add<TrackController>(root, "Track");
         track.poolSize = 3;
@@ -244,33 +241,22 @@ public class RunnerScene
             new SegmentDifficultyCollection { difficulty = 15f, segmentPrefabs = new[] { SegmentPrefab("Hard") } }
         };
 
-        GameObject ui = Child(root, "UI");
-        hud = Fill(Add<InGameUIView>(ui, "InGameUI"));
-        clipboard = Fill(Add<ClipboardUIView>(ui, "Clipboard"));
+        clipboard = controller.clipboardUi = Fill(Add<ClipboardUIView>(root, "Clipboard"));
+        controller.settingsView = clipboard.settingsView;
+        controller.challengeView = clipboard.challengeView;
         clipboard.toDoView.missionEntries = Enumerable.Range(0, 3).Select(i => new MissionEntryUI
         {
             missionText = Add<UnityEngine.UI.Text>(clipboard.toDoView.gameObject, "Entry" + i),
-            animator = clipboard.toDoView.gameObject.transform.Find("Entry" + i).gameObject.AddComponent<Animator>()
+            animator = clipboard.toDoView.transform.Find("Entry" + i).gameObject.AddComponent<Animator>()
         }).ToArray();
         clipboard.toDoView.pageChangeCamera.gameObject.SetActive(false);
-        continueView = Fill(Add<ContinueUIView>(ui, "ContinueUI"));
-        shareView = Add<ShareUIView>(ui, "ShareUI");
-        shareView.twitterButton = Child(shareView.gameObject, "Twitter");
-        Add<Animator>(ui, "TaskComplete").gameObject.AddComponent<TaskCompleteUIView>().taskText = Add<UnityEngine.UI.Text>(ui, "TaskText");
-
-        light = Add<Light>(root, "DirectionalLight");
-        shadowProjector = Child(root, "ShadowProjector");
-        controller.directionalLight = light;
-        controller.characterShadowProjector = shadowProjector;
-        controller.inGameUi = hud;
-        controller.clipboardUi = clipboard;
-        controller.continueUi = continueView;
-        controller.settingsView = clipboard.settingsView;
-        controller.challengeView = clipboard.challengeView;
-        controller.shareView = shareView;
-        controller.taskCompleteUi = ui.GetComponentInChildren<TaskCompleteUIView>();
+        shareView = controller.shareView = Add<ShareUIView>(root, "ShareUI");
+        controller.taskCompleteUi = Fill(Add<Animator>(root, "TaskComplete").gameObject.AddComponent<TaskCompleteUIView>());
         controller.mainTrackController = track;
-        controller.continueUiDelay = 1f;
-        Fill(controller, 2);
+        Fill(controller, 3);
+        hud = controller.inGameUi;
+        continueView = controller.continueUi;
+        light = controller.directionalLight;
+        shadowProjector = controller.characterShadowProjector;
     }
 }

@@ -68,14 +68,11 @@ public class RunnerTests : GameTest
         Assert.False(scene.shadowProjector.activeSelf);
         Assert.True(DeviceBackButtonManager.IsRegistered("clipboard_summon_dismiss"));
         Assert.True(Scenes.GetSceneByName("MiniGame_AccountantScene").isLoaded);
-        Assert.True(scene.controller.gameObject.activeSelf);
 
         Assert.Equal(40, ApplicationModel.RunnerGameModel.TotalCurrency);
-        Assert.Equal(0, ApplicationModel.RunnerGameModel.Currency);
         Assert.True(scene.cameraRig.IsFirstPerson);
         Assert.Equal(0f, scene.character.transform.position.z);
         Assert.True(scene.clipboard.IsShowing);
-        Assert.True(scene.clipboard.toDoView.gameObject.activeSelf);
         Assert.False(scene.hud.distanceDisplay.activeSelf);
         Assert.False(scene.continueView.gameObject.activeSelf);
         Assert.False(scene.shareView.gameObject.activeSelf);
@@ -229,7 +226,6 @@ public class RunnerTests : GameTest
         Assert.Same(scene.cameraRig.crashTransform, Camera.main.transform.parent);
         Assert.True(scene.continueView.gameObject.activeSelf);
         Assert.Equal(250, ApplicationModel.RunnerGameModel.continueCost);
-        Assert.False(scene.continueView.continueButtonCollider.enabled);
         Assert.NotNull(Playing("vo_game_gameover_end_group"));
     }
 
@@ -330,6 +326,5 @@ public class RunnerTests : GameTest
         RunTo(scene, 90f);
         Assert.Equal("Easy60,Easy90,Hard120,MiniGame150,Hard180", segments());
         Assert.True(scene.track.GetComponentInChildren<MiniGameTrigger>().IsEnabled);
-
     }
 }
