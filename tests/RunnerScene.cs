@@ -136,10 +136,8 @@ public class RunnerScene
     RunnerScene(MissionLevelCollection missionLevels)
     {
         AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
-        foreach (string clip in new[] { "mux_runner:music", "vo_game_gameover_end_group:vox" })
-        {
-            audio.sceneAudio.Add(StartScenes.ClipDef(clip.Split(':')[0], clip.Split(':')[1], 5f));
-        }
+        audio.sceneAudio.Add(StartScenes.ClipDef("mux_runner", "music", 5f));
+        audio.sceneAudio.Add(StartScenes.ClipDef("vo_game_gameover_end_group", "vox", 5f));
         // The scene's root holds the controller and everything else: hidden while the mini-games load and play.
         GameObject root = new GameObject("RunnerScene");
         controller = root.AddComponent<RunnerSceneController>();
@@ -154,7 +152,7 @@ public class RunnerScene
 
         GameObject runner = Child(root, "Runner", new Vector3(0f, 0.1f, 0f));
         character = runner.AddComponent<RunnerCharacterController>();
-        runner.AddComponent<Rigidbody>().isKinematic = true;
+        runner.AddComponent<Rigidbody>();
         BoxCollider body = runner.AddComponent<BoxCollider>();
         body.center = new Vector3(0f, 1f, 0f);
         body.size = new Vector3(0.8f, 2f, 0.8f);
@@ -163,10 +161,8 @@ public class RunnerScene
         character.speedChangeOverTime = 1f;
         character.horizontalSpeed = 10f;
         character.jumpSpeed = 8f;
-        character.duckTime = 1f;
         character.animator = runner.AddComponent<Animator>();
         character.rayOrigin = Child(runner, "RayOrigin", new Vector3(0f, 0.5f, 0f)).transform;
-        Add<AnimationEventRelay>(runner, "CollideMidPoint");
         character.coinMagnet = Box(runner, "CoinMagnet", new Vector3(0f, 1f, 0f), new Vector3(10f, 4f, 6f), "Ignore Raycast", true).gameObject.AddComponent<CoinMagnet>();
         character.coinMagnet.collector = Child(runner, "Collector", new Vector3(0f, 1f, 0f)).transform;
         character.coinMagnet.pullTime = 0.3f;
