@@ -1,5 +1,5 @@
 // The start: does the engine's part for the start path. Loads InitScene, steps frames until the title
-// screen is up, presses Go and steps on, printing what happens.
+// screen is up, asks for the quit dialogue and cancels it, presses Go and steps on, printing what happens.
 using StandIn;
 using UnityEngine;
 
@@ -14,6 +14,11 @@ public static class Program
             Engine.Step();
         }
         Engine.Advance(4f);
+        System.Console.WriteLine("[host] back button pressed; the player cancels the dialogue");
+        Input.PressKey(KeyCode.Escape);
+        Engine.Step();
+        GameObject.Find("NativeMessageReceiver").SendMessage("ConfirmationDialogueDismissed", "negative");
+        Engine.Step();
         System.Console.WriteLine("[host] Go pressed");
         Object.FindObjectOfType<TitleSceneController>().OnGoPressed();
         Engine.Advance(5f);
