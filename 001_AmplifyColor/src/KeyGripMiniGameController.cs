@@ -518,9 +518,9 @@ public class KeyGripMiniGameController : MiniGameController
 		{
 			for (int j = 0; j < weightsList.Count; j++)
 			{
-				// Weights are matched by mass, so the first weight with that mass is chosen;
-				// masses are unique because of FillMassList.
-				if (weightsList[j].mass == rightSideCorrectMassList[i])
+				// Weights are matched by mass, so the first weight with that mass is chosen; one
+				// already moving (collider off) is passed over, as two answer weights may share a mass.
+				if (weightsList[j].mass == rightSideCorrectMassList[i] && weightsList[j].Collider.enabled)
 				{
 					// Physics is paused during the tween, and OnHelpWeightMoveComplete turns it
 					// back on.
