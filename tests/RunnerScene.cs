@@ -24,6 +24,7 @@ public class RunnerScene
     public ClipboardUIView clipboard;
     public ContinueUIView continueView;
     public ShareUIView shareView;
+    public SocialScreenshotManager screenshots;
     public Light light;
     public GameObject shadowProjector;
     static GameObject prefabs;
@@ -246,7 +247,12 @@ public class RunnerScene
             animator = clipboard.toDoView.transform.Find("Entry" + i).gameObject.AddComponent<Animator>()
         }).ToArray();
         clipboard.toDoView.pageChangeCamera.gameObject.SetActive(false);
+        screenshots = Fill(Add<SocialScreenshotManager>(root, "SocialScreenshot"), 1);
+        screenshots.screenshotCompQuad.gameObject.AddComponent<ScaleToScreen>().cam = screenshots.finalCompCamera;
+        character.crashScreenshotTransform.localPosition = new Vector3(1f, 2f, -3f);
         shareView = controller.shareView = Add<ShareUIView>(root, "ShareUI");
+        shareView.socialScreenshotManager = screenshots;
+        Fill(shareView, 1);
         controller.taskCompleteUi = Fill(Add<Animator>(root, "TaskComplete").gameObject.AddComponent<TaskCompleteUIView>());
         controller.mainTrackController = track;
         Fill(controller, 3);

@@ -57,9 +57,10 @@ namespace UnityEngine
             get { return Engine.components.OfType<Camera>().Where(c => c.isActiveAndEnabled).ToArray(); }
         }
 
-        /// <summary>Renders nothing: a target texture keeps what it holds.</summary>
+        /// <summary>Draws nothing (a target texture keeps what it holds); the render is recorded in Engine.Renders.</summary>
         public void Render()
         {
+            Engine.Renders.Add((this, targetTexture, transform.position));
         }
 
         public Vector3 WorldToScreenPoint(Vector3 position)

@@ -21,6 +21,8 @@ namespace StandIn
         public static readonly List<(string name, IDictionary<string, object> values)> AnalyticsEvents = new List<(string, IDictionary<string, object>)>();
         /// <summary>Every address given to Application.OpenURL.</summary>
         public static readonly List<string> OpenedUrls = new List<string>();
+        /// <summary>Every Camera.Render: the camera, its target texture (null: the screen) and where it stood.</summary>
+        public static readonly List<(Camera camera, RenderTexture target, Vector3 position)> Renders = new List<(Camera, RenderTexture, Vector3)>();
         /// <summary>Exceptions thrown by game code inside engine callbacks (logged and skipped, as Unity does).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
@@ -634,6 +636,7 @@ namespace StandIn
             JavaReturns.Clear();
             AnalyticsEvents.Clear();
             OpenedUrls.Clear();
+            Renders.Clear();
             Exceptions.Clear();
             QuitRequested = false;
             suppressAwake = 0;

@@ -1,0 +1,55 @@
+// Analytics: the events the game sends reach the analytics service, once Analytics.Init has run at boot.
+using System.Collections.Generic;
+using System.Linq;
+using StandIn;
+using UnityEngine;
+using Xunit;
+using Scenes = UnityEngine.SceneManagement.SceneManager;
+
+public class AnalyticsTests : GameTest
+{
+    static IDictionary<string, object> Event(string name)
+    {
+        return Engine.AnalyticsEvents.Single(e => e.name == name).values;
+    }
+
+    [Fact]
+    public void ARunItsMissionLevelItsRecordsAndAContinueAreReportedAfterBoot()
+    {
+        ApplicationModel.SaveData.hasViewedIntro = true;
+        ApplicationModel.SaveData.currency = 300;
+        ApplicationModel.SaveData.Save();
+        StartScenes.Register();
+        RunnerScene.Register(RunnerScene.Levels(new[] { new Mission { type = MissionType.Coins, value = 3 } }, new[] { new Mission { type = MissionType.Distance, value = 500 } }));
+        Scenes.LoadScene("InitScene");
+        Run(0.2f);
+        Object.FindObjectOfType<TitleSceneController>().OnGoPressed();
+        Run(1f);
+        RunnerScene scene = RunnerScene.Current;
+        scene.clipboard.OnClipboardHidePressed();
+        Run(2f);
+        Assert.Equal(1, Event("numberOfRuns")["runs"]);
+        Assert.Equal(1, Event("highestMissionLevelCompleted")["missionLevel"]);
+
+        Input.SetTouches(new Touch { phase = TouchPhase.Moved, deltaPosition = new Vector2(100f, 0f), deltaTime = 0.05f });
+        Run(4.5f);
+        Assert.Equal(ApplicationModel.SaveData.distance, Event("highestDistance")["distance"]);
+        Assert.InRange(ApplicationModel.SaveData.distance, 40f, 45f);
+        Assert.Equal(305, Event("highestCoins")["coins"]);
+        scene.continueView.OnContinueConfirm();
+        Assert.Equal(1, Event("numberOfContinues")["continues"]);
+        Assert.Equal(5, Engine.AnalyticsEvents.Count);
+    }
+
+    [Fact]
+    public void WithoutInitNoEventReachesTheService()
+    {
+        RunnerScene.Register();
+        Scenes.LoadScene("RunnerScene");
+        Run(0.1f);
+        RunnerScene.Current.clipboard.OnClipboardHidePressed();
+        Run(1f);
+        Assert.Equal(1, SaveManager.Load<SaveData>().numberOfRuns);
+        Assert.Empty(Engine.AnalyticsEvents);
+    }
+}

@@ -1,0 +1,91 @@
+// The phone's native side: dialogues and their replies through NativeMessageReceiver, the permissions check and
+// the device properties.
+using System.Collections.Generic;
+using StandIn;
+using UnityEngine;
+using Xunit;
+using Scenes = UnityEngine.SceneManagement.SceneManager;
+
+public class NativeTests : GameTest
+{
+    static void Reply(string message, string result)
+    {
+        GameObject.Find("NativeMessageReceiver").SendMessage(message, result);
+        Run(0.1f);
+    }
+
+    [Fact]
+    public void TheRunnersRatingPromptAsksThePhoneAndTheRepliesReachTheRunner()
+    {
+        ApplicationModel.SaveData.ratingVisitCount = 2;
+        RunnerScene.Register();
+        Scenes.LoadScene("RunnerScene");
+        Run(0.1f);
+        // Two mini-games won, as their scenes hand back to the runner.
+        for (int i = 0; i < 2; i++)
+        {
+            ApplicationModel.RunnerGameModel.lastMiniGameType = MiniGameType.ExplosivesExpert;
+            ApplicationModel.RunnerGameModel.lastMiniGameSuccess = true;
+            RunnerScene.Current.controller.OnMiniGameExit();
+        }
+        Run(2.1f);
+        Assert.Equal(("net.fendebex.unityandroidnative.UnityAndroidBridge", "displayConfirmationDialogue"), (Engine.JavaCalls[0].className, Engine.JavaCalls[0].method));
+        Assert.Equal(new object[] { "Star Dash Studios", "Are you enjoying the app?", "Yes", "No" }, Engine.JavaCalls[0].args);
+        Reply("ConfirmationDialogueDismissed", "positive");
+        Assert.Equal("displayRatingDialogue", Engine.JavaCalls[1].method);
+        Assert.Equal(new object[] { "org.example.stardashstudios", "", "Great! Leave a rating for Star Dash Studios.", "Rate it", "Later", "Cancel" }, Engine.JavaCalls[1].args);
+        Reply("RatingDialogueDismissed", "neutral");
+        Assert.Null(GameObject.Find("NativeMessageReceiver"));
+        SaveData saved = SaveManager.Load<SaveData>();
+        Assert.True(saved.firstRatingDenied);
+        Assert.False(saved.ratingCompleted);
+    }
+
+    [Fact]
+    public void AReplyOtherThanTheThreeWordsReachesNoCallbackButRemovesTheReceiver()
+    {
+        StartScenes.Register();
+        Scenes.LoadScene("TitleScene");
+        Run(0.1f);
+        Input.PressKey(KeyCode.Escape);
+        Run(0.1f);
+        Reply("ConfirmationDialogueDismissed", "Positive");
+        Assert.False(Engine.QuitRequested);
+        Assert.Null(GameObject.Find("NativeMessageReceiver"));
+    }
+
+    [Fact]
+    public void ThePermissionsCheckAsksThePhoneAndOnlyTrueGrants()
+    {
+        List<bool> answers = new List<bool>();
+        foreach (string reply in new[] { "true", "True" })
+        {
+            NativeBridge.CheckApplicationPermissions(answers.Add);
+            Reply("PermissionsChecked", reply);
+        }
+        Assert.Equal(new[] { "checkApplicationPermissions", "checkApplicationPermissions" }, Engine.JavaCalls.ConvertAll(c => c.method));
+        Assert.Equal(new[] { true, false }, answers);
+        Assert.Null(GameObject.Find("NativeMessageReceiver"));
+    }
+
+    [Fact]
+    public void DevicePropertiesComeFromThePhoneAndAutorotateFollowsItOnResume()
+    {
+        new GameObject("Scene").AddComponent<SceneController>();
+        Run(0.1f);
+        foreach (int setting in new[] { 2, 0 })
+        {
+            Engine.JavaReturns["getAutorotateSetting"] = setting;
+            Engine.Focus(false);
+            Engine.Focus(true);
+            Assert.Equal(setting != 0, Screen.autorotateToLandscapeLeft);
+            Assert.Equal(setting != 0, Screen.autorotateToLandscapeRight);
+        }
+        Engine.JavaReturns["getDeviceMaximumTextureSize"] = 4096;
+        Assert.Equal(4096, NativeBridge.DeviceMaximumTextureSize());
+        int calls = Engine.JavaCalls.Count;
+        Assert.True(NativeBridge.HasCameraPermission());
+        Assert.Equal(-1, NativeBridge.AvailableDiskSpace());
+        Assert.Equal(calls, Engine.JavaCalls.Count);
+    }
+}
