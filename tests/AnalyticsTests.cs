@@ -13,6 +13,11 @@ public class AnalyticsTests : GameTest
         return Engine.AnalyticsEvents.Single(e => e.name == name).values;
     }
 
+    static string Values(string name)
+    {
+        return string.Join(" ", Engine.AnalyticsEvents.Where(e => e.name == name).Select(e => string.Join(",", e.values.Select(v => v.Key + "=" + v.Value))));
+    }
+
     [Fact]
     public void ARunItsMissionLevelItsRecordsAndAContinueAreReportedAfterBoot()
     {
@@ -39,6 +44,35 @@ public class AnalyticsTests : GameTest
         scene.continueView.OnContinueConfirm();
         Assert.Equal(1, Event("numberOfContinues")["continues"]);
         Assert.Equal(5, Engine.AnalyticsEvents.Count);
+    }
+
+    [Fact]
+    public void AMiniGamesAttemptsReplayAndCompletionAreReported()
+    {
+        Analytics.Init();
+        AccountantScene.Register();
+        ApplicationModel.RunnerGameModel.TotalCurrency = 100;
+        AccountantScene.Load("MiniGame_AccountantScene", MiniGameType.Accountant, 0);
+        Run(0.2f);
+        AccountantScene scene = AccountantScene.Current;
+        AccountantScene.Drag(scene.money.Last().transform.position, new Vector3(4f, 0f, 0f));
+        scene.game.OnGoButtonPressed();
+        Run(3f);
+        scene.game.buyHintUi.OnBuyEventConfirmPressed();
+        // The accountant's own failure sends no failure event; skipping the hint replays.
+        scene.game.helpScreen.OnSkipPressed();
+        // Replaying counts an attempt, not a replay.
+        Assert.Equal("miniGameType=Accountant,curriculumLevel=1,totalReplayed=0", Values("miniGameReplayed"));
+        Run(0.2f);
+
+        AccountantScene.Load("MiniGame_AccountantScene", MiniGameType.Accountant, 0);
+        Run(0.2f);
+        AccountantTests.Pay(AccountantScene.Current, AccountantTests.Wage(AccountantScene.Current));
+        AccountantScene.Current.game.OnGoButtonPressed();
+        Run(3.5f);
+        Assert.Equal("miniGameType=Accountant,curriculumLevel=1,totalAttempted=1 miniGameType=Accountant,curriculumLevel=1,totalAttempted=3", Values("miniGameAttempted"));
+        Assert.Equal("miniGameType=Accountant,curriculumLevel=1,totalCompleted=1", Values("miniGameCompleted"));
+        Assert.Equal("miniGameType=Accountant,curriculumLevel=1", Values("highestCurriculumLevelCompleted"));
     }
 
     [Fact]
