@@ -136,11 +136,13 @@ public class RunnerScene
 
     RunnerScene(MissionLevelCollection missionLevels)
     {
+        // The scene's first root holds the controller and everything else: hidden while the mini-games load and play.
+        GameObject root = new GameObject("RunnerScene");
         AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
         audio.sceneAudio.Add(StartScenes.ClipDef("mux_runner", "music", 5f));
         audio.sceneAudio.Add(StartScenes.ClipDef("vo_game_gameover_end_group", "vox", 5f));
-        // The scene's root holds the controller and everything else: hidden while the mini-games load and play.
-        GameObject root = new GameObject("RunnerScene");
+        // The project's script order wakes the AudioManager before the scene's controller.
+        audio.Initialise();
         controller = root.AddComponent<RunnerSceneController>();
         prefabs = Child(root, "Prefabs");
         prefabs.SetActive(false);
@@ -256,6 +258,7 @@ public class RunnerScene
         controller.taskCompleteUi = Fill(Add<Animator>(root, "TaskComplete").gameObject.AddComponent<TaskCompleteUIView>());
         controller.mainTrackController = track;
         Fill(controller, 3);
+        controller.speechBubble.characterSpeechText = new[] { new MiniGameSpeechText { miniGameType = MiniGameType.ExplosivesExpert, speechText = "Boom!" } };
         hud = controller.inGameUi;
         continueView = controller.continueUi;
         light = controller.directionalLight;

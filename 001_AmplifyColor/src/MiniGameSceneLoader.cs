@@ -82,6 +82,11 @@ public static class MiniGameSceneLoader
 	private static IEnumerator LoadMiniGameSceneRoutine(MiniGameType type, GameObject toHide, Action onLoaded)
 	{
 		string sceneName = GetSceneNameByMiniGameType(type);
+		// A retry of the game shown loads its scene again, so that the game starts afresh.
+		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == sceneName)
+		{
+			UnityEngine.SceneManagement.SceneManager.UnloadScene(sceneName);
+		}
 		if (!UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName).isLoaded)
 		{
 			yield return UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
