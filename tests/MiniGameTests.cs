@@ -13,8 +13,6 @@ public class MiniGameTests : GameTest
     static RunnerScene StartRun()
     {
         ApplicationModel.MINI_GAME_LOAD_ADDITIVE = true;
-        // Not the first load: the load voice would hold the voice channel for 5 s.
-        ApplicationModel.SaveData.firstRunnerSceneLoad = false;
         RunnerScene.Register();
         ExplosivesExpertScene.Register();
         Scenes.LoadScene("RunnerScene");

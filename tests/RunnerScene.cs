@@ -211,6 +211,7 @@ public class RunnerScene
         crewMember.miniGameType = MiniGameType.ExplosivesExpert;
         crewMember.arrowAnimator = Add<Animator>(crewMember.gameObject, "Arrow");
         crewMember.cameraTransform = Child(crewMember.gameObject, "Camera", new Vector3(0f, 2f, -4f)).transform;
+        crewMember.speechBubbleTransform = Child(crewMember.gameObject, "Speech", new Vector3(0f, 3f, 0f)).transform;
 
         track = Add<TrackController>(root, "Track");
         track.poolSize = 3;
