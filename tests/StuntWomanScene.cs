@@ -1,7 +1,7 @@
-// The engine's part of MiniGame_StuntWomanScene: the stunt double's objects with the inspector's values.
-// An orthographic camera (76.8 px a unit); the ramp limits at x -5 and 5, so value v sits at screen x
-// 128 + 7.68 v; the ramps at y -2 (screen 230.4), following a held finger off their box. Levels 0-3
-// (margin 2) add, level 4 subtracts.
+// The engine's part of MiniGame_StuntWomanScene: the parts every mini-game shares (ExplosivesExpertScene.Shared)
+// and the stunt double's number line. The camera shows 76.8 px a unit; the ramp limits at x -5 and 5, so value v
+// sits at screen x 128 + 7.68 v; the ramps at y -2 (screen 230.4), following a held finger off their box.
+// Levels 0-3 (margin 2) add, level 4 subtracts.
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -11,17 +11,15 @@ public static class StuntWomanScene
 {
     public static void Register()
     {
-        Engine.Scenes["MiniGame_StuntWomanScene"] = Build;
+        Engine.Scenes[MiniGameSceneLoader.GetSceneNameByMiniGameType(MiniGameType.StuntWoman)] = Build;
     }
 
     /// <summary>Loads the scene directly, the runner having left the stunt double's game at the given level, and steps until touch is on.</summary>
     public static StuntWomanMiniGameController Load(int level)
     {
-        ApplicationModel.RunnerGameModel.lastMiniGameType = MiniGameType.StuntWoman;
-        ApplicationModel.SaveData.SetMiniGameCurriculumLevel(MiniGameType.StuntWoman, level);
         Register();
-        UnityEngine.SceneManagement.SceneManager.LoadScene("MiniGame_StuntWomanScene");
-        for (int i = 0; i < 4; i++)
+        AccountantScene.Load("MiniGame_StuntWomanScene", MiniGameType.StuntWoman, level);
+        for (int i = 0; i < 3; i++)
         {
             Engine.Step(0.05f);
         }
@@ -58,10 +56,11 @@ public static class StuntWomanScene
 
     static Ramp AddRamp(GameObject root, string name, float x, Transform left, Transform right)
     {
-        Ramp ramp = Fill(Child(root, name, new Vector3(x, -2f, 0f)).AddComponent<Ramp>());
+        Ramp ramp = Child(root, name, new Vector3(x, -2f, 0f)).AddComponent<Ramp>();
         ramp.gameObject.AddComponent<BoxCollider2D>();
         ramp.leftLimit = left;
         ramp.rightLimit = right;
+        Fill(ramp);
         ramp.onlyFireTouchMoveInBounds = ramp.onlyFireTouchEndInBounds = false;
         ramp.wheels = new[] { Child(ramp.gameObject, "Wheel").transform };
         return ramp;
@@ -78,43 +77,28 @@ public static class StuntWomanScene
 
     static void Build()
     {
-        Camera cam = new GameObject("Camera").AddComponent<Camera>();
-        cam.orthographic = true;
-        cam.tag = "MainCamera";
-        cam.transform.position = new Vector3(0f, 0f, -10f);
-        new GameObject("TouchController").AddComponent<TouchController>();
-        new GameObject("AudioManager").AddComponent<AudioManager>().channels.Add(new AudioChannelDef("sfx_loop") { category = "sfx" });
-
         GameObject root = new GameObject("StuntWoman");
-        StuntWomanMiniGameController game = root.AddComponent<StuntWomanMiniGameController>();
-        game.miniGameType = MiniGameType.StuntWoman;
-        game.curriculumLevels = Enumerable.Range(0, 5).Select(i => new StuntWomanCurriculumLevel { errorMargin = 2, subtraction = i == 4 }).ToArray();
-        game.leftLimit = Child(root, "LeftLimit", new Vector3(-5f, -2f, 0f)).transform;
-        game.rightLimit = Child(root, "RightLimit", new Vector3(5f, -2f, 0f)).transform;
-        game.leftRamp = AddRamp(root, "LeftRamp", -5f, game.leftLimit, game.rightLimit);
-        game.rightRamp = AddRamp(root, "RightRamp", 5f, game.leftLimit, game.rightLimit);
-        game.leftRamp.isLeftSide = true;
-
         GameObject prefabs = Child(root, "Prefabs");
         prefabs.SetActive(false);
-        game.scaleDisplay = Child(root, "ScaleDisplay", new Vector3(0f, -3f, 0f)).AddComponent<ScaleDisplay>();
-        game.scaleDisplay.initOnStart = false;
-        game.scaleDisplay.minPointTransform = Child(game.scaleDisplay.gameObject, "Min").transform;
-        game.scaleDisplay.maxPointTransform = Child(game.scaleDisplay.gameObject, "Max").transform;
-        game.scaleDisplay.majorScalePointPrefab = Point(prefabs, "MajorPoint");
-        game.scaleDisplay.minorScalePointPrefab = Point(prefabs, "MinorPoint");
-
-        game.bikePathSuccess = Curve(root, "SuccessPath", new Vector3(-5f, -1.5f, 0f), new Vector3(-2f, 2f, 0f), new Vector3(2f, 2f, 0f), new Vector3(5f, -1.5f, 0f));
-        game.bikePathFail = Curve(root, "FailPath", new Vector3(-5f, -1.5f, 0f), new Vector3(-2f, 2f, 0f), new Vector3(2f, 2f, 0f), new Vector3(5f, -4f, 0f));
-        game.fireworks = Child(root, "Fireworks");
-        game.fireworks.SetActive(false);
-        game.explosion = Child(root, "Explosion").AddComponent<ParticleSystem>();
-        game.goButton = Fill(Child(root, "GoButton", new Vector3(6f, 4f, 0f)).AddComponent<ToggleEmptyFullSlot>());
-        game.goButton.gameObject.AddComponent<BoxCollider2D>();
-        Fill(game, 1);
-        Fill(game.characterInstructionUi);
-        Fill(game.buyHintUi);
-        Fill(game.helpScreen);
-        root.AddComponent<MiniGameStuntWomanSceneController>();
+        ExplosivesExpertScene.Shared<MiniGameStuntWomanSceneController, StuntWomanMiniGameController>(root, MiniGameType.StuntWoman, game =>
+        {
+            GameObject go = game.gameObject;
+            game.curriculumLevels = Enumerable.Range(0, 5).Select(i => new StuntWomanCurriculumLevel { errorMargin = 2, subtraction = i == 4 }).ToArray();
+            game.leftLimit = Child(go, "LeftLimit", new Vector3(-5f, -2f, 0f)).transform;
+            game.rightLimit = Child(go, "RightLimit", new Vector3(5f, -2f, 0f)).transform;
+            game.leftRamp = AddRamp(go, "LeftRamp", -5f, game.leftLimit, game.rightLimit);
+            game.leftRamp.isLeftSide = true;
+            game.rightRamp = AddRamp(go, "RightRamp", 5f, game.leftLimit, game.rightLimit);
+            game.scaleDisplay = Child(go, "ScaleDisplay", new Vector3(0f, -3f, 0f)).AddComponent<ScaleDisplay>();
+            game.scaleDisplay.initOnStart = false;
+            game.scaleDisplay.minPointTransform = Child(game.scaleDisplay.gameObject, "Min").transform;
+            game.scaleDisplay.maxPointTransform = Child(game.scaleDisplay.gameObject, "Max").transform;
+            game.scaleDisplay.majorScalePointPrefab = Point(prefabs, "MajorPoint");
+            game.scaleDisplay.minorScalePointPrefab = Point(prefabs, "MinorPoint");
+            game.bikePathSuccess = Curve(go, "SuccessPath", new Vector3(-5f, -1.5f, 0f), new Vector3(-2f, 2f, 0f), new Vector3(2f, 2f, 0f), new Vector3(5f, -1.5f, 0f));
+            game.bikePathFail = Curve(go, "FailPath", new Vector3(-5f, -1.5f, 0f), new Vector3(-2f, 2f, 0f), new Vector3(2f, 2f, 0f), new Vector3(5f, -4f, 0f));
+            game.fireworks = Child(go, "Fireworks");
+            game.fireworks.SetActive(false);
+        });
     }
 }
