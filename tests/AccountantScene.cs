@@ -1,7 +1,6 @@
-// The engine's part of MiniGame_AccountantScene: a main camera (orthographic at z -10), a touch controller, the
-// audio manager and the game's root with its instruction, hint offer, help screen and Go button; the desk holds
-// 8 × £50, 2 × £20, £10, £5, 4 × £1 and 50p in rows on the left (z 0) and the open hand on the right (x 4, z 1).
-using System;
+// The engine's part of MiniGame_AccountantScene: the parts every mini-game shares (ExplosivesExpertScene.Shared)
+// and the desk: 8 × £50, 2 × £20, £10, £5, 4 × £1 and 50p in rows on the left (z 0), the open hand on the right
+// (x 4, z 1).
 using System.Collections.Generic;
 using System.Linq;
 using StandIn;
@@ -31,31 +30,6 @@ public class AccountantScene
         Engine.Step(0.05f);
     }
 
-    /// <summary>What every mini-game scene holds, with the game's controller T set up by setUp and its scene controller S.</summary>
-    public static T Common<T, S>(MiniGameType type, Action<T> setUp) where T : MiniGameController where S : MiniGameSceneController
-    {
-        Camera cam = new GameObject("Main Camera").AddComponent<Camera>();
-        cam.tag = "MainCamera";
-        cam.orthographic = true;
-        cam.transform.position = new Vector3(0f, 0f, -10f);
-        new GameObject("TouchController").AddComponent<TouchController>();
-        AudioManager audio = new GameObject("AudioManager").AddComponent<AudioManager>();
-        foreach (string clip in new[] { "vo_minigame_correct_group:vox", "sfx_minigames_camera_correct:sfx" })
-        {
-            AudioClipDef def = StartScenes.ClipDef(clip.Split(':')[0], clip.Split(':')[1], 1f);
-            def.intParam = 1; // how many sfx players may play it at once
-            audio.sceneAudio.Add(def);
-        }
-        T game = new GameObject(type + "Game").AddComponent<T>();
-        game.miniGameType = type;
-        game.goButton = RunnerScene.Fill(RunnerScene.Child(game.gameObject, "Go", new Vector3(5f, 4f, 0f)).AddComponent<ToggleEmptyFullSlot>());
-        game.goButton.gameObject.AddComponent<BoxCollider2D>();
-        setUp(game);
-        RunnerScene.Fill(game);
-        game.gameObject.AddComponent<S>();
-        return game;
-    }
-
     /// <summary>A finger put down on the piece at from, moved to to and lifted there.</summary>
     public static void Drag(Vector3 from, Vector3 to)
     {
@@ -73,10 +47,9 @@ public class AccountantScene
 
     AccountantScene()
     {
-        game = Common<AccountantMiniGameController, MiniGameAccountantSceneController>(MiniGameType.Accountant, g =>
+        game = ExplosivesExpertScene.Shared<MiniGameAccountantSceneController, AccountantMiniGameController>(new GameObject("Accountant"), MiniGameType.Accountant, g =>
         {
             g.curriculumLevels = new[] { Level(5f, 10f, 1f), Level(5f, 10f, 1f), Level(5f, 10f, 0.5f), Level(20f, 100f, 10f), Level(20f, 60f, 1f) };
-            g.goButtonObject = g.goButton.gameObject;
             GameObject cash = RunnerScene.Child(g.gameObject, "Money");
             for (int v = 0; v < Values.Length; v++)
             {
@@ -103,5 +76,6 @@ public class AccountantScene
             g.failAnimator.gameObject.SetActive(false);
             g.handMoneyObjects = Values.Select(v => new MoneyTargetPair { moneyValue = v, targetTransform = RunnerScene.Child(g.handClosed, "Paid" + v).transform }).ToArray();
         });
+        game.goButtonObject = game.goButton.gameObject;
     }
 }

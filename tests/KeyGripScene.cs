@@ -1,6 +1,6 @@
-// The engine's part of MiniGame_KeyGripScene: the mini-game's common parts (AccountantScene.Common) and the rig:
-// two trigger plates 3 wide at y -1 (left x -3, right x 3, z 1), five spawn points along y -3.5, the hint's drop
-// points on the plates, and the weight prefabs (0.8 and, from 15 kg, 1 unit square) on layer "Weight".
+// The engine's part of MiniGame_KeyGripScene: the parts every mini-game shares (ExplosivesExpertScene.Shared) and
+// the rig: two trigger plates 3 wide at y -1 (left x -3, right x 3, z 1), five spawn points along y -3.5, the
+// hint's drop points on the plates, and the weight prefabs (0.8 and, from 15 kg, 1 unit square) on layer "Weight".
 using System.Linq;
 using StandIn;
 using UnityEngine;
@@ -43,7 +43,7 @@ public class KeyGripScene
 
     KeyGripScene()
     {
-        game = AccountantScene.Common<KeyGripMiniGameController, MiniGameKeyGripSceneController>(MiniGameType.KeyGrip, g =>
+        game = ExplosivesExpertScene.Shared<MiniGameKeyGripSceneController, KeyGripMiniGameController>(new GameObject("KeyGrip"), MiniGameType.KeyGrip, g =>
         {
             GameObject root = g.gameObject;
             g.curriculumLevels = new[] { Level(3f, 10f), Level(5f, 10f), Level(10f, 20f), Level(10f, 20f), Level(10f, 20f, true) };
@@ -56,6 +56,6 @@ public class KeyGripScene
             g.rightWeightDetector = Plate(root, "RightPlate", 3f);
             g.helpWeightRightMovePositions = new[] { 2f, 3f, 4f }.Select(x => RunnerScene.Child(root, "HintRight", new Vector3(x, -1f, 0f)).transform).ToArray();
             g.helpWeightLeftMovePosition = RunnerScene.Child(root, "HintLeft", new Vector3(-3f, -1f, 0f)).transform;
-        });
+        }, "sfx_minigames_camera_correct:sfx");
     }
 }
