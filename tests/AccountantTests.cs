@@ -20,7 +20,7 @@ public class AccountantTests : GameTest
     }
 
     /// <summary>The wage the instruction asks for, worked out as a player would.</summary>
-    internal static double Wage(AccountantScene scene)
+    static double Wage(AccountantScene scene)
     {
         string text = scene.game.characterInstructionUi.speechBubbleText.text;
         double[] n = Regex.Matches(text, @"\d+(\.\d+)?").Select(m => double.Parse(m.Value, CultureInfo.InvariantCulture)).ToArray();
@@ -31,7 +31,7 @@ public class AccountantTests : GameTest
         return text.StartsWith("Pay the extra ") ? n[0] * n[1] / 100 : n[0] * (1 + n[1] / 100);
     }
 
-    internal static void Pay(AccountantScene scene, double amount)
+    static void Pay(AccountantScene scene, double amount)
     {
         foreach (Money m in scene.money.ToArray())
         {

@@ -47,32 +47,20 @@ public class AnalyticsTests : GameTest
     }
 
     [Fact]
-    public void AMiniGamesAttemptsReplayAndCompletionAreReported()
+    public void AMiniGamesAttemptsFailureReplayAndCompletionAreReported()
     {
         Analytics.Init();
-        AccountantScene.Register();
-        ApplicationModel.RunnerGameModel.TotalCurrency = 100;
-        AccountantScene.Load("MiniGame_AccountantScene", MiniGameType.Accountant, 0);
-        Run(0.2f);
-        AccountantScene scene = AccountantScene.Current;
-        AccountantScene.Drag(scene.money.Last().transform.position, new Vector3(4f, 0f, 0f));
-        scene.game.OnGoButtonPressed();
-        Run(3f);
+        ExplosivesExpertScene scene = MiniGameTests.Miss(150, 5.1f);
         scene.game.buyHintUi.OnBuyEventConfirmPressed();
-        // The accountant's own failure sends no failure event; skipping the hint replays.
         scene.game.helpScreen.OnSkipPressed();
-        // Replaying counts an attempt, not a replay.
-        Assert.Equal("miniGameType=Accountant,curriculumLevel=1,totalReplayed=0", Values("miniGameReplayed"));
         Run(0.2f);
-
-        AccountantScene.Load("MiniGame_AccountantScene", MiniGameType.Accountant, 0);
-        Run(0.2f);
-        AccountantTests.Pay(AccountantScene.Current, AccountantTests.Wage(AccountantScene.Current));
-        AccountantScene.Current.game.OnGoButtonPressed();
-        Run(3.5f);
-        Assert.Equal("miniGameType=Accountant,curriculumLevel=1,totalAttempted=1 miniGameType=Accountant,curriculumLevel=1,totalAttempted=3", Values("miniGameAttempted"));
-        Assert.Equal("miniGameType=Accountant,curriculumLevel=1,totalCompleted=1", Values("miniGameCompleted"));
-        Assert.Equal("miniGameType=Accountant,curriculumLevel=1", Values("highestCurriculumLevelCompleted"));
+        MiniGameTests.Go(50.5f, 9f);
+        // The replay counts an attempt, not a replay; the retry counts another.
+        Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1,totalAttempted=1 miniGameType=ExplosivesExpert,curriculumLevel=1,totalAttempted=3", Values("miniGameAttempted"));
+        Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1,totalFailed=1", Values("miniGameFailed"));
+        Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1,totalReplayed=0", Values("miniGameReplayed"));
+        Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1,totalCompleted=1", Values("miniGameCompleted"));
+        Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1", Values("highestCurriculumLevelCompleted"));
     }
 
     [Fact]

@@ -10,7 +10,7 @@ public class MiniGameTests : GameTest
 {
     const string Scene = "MiniGame_ExplosivesExpertScene";
 
-    static RunnerScene StartRun()
+    internal static RunnerScene StartRun()
     {
         ApplicationModel.MINI_GAME_LOAD_ADDITIVE = true;
         RunnerScene.Register();
@@ -22,7 +22,7 @@ public class MiniGameTests : GameTest
         return RunnerScene.Current;
     }
 
-    static ExplosivesExpertScene Enter()
+    internal static ExplosivesExpertScene Enter()
     {
         RunnerScene.Current.controller.EnterMiniGame(MiniGameType.ExplosivesExpert);
         Run(0.2f);
@@ -49,7 +49,7 @@ public class MiniGameTests : GameTest
     }
 
     /// <summary>Turns the rocket to the angle and presses Go; the countdown, launch, payoff and end timer take 8.5 s.</summary>
-    static void Go(float angle, float seconds)
+    internal static void Go(float angle, float seconds)
     {
         Drag(angle);
         ExplosivesExpertScene.Current.game.OnGoButtonPressed();
@@ -228,7 +228,7 @@ public class MiniGameTests : GameTest
     }
 
     /// <summary>With the coins saved, enters the game and misses by turning to 52.5 (counted as 53, 3 from the target).</summary>
-    static ExplosivesExpertScene Miss(int coins, float seconds)
+    internal static ExplosivesExpertScene Miss(int coins, float seconds)
     {
         ApplicationModel.SaveData.currency = coins;
         StartRun();

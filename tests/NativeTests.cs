@@ -15,18 +15,14 @@ public class NativeTests : GameTest
     }
 
     [Fact]
-    public void TheRunnersRatingPromptAsksThePhoneAndTheRepliesReachTheRunner()
+    public void TheRatingPromptAfterTwoMiniGameWinsAsksThePhoneAndTheRepliesReachTheRunner()
     {
         ApplicationModel.SaveData.ratingVisitCount = 2;
-        RunnerScene.Register();
-        Scenes.LoadScene("RunnerScene");
-        Run(0.1f);
-        // Two mini-games won, as their scenes hand back to the runner.
+        MiniGameTests.StartRun();
         for (int i = 0; i < 2; i++)
         {
-            ApplicationModel.RunnerGameModel.lastMiniGameType = MiniGameType.ExplosivesExpert;
-            ApplicationModel.RunnerGameModel.lastMiniGameSuccess = true;
-            RunnerScene.Current.controller.OnMiniGameExit();
+            MiniGameTests.Enter();
+            MiniGameTests.Go(50.5f, 9f);
         }
         Run(2.1f);
         Assert.Equal(("net.fendebex.unityandroidnative.UnityAndroidBridge", "displayConfirmationDialogue"), (Engine.JavaCalls[0].className, Engine.JavaCalls[0].method));
