@@ -9,11 +9,6 @@ public class BezierCurve : MonoBehaviour
         get { return Points()[index]; }
     }
 
-    public int pointCount
-    {
-        get { return Points().Length; }
-    }
-
     // t is clamped to 0..1 and spread evenly over the segments (each segment gets the same share of
     // t whatever its length). No points gives the curve's own position.
     public Vector3 GetPointAt(float t)

@@ -27,18 +27,6 @@ namespace UnityEngine
         public float time { get; set; }
 
         public float speed { get; set; } = 1f;
-
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
-
-        public bool enabled
-        {
-            get { return playing; }
-            set { playing = value; }
-        }
     }
 
     public class Animation : Behaviour
@@ -48,13 +36,6 @@ namespace UnityEngine
         [SerializeField] List<AnimationClip> clips = new List<AnimationClip>();
 
         [NonSerialized] readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            clipNames.Add(newName);
-            clips.Add(clip);
-            states.Remove(newName);
-        }
 
         // No clip assets exist: a name never added is a one-second placeholder clip, made once.
         public AnimationClip GetClip(string name)

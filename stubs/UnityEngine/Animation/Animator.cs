@@ -9,13 +9,11 @@ namespace UnityEngine
     {
         readonly bool playing;
         readonly float time;
-        readonly float duration;
 
-        internal AnimatorStateInfo(bool playing, float normalizedTime, float length)
+        internal AnimatorStateInfo(bool playing, float normalizedTime)
         {
             this.playing = playing;
             time = normalizedTime;
-            duration = length;
         }
 
         // No controller assets exist: a playing placeholder state answers to every name.
@@ -27,11 +25,6 @@ namespace UnityEngine
         public float normalizedTime
         {
             get { return time; }
-        }
-
-        public float length
-        {
-            get { return duration; }
         }
 
         public bool loop
@@ -46,7 +39,6 @@ namespace UnityEngine
         static readonly uint[] crcTable = BuildCrcTable();
 
         float playbackSpeed = 1f;
-        RuntimeAnimatorController controller;
 
         [NonSerialized] readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         [NonSerialized] readonly Dictionary<int, float> floats = new Dictionary<int, float>();
@@ -61,12 +53,6 @@ namespace UnityEngine
         {
             get { return playbackSpeed; }
             set { playbackSpeed = value; }
-        }
-
-        public RuntimeAnimatorController runtimeAnimatorController
-        {
-            get { return controller; }
-            set { controller = value; }
         }
 
         public int layerCount
@@ -132,11 +118,6 @@ namespace UnityEngine
             return triggers.Contains(id) || (bools.TryGetValue(id, out value) && value);
         }
 
-        public void SetFloat(string name, float value)
-        {
-            SetFloat(StringToHash(name), value);
-        }
-
         public void SetFloat(int id, float value)
         {
             float old;
@@ -145,17 +126,6 @@ namespace UnityEngine
                 floats[id] = value;
                 StartState(0f);
             }
-        }
-
-        public float GetFloat(string name)
-        {
-            return GetFloat(StringToHash(name));
-        }
-
-        public float GetFloat(int id)
-        {
-            float value;
-            return floats.TryGetValue(id, out value) ? value : 0f;
         }
 
         public void SetInteger(string name, int value)
@@ -218,9 +188,9 @@ namespace UnityEngine
         {
             if (!statePlaying || !gameObject.activeInHierarchy)
             {
-                return new AnimatorStateInfo(false, 0f, 0f);
+                return new AnimatorStateInfo(false, 0f);
             }
-            return new AnimatorStateInfo(true, stateTime, StateLength);
+            return new AnimatorStateInfo(true, stateTime);
         }
 
         public bool IsInTransition(int layerIndex)

@@ -18,9 +18,7 @@ namespace UnityEngine
         float sourceVolume = 1f;
         float sourcePitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
-        public int priority = 128;
         public float spatialBlend;
         public float dopplerLevel = 1f;
         public AudioRolloffMode rolloffMode = AudioRolloffMode.Logarithmic;
@@ -28,7 +26,6 @@ namespace UnityEngine
         [NonSerialized] bool playing;
         [NonSerialized] bool paused;
         [NonSerialized] double position;
-        [NonSerialized] double delay;
         [NonSerialized] readonly List<double> oneShots = new List<double>();
 
         public AudioClip clip
@@ -44,7 +41,6 @@ namespace UnityEngine
                 playing = false;
                 paused = false;
                 position = 0;
-                delay = 0;
                 audioClip = value;
             }
         }
@@ -77,7 +73,7 @@ namespace UnityEngine
             }
         }
 
-        // True while the clip or a one-shot plays (also during a PlayDelayed wait); false while paused.
+        // True while the clip or a one-shot plays; false while paused.
         public bool isPlaying
         {
             get
@@ -104,17 +100,7 @@ namespace UnityEngine
             }
             playing = true;
             paused = false;
-            delay = 0;
             Report(audioClip, sourceVolume);
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            if (playing)
-            {
-                this.delay = Math.Max(0f, delay);
-            }
         }
 
         public void PlayOneShot(AudioClip clip)
@@ -142,7 +128,6 @@ namespace UnityEngine
             playing = false;
             paused = false;
             position = 0;
-            delay = 0;
             oneShots.Clear();
         }
 
@@ -186,16 +171,6 @@ namespace UnityEngine
             if (!playing)
             {
                 return;
-            }
-            if (delay > 0)
-            {
-                delay -= Time.unscaledDeltaTime;
-                if (delay >= 0)
-                {
-                    return;
-                }
-                step = -delay * sourcePitch;
-                delay = 0;
             }
             double length = audioClip != null ? audioClip.length : 0;
             position += step;

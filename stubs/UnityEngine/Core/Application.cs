@@ -62,11 +62,6 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath
-        {
-            get { return AppContext.BaseDirectory; }
-        }
-
         public static string streamingAssetsPath
         {
             get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); }
@@ -102,14 +97,12 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 1024;
         public static int height { get; set; } = 768;
-        public static float dpi { get; set; } = 160f;
         public static int sleepTimeout { get; set; }
         public static bool autorotateToLandscapeLeft { get; set; }
         public static bool autorotateToLandscapeRight { get; set; }

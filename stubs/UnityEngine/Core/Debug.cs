@@ -27,34 +27,14 @@ namespace UnityEngine
             Write(LogType.Log, message, null);
         }
 
-        public static void Log(object message, Object context)
-        {
-            Write(LogType.Log, message, context);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Write(LogType.Log, string.Format(format, args), null);
-        }
-
         public static void LogWarning(object message)
         {
             Write(LogType.Warning, message, null);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write(LogType.Warning, message, context);
-        }
-
         public static void LogError(object message)
         {
             Write(LogType.Error, message, null);
-        }
-
-        public static void LogError(object message, Object context)
-        {
-            Write(LogType.Error, message, context);
         }
 
         public static void LogException(Exception exception)
@@ -63,15 +43,7 @@ namespace UnityEngine
             Write(LogType.Exception, exception, null);
         }
 
-        public static void DrawRay(Vector3 start, Vector3 dir)
-        {
-        }
-
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f)
-        {
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f)
         {
         }
     }

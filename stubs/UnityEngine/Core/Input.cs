@@ -19,7 +19,6 @@ namespace UnityEngine
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -48,8 +47,6 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> nextDown = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static List<Touch> nextTouches = new List<Touch>();
         static Touch[] current = new Touch[0];
         static Vector3 nextMouse, mouse;
@@ -82,16 +79,6 @@ namespace UnityEngine
             return down.Contains(key);
         }
 
-        public static bool GetKey(KeyCode key)
-        {
-            return held.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return up.Contains(key);
-        }
-
         public static bool GetMouseButton(int button)
         {
             return button == 0 && mouseHeld;
@@ -109,7 +96,7 @@ namespace UnityEngine
 
         #region The host's part
 
-        /// <summary>Presses a key for the next frame: down and held then, up the frame after.</summary>
+        /// <summary>Presses a key for the next frame: GetKeyDown is true then.</summary>
         public static void PressKey(KeyCode key)
         {
             nextDown.Add(key);
@@ -130,12 +117,8 @@ namespace UnityEngine
 
         internal static void BeginFrame()
         {
-            up.Clear();
-            up.UnionWith(held.Except(nextDown));
-            held.Clear();
             down.Clear();
             down.UnionWith(nextDown);
-            held.UnionWith(nextDown);
             nextDown.Clear();
             current = nextTouches.ToArray();
             nextTouches.Clear();
@@ -152,8 +135,6 @@ namespace UnityEngine
         {
             nextDown.Clear();
             down.Clear();
-            up.Clear();
-            held.Clear();
             nextTouches.Clear();
             current = new Touch[0];
             nextMouse = mouse = Vector3.zero;

@@ -8,19 +8,6 @@ using StandIn;
 
 namespace UnityEngine
 {
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
-    }
-
     public class Object
     {
         static int nextInstanceId;
@@ -28,8 +15,6 @@ namespace UnityEngine
         [NonSerialized] readonly int instanceId = --nextInstanceId;
         [NonSerialized] internal bool destroyed;
         [NonSerialized] string objectName = "";
-
-        public HideFlags hideFlags;
 
         public virtual string name
         {
@@ -115,11 +100,6 @@ namespace UnityEngine
                 return;
             }
             obj.DestroyNow();
-        }
-
-        public static void DestroyObject(Object obj)
-        {
-            Destroy(obj);
         }
 
         internal virtual void DestroyNow()

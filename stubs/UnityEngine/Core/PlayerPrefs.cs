@@ -9,8 +9,6 @@ namespace UnityEngine
     {
         class Store
         {
-            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
-            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
 
@@ -33,30 +31,6 @@ namespace UnityEngine
             }
         }
 
-        public static void SetInt(string key, int value)
-        {
-            DeleteKey(key);
-            Data.ints[key] = value;
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            int value;
-            return Data.ints.TryGetValue(key, out value) ? value : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            DeleteKey(key);
-            Data.floats[key] = value;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            float value;
-            return Data.floats.TryGetValue(key, out value) ? value : defaultValue;
-        }
-
         public static void SetString(string key, string value)
         {
             DeleteKey(key);
@@ -69,21 +43,9 @@ namespace UnityEngine
             return Data.strings.TryGetValue(key, out value) ? value : defaultValue;
         }
 
-        public static bool HasKey(string key)
-        {
-            return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key);
-        }
-
         public static void DeleteKey(string key)
         {
-            Data.ints.Remove(key);
-            Data.floats.Remove(key);
             Data.strings.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            store = new Store();
         }
 
         public static void Save()

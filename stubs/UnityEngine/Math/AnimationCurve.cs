@@ -20,14 +20,6 @@ namespace UnityEngine
             m_OutTangent = 0f;
         }
 
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            m_Time = time;
-            m_Value = value;
-            m_InTangent = inTangent;
-            m_OutTangent = outTangent;
-        }
-
         public float time { get => m_Time; set => m_Time = value; }
         public float value { get => m_Value; set => m_Value = value; }
         public float inTangent { get => m_InTangent; set => m_InTangent = value; }
@@ -74,81 +66,6 @@ namespace UnityEngine
 
         public Keyframe this[int index] => Keys()[index];
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd)
-            {
-                return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            }
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        // Adds the key with smooth tangents taken from its neighbours; -1 when a key already sits at that time.
-        public int AddKey(float time, float value)
-        {
-            int index = AddKey(new Keyframe(time, value));
-            if (index < 0 || m_Keys.Count < 2)
-            {
-                return index;
-            }
-            float slope;
-            if (index == 0)
-            {
-                slope = Slope(m_Keys[0], m_Keys[1]);
-            }
-            else if (index == m_Keys.Count - 1)
-            {
-                slope = Slope(m_Keys[index - 1], m_Keys[index]);
-            }
-            else
-            {
-                slope = 0.5f * Slope(m_Keys[index - 1], m_Keys[index]) + 0.5f * Slope(m_Keys[index], m_Keys[index + 1]);
-            }
-            Keyframe k = m_Keys[index];
-            k.inTangent = slope;
-            k.outTangent = slope;
-            m_Keys[index] = k;
-            return index;
-        }
-
-        public int AddKey(Keyframe key)
-        {
-            List<Keyframe> list = Keys();
-            int index = 0;
-            while (index < list.Count && list[index].time < key.time)
-            {
-                index++;
-            }
-            if (index < list.Count && list[index].time == key.time)
-            {
-                return -1;
-            }
-            list.Insert(index, key);
-            return index;
-        }
-
-        public int MoveKey(int index, Keyframe key)
-        {
-            RemoveKey(index);
-            int added = AddKey(key);
-            return added;
-        }
-
-        public void RemoveKey(int index)
-        {
-            Keys().RemoveAt(index);
-        }
-
         public float Evaluate(float time)
         {
             List<Keyframe> list = Keys();
@@ -193,12 +110,6 @@ namespace UnityEngine
                 m_Keys = new List<Keyframe>();
             }
             return m_Keys;
-        }
-
-        private static float Slope(Keyframe a, Keyframe b)
-        {
-            float dt = b.time - a.time;
-            return dt != 0f ? (b.value - a.value) / dt : 0f;
         }
     }
 }

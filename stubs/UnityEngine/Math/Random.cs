@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Random, the engine's random numbers, backed by one System.Random.
-using System;
-
 namespace UnityEngine
 {
     public static class Random
@@ -33,36 +31,6 @@ namespace UnityEngine
                 return (int)(minInclusive - (long)(generator.NextDouble() * ((long)minInclusive - maxExclusive)));
             }
             return minInclusive;
-        }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                double angle = generator.NextDouble() * 2.0 * Math.PI;
-                double radius = Math.Sqrt(generator.NextDouble());
-                return new Vector2((float)(Math.Cos(angle) * radius), (float)(Math.Sin(angle) * radius));
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                double z = generator.NextDouble() * 2.0 - 1.0;
-                double angle = generator.NextDouble() * 2.0 * Math.PI;
-                double r = Math.Sqrt(1.0 - z * z);
-                return new Vector3((float)(Math.Cos(angle) * r), (float)(Math.Sin(angle) * r), (float)z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                double radius = Math.Pow(generator.NextDouble(), 1.0 / 3.0);
-                return onUnitSphere * (float)radius;
-            }
         }
     }
 }

@@ -11,11 +11,6 @@ namespace UnityEngine
         Vector3 m_Normal;
         float m_Distance;
 
-        public Collider collider
-        {
-            get { return m_Collider; }
-        }
-
         public Vector3 point
         {
             get { return m_Point; }
@@ -38,18 +33,11 @@ namespace UnityEngine
         {
             get { return m_Collider != null ? m_Collider.transform : null; }
         }
-
-        public Rigidbody rigidbody
-        {
-            get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
-        }
     }
 
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         internal static readonly Vector3 DefaultGravity = new Vector3(0f, -9.81f, 0f);
 

@@ -13,11 +13,6 @@ namespace UnityEngine
         Vector2 m_Normal;
         float m_Distance;
 
-        public Collider2D collider
-        {
-            get { return m_Collider; }
-        }
-
         public Vector2 point
         {
             get { return m_Point; }
@@ -41,11 +36,6 @@ namespace UnityEngine
             get { return m_Collider != null ? m_Collider.transform : null; }
         }
 
-        public Rigidbody2D rigidbody
-        {
-            get { return m_Collider != null ? m_Collider.attachedRigidbody : null; }
-        }
-
         public static implicit operator bool(RaycastHit2D hit)
         {
             return hit.m_Collider != null;
@@ -54,9 +44,7 @@ namespace UnityEngine
 
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 4;
         public const int DefaultRaycastLayers = -5;
-        public const int AllLayers = -1;
 
         // A zero direction is a point test. A ray starting inside a collider hits it at distance 0
         // (Unity's queriesStartInColliders). Equal distances go to the lowest z, as Unity's 2D queries do.

@@ -301,13 +301,9 @@ namespace StandIn
             }
             if (c.is2D)
             {
-                Rigidbody2D sb = ((Collider2D)self).attachedRigidbody, ob = ((Collider2D)other).attachedRigidbody;
-                Vector2 sv = sb != null ? sb.velocity : Vector2.zero, ov = ob != null ? ob.velocity : Vector2.zero;
-                return new Collision2D { m_Collider = (Collider2D)other, m_OtherCollider = (Collider2D)self, m_RelativeVelocity = ov - sv };
+                return new Collision2D { m_Collider = (Collider2D)other };
             }
             Collider s = (Collider)self, o = (Collider)other;
-            Rigidbody srb = s.attachedRigidbody, orb = o.attachedRigidbody;
-            Vector3 svel = srb != null ? srb.velocity : Vector3.zero, ovel = orb != null ? orb.velocity : Vector3.zero;
             Bounds sbounds = s.bounds, obounds = o.bounds;
             Vector3 lo = Vector3.Max(sbounds.min, obounds.min), hi = Vector3.Min(sbounds.max, obounds.max);
             // Normal along the axis of least overlap, from the other towards this collider.
@@ -322,8 +318,8 @@ namespace StandIn
             }
             Vector3 normal = Vector3.zero;
             normal[axis] = sbounds.center[axis] >= obounds.center[axis] ? 1f : -1f;
-            ContactPoint point = new ContactPoint { m_Point = (lo + hi) * 0.5f, m_Normal = normal, m_ThisCollider = s, m_OtherCollider = o };
-            return new Collision { m_Collider = o, m_RelativeVelocity = ovel - svel, m_Contacts = new[] { point } };
+            ContactPoint point = new ContactPoint { m_Normal = normal };
+            return new Collision { m_Collider = o, m_Contacts = new[] { point } };
         }
 
         static void Deliver(Component collider, string message, object argument)

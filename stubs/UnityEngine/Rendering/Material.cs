@@ -94,12 +94,6 @@ namespace UnityEngine
             set { SetColor(ColorId, value); }
         }
 
-        public Texture mainTexture
-        {
-            get { return GetTexture(MainTex); }
-            set { SetTexture(MainTex, value); }
-        }
-
         public Vector2 mainTextureOffset
         {
             get { return GetTextureOffset(MainTex); }
@@ -112,19 +106,7 @@ namespace UnityEngine
             set { SetTextureScale(MainTex, value); }
         }
 
-        public bool HasProperty(string name)
-        {
-            return HasProperty(Shader.PropertyToID(name));
-        }
-
-        public bool HasProperty(int nameID)
-        {
-            return vectors.ContainsKey(nameID) || floats.ContainsKey(nameID) || textures.ContainsKey(nameID) || textureST.ContainsKey(nameID);
-        }
-
-        public void SetColor(string name, Color value) => SetColor(Shader.PropertyToID(name), value);
         public void SetColor(int nameID, Color value) => vectors[nameID] = value;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
 
         /// <summary>An unset colour reads white, the usual default of a shader's colour.</summary>
         public Color GetColor(int nameID)
@@ -143,7 +125,6 @@ namespace UnityEngine
             return vectors.TryGetValue(nameID, out v) ? v : Vector4.zero;
         }
 
-        public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => floats[nameID] = value;
         public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
 
@@ -152,9 +133,6 @@ namespace UnityEngine
             float v;
             return floats.TryGetValue(nameID, out v) ? v : 0f;
         }
-
-        public void SetInt(string name, int value) => SetFloat(name, value);
-        public void SetInt(int nameID, int value) => SetFloat(nameID, value);
 
         public void SetTexture(string name, Texture value) => SetTexture(Shader.PropertyToID(name), value);
         public void SetTexture(int nameID, Texture value) => textures[nameID] = value;
@@ -180,8 +158,6 @@ namespace UnityEngine
             textureST[nameID] = new Vector4(st.x, st.y, value.x, value.y);
         }
 
-        public Vector2 GetTextureOffset(string name) => GetTextureOffset(Shader.PropertyToID(name));
-
         public Vector2 GetTextureOffset(int nameID)
         {
             Vector4 st = ST(nameID);
@@ -196,8 +172,6 @@ namespace UnityEngine
             textureST[nameID] = new Vector4(value.x, value.y, st.z, st.w);
         }
 
-        public Vector2 GetTextureScale(string name) => GetTextureScale(Shader.PropertyToID(name));
-
         public Vector2 GetTextureScale(int nameID)
         {
             Vector4 st = ST(nameID);
@@ -209,7 +183,6 @@ namespace UnityEngine
     {
         internal Dictionary<int, Vector4> vectors = new Dictionary<int, Vector4>();
 
-        public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
         public void SetVector(int nameID, Vector4 value) => vectors[nameID] = value;
         public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
 

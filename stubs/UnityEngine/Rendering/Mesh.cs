@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Mesh and MeshFilter. A mesh holds its vertex data and computes its bounds;
-// after UploadMeshData(true) its data can no longer be read or written from script, as in Unity.
+// after UploadMeshData(true) its data can no longer be written from script, as in Unity.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,29 +16,6 @@ namespace UnityEngine
         }
 
         public Bounds bounds { get; set; }
-
-        public bool isReadable
-        {
-            get { return readable; }
-        }
-
-        public Vector3[] vertices
-        {
-            get { return Access("vertices") ? (Vector3[])vertexList.Clone() : new Vector3[0]; }
-            set { SetVertices(new List<Vector3>(value)); }
-        }
-
-        public Vector2[] uv
-        {
-            get { return Access("uv") ? (Vector2[])uvList.Clone() : new Vector2[0]; }
-            set { SetUVs(0, new List<Vector2>(value)); }
-        }
-
-        public int[] triangles
-        {
-            get { return Access("triangles") ? (int[])triangleList.Clone() : new int[0]; }
-            set { SetTriangles(value, 0); }
-        }
 
         bool Access(string channel)
         {

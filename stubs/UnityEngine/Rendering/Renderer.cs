@@ -11,13 +11,6 @@ namespace UnityEngine
         MaterialPropertyBlock propertyBlock;
 
         public bool enabled { get; set; } = true;
-        public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-
-        public bool isVisible
-        {
-            get { return true; }
-        }
 
         public Material sharedMaterial
         {
@@ -43,20 +36,6 @@ namespace UnityEngine
         {
             get { return Instance(0); }
             set { sharedMaterial = value; }
-        }
-
-        public Material[] materials
-        {
-            get
-            {
-                Material[] result = new Material[materialList.Length];
-                for (int i = 0; i < result.Length; i++)
-                {
-                    result[i] = Instance(i);
-                }
-                return result;
-            }
-            set { sharedMaterials = value; }
         }
 
         Material Instance(int index)
@@ -122,8 +101,6 @@ namespace UnityEngine
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite { get; set; }
-        public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
 
         /// <summary>The sprite's size (its rect over pixelsPerUnit), or a unit square when there is no sprite.</summary>
         internal override Bounds LocalBounds()
@@ -137,38 +114,9 @@ namespace UnityEngine
         Rect spriteRect = new Rect(0f, 0f, 100f, 100f);
         Vector2 spritePivot = new Vector2(50f, 50f);
         float unitPixels = 100f;
-        Texture2D spriteTexture;
 
         Sprite()
         {
-        }
-
-        /// <summary>pivot is normalised: (0.5, 0.5) is the centre.</summary>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-        {
-            return new Sprite
-            {
-                spriteTexture = texture,
-                spriteRect = rect,
-                spritePivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height),
-                unitPixels = pixelsPerUnit,
-                name = texture != null ? texture.name : ""
-            };
-        }
-
-        public Rect rect
-        {
-            get { return spriteRect; }
-        }
-
-        public float pixelsPerUnit
-        {
-            get { return unitPixels; }
-        }
-
-        public Texture2D texture
-        {
-            get { return spriteTexture; }
         }
 
         /// <summary>Local bounds in world units around the pivot (0.2 deep, as Unity's sprite bounds are).</summary>

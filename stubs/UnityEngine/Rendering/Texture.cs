@@ -101,19 +101,6 @@ namespace UnityEngine
             return (float)Math.Round(Mathf.Clamp01(v) * 255f) / 255f;
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            return Stored(pixels[Mathf.Clamp(y, 0, texHeight - 1) * texWidth + Mathf.Clamp(x, 0, texWidth - 1)]);
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < texWidth && y < texHeight)
-            {
-                pixels[y * texWidth + x] = Stored(color);
-            }
-        }
-
         public Color[] GetPixels()
         {
             Color[] result = new Color[pixels.Length];
@@ -122,18 +109,6 @@ namespace UnityEngine
                 result[i] = Stored(pixels[i]);
             }
             return result;
-        }
-
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length != pixels.Length)
-            {
-                throw new ArgumentException("Array size must be at least width*height");
-            }
-            for (int i = 0; i < colors.Length; i++)
-            {
-                pixels[i] = Stored(colors[i]);
-            }
         }
 
         /// <summary>Nothing is drawn, so the pixels read are blank (clear, or black where there is no alpha).</summary>

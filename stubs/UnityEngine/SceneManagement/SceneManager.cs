@@ -17,14 +17,12 @@ namespace UnityEngine.SceneManagement
         static int nextHandle;
         internal readonly int handle = ++nextHandle;
         internal readonly string name;
-        internal readonly int buildIndex;
         internal readonly List<GameObject> roots = new List<GameObject>();
         internal bool isLoaded = true;
 
-        internal SceneData(string name, int buildIndex)
+        internal SceneData(string name)
         {
             this.name = name;
-            this.buildIndex = buildIndex;
         }
     }
 
@@ -47,24 +45,9 @@ namespace UnityEngine.SceneManagement
             get { return data != null && data.isLoaded; }
         }
 
-        public int buildIndex
-        {
-            get { return data != null ? data.buildIndex : -1; }
-        }
-
         public int handle
         {
             get { return data != null ? data.handle : 0; }
-        }
-
-        public int rootCount
-        {
-            get { return data != null ? data.roots.Count : 0; }
-        }
-
-        public bool IsValid()
-        {
-            return data != null;
         }
 
         public GameObject[] GetRootGameObjects()

@@ -31,13 +31,13 @@ namespace StandIn
         internal static readonly List<GameObject> gameObjects = new List<GameObject>();
         internal static readonly List<Component> components = new List<Component>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        static readonly List<(MonoBehaviour owner, string method, float time, float repeat)> invokes = new List<(MonoBehaviour, string, float, float)>();
+        static readonly List<(MonoBehaviour owner, string method, float time)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly List<(UnityEngine.Object obj, float time)> delayedDestroys = new List<(UnityEngine.Object, float)>();
         static readonly List<UnityEngine.Object> pendingDestroys = new List<UnityEngine.Object>();
         static readonly List<(string name, LoadSceneMode mode, AsyncOperation op)> pendingLoads = new List<(string, LoadSceneMode, AsyncOperation)>();
         internal static readonly List<SceneData> loadedScenes = new List<SceneData>();
         internal static SceneData activeScene;
-        internal static SceneData DontDestroyScene = new SceneData("DontDestroyOnLoad", -1);
+        internal static SceneData DontDestroyScene = new SceneData("DontDestroyOnLoad");
         static SceneData buildTarget;
         static int suppressAwake;
 
@@ -478,19 +478,14 @@ namespace StandIn
             invokes.RemoveAll(i => i.owner == (object)owner);
         }
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float time)
         {
-            invokes.Add((owner, method, Time.time + time, repeat));
+            invokes.Add((owner, method, Time.time + time));
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
         }
 
         static void RunInvokes()
@@ -505,10 +500,6 @@ namespace StandIn
                 if (i.owner.destroyed)
                 {
                     continue;
-                }
-                if (i.repeat > 0f)
-                {
-                    invokes.Add((i.owner, i.method, i.time + i.repeat, i.repeat));
                 }
                 Messages.Send(i.owner, i.method, null, false);
             }
@@ -556,7 +547,7 @@ namespace StandIn
                     Unload(s);
                 }
             }
-            SceneData scene = new SceneData(name, SceneNames().IndexOf(name));
+            SceneData scene = new SceneData(name);
             loadedScenes.Add(scene);
             if (mode == LoadSceneMode.Single || activeScene == null)
             {
@@ -578,11 +569,6 @@ namespace StandIn
                 }
             }
             return new Scene(scene);
-        }
-
-        static List<string> SceneNames()
-        {
-            return Scenes.Keys.ToList();
         }
 
         internal static void Unload(SceneData scene)
@@ -648,8 +634,8 @@ namespace StandIn
             AudioListener.Reset();
             PhysicsWorld.Reset();
             TouchScreenKeyboard.Reset();
-            DontDestroyScene = new SceneData("DontDestroyOnLoad", -1);
-            activeScene = new SceneData("", -1);
+            DontDestroyScene = new SceneData("DontDestroyOnLoad");
+            activeScene = new SceneData("");
             loadedScenes.Add(activeScene);
         }
     }

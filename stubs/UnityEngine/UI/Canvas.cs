@@ -1,19 +1,11 @@
 // Stand-in for the Unity engine: Canvas and RectTransform, kept simple: a UI element's screen rectangle is its
-// object's world position (x, y in screen pixels) ± sizeDelta / 2 × lossyScale, as on a Screen Space Overlay canvas.
+// object's world position (x, y in screen pixels) ± its size / 2 × lossyScale, as on a Screen Space Overlay canvas.
 using System;
 
 namespace UnityEngine
 {
-    public enum RenderMode
-    {
-        ScreenSpaceOverlay = 0,
-        ScreenSpaceCamera = 1,
-        WorldSpace = 2
-    }
-
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder { get; set; }
 
         public static void ForceUpdateCanvases()
@@ -23,7 +15,7 @@ namespace UnityEngine
 
     /// <summary>
     /// Here a RectTransform is a component beside the object's Transform (the core gives every object a plain
-    /// Transform): it holds sizeDelta and pivot; positions are those of gameObject.transform.
+    /// Transform): it holds a size and pivot (Unity's defaults); positions are those of gameObject.transform.
     /// </summary>
     public sealed class RectTransform : Transform
     {
@@ -33,38 +25,6 @@ namespace UnityEngine
         Transform Placement
         {
             get { return gameObject.transform; }
-        }
-
-        public Vector2 sizeDelta
-        {
-            get { return size; }
-            set { size = value; }
-        }
-
-        public Vector2 pivot
-        {
-            get { return pivotPoint; }
-            set { pivotPoint = value; }
-        }
-
-        /// <summary>The local position's x and y (anchors at the parent's centre).</summary>
-        public Vector2 anchoredPosition
-        {
-            get
-            {
-                Vector3 p = Placement.localPosition;
-                return new Vector2(p.x, p.y);
-            }
-            set
-            {
-                Vector3 p = Placement.localPosition;
-                Placement.localPosition = new Vector3(value.x, value.y, p.z);
-            }
-        }
-
-        public Rect rect
-        {
-            get { return new Rect(-pivotPoint.x * size.x, -pivotPoint.y * size.y, size.x, size.y); }
         }
 
         /// <summary>The rectangle on screen, in pixels with a bottom-left origin.</summary>

@@ -6,10 +6,6 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        public virtual bool IsActive()
-        {
-            return isActiveAndEnabled;
-        }
     }
 
     public class EventSystem : UIBehaviour
@@ -23,22 +19,6 @@ namespace UnityEngine.EventSystems
 
     public abstract class AbstractEventData
     {
-        protected bool m_Used;
-
-        public virtual void Reset()
-        {
-            m_Used = false;
-        }
-
-        public virtual void Use()
-        {
-            m_Used = true;
-        }
-
-        public virtual bool used
-        {
-            get { return m_Used; }
-        }
     }
 
     public class BaseEventData : AbstractEventData
@@ -53,20 +33,11 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton
-        {
-            Left = 0,
-            Right = 1,
-            Middle = 2
-        }
-
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
 
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public InputButton button { get; set; }
     }
 
     public struct RaycastResult
@@ -78,16 +49,6 @@ namespace UnityEngine.EventSystems
         public int depth;
         public int sortingOrder;
         public Vector2 screenPosition;
-
-        public bool isValid
-        {
-            get { return module != null && gameObject != null; }
-        }
-
-        public void Clear()
-        {
-            this = new RaycastResult();
-        }
     }
 
     public abstract class BaseRaycaster : UIBehaviour

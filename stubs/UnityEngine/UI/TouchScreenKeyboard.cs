@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: TouchScreenKeyboard, the phone's on-screen keyboard. It holds what is set; the
-// host's part types, submits or cancels through the keyboard last opened.
+// host's part types or submits through the keyboard last opened.
 namespace UnityEngine
 {
     public enum TouchScreenKeyboardType
@@ -39,16 +39,6 @@ namespace UnityEngine
             hideInput = false;
         }
 
-        public static bool isSupported
-        {
-            get { return true; }
-        }
-
-        public static bool visible
-        {
-            get { return lastOpened != null && lastOpened.isActive; }
-        }
-
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType = TouchScreenKeyboardType.Default, bool autocorrection = true, bool multiline = false, bool secure = false, bool alert = false, string textPlaceholder = "")
         {
             lastOpened = new TouchScreenKeyboard(text, keyboardType);
@@ -71,13 +61,6 @@ namespace UnityEngine
         {
             text = typed;
             done = true;
-            isActive = false;
-        }
-
-        /// <summary>Host side: the user cancels; the keyboard closes.</summary>
-        public void Cancel()
-        {
-            wasCanceled = true;
             isActive = false;
         }
     }

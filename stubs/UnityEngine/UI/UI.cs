@@ -1,15 +1,12 @@
 // Stand-in for the Unity engine: UI components (UnityEngine.UI). They hold what is set (nothing is drawn); the
 // GraphicRaycaster finds the graphics under a screen point from their RectTransforms.
-using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
 
 namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        public Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
 
         /// <summary>The RectTransform on this object (see RectTransform: a component beside the Transform here).</summary>
@@ -38,7 +35,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Text : MaskableGraphic
@@ -50,56 +46,14 @@ namespace UnityEngine.UI
             get { return content; }
             set { content = value ?? ""; }
         }
-
-        public Font font { get; set; }
-        public int fontSize { get; set; } = 14;
-        public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
     }
 
     public class Image : MaskableGraphic
     {
-        float fill = 1f;
-
-        public float fillAmount
-        {
-            get { return fill; }
-            set { fill = Mathf.Clamp01(value); }
-        }
-    }
-
-    public class Selectable : UIBehaviour
-    {
-        public bool interactable { get; set; } = true;
-    }
-
-    public class Button : Selectable
-    {
-        [Serializable]
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        ButtonClickedEvent clicked = new ButtonClickedEvent();
-
-        public ButtonClickedEvent onClick
-        {
-            get { return clicked; }
-            set { clicked = value; }
-        }
     }
 
     public class AspectRatioFitter : UIBehaviour
     {
-        public enum AspectMode
-        {
-            None = 0,
-            WidthControlsHeight = 1,
-            HeightControlsWidth = 2,
-            FitInParent = 3,
-            EnvelopeParent = 4
-        }
-
-        public AspectMode aspectMode { get; set; }
         public float aspectRatio { get; set; } = 1f;
     }
 

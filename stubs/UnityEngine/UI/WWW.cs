@@ -2,7 +2,6 @@
 // gives here) is read at once; there is no network, so other addresses end with an error.
 using System;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -62,25 +61,9 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public string error { get; private set; }
 
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
-
         public byte[] bytes
         {
             get { return data; }
-        }
-
-        public string text
-        {
-            get
-            {
-                using (StreamReader reader = new StreamReader(new MemoryStream(data), Encoding.UTF8, true))
-                {
-                    return reader.ReadToEnd();
-                }
-            }
         }
 
         public override bool keepWaiting
