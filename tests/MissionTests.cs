@@ -18,7 +18,7 @@ public class MissionTests : GameTest
     }
 
     /// <summary>A restart: the engine and the session's save are dropped; the save file stays.</summary>
-    public static void Relaunch()
+    internal static void Relaunch()
     {
         Engine.Reset();
         typeof(ApplicationModel).GetField("saveData", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
