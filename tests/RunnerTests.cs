@@ -153,7 +153,7 @@ public class RunnerTests : GameTest
     }
 
     [Fact]
-    public void APropCountsTurnsTheMagnetOnAndPlaysItsFilmEffectUntilItEnds()
+    public void APropCountsTurnsTheMagnetOnTakesAScreenshotAndPlaysItsFilmEffectUntilItEnds()
     {
         RunnerScene scene = StartRun();
         PropCollectable prop = scene.track.GetComponentsInChildren<PropCollectable>().Single();
@@ -164,6 +164,8 @@ public class RunnerTests : GameTest
         Assert.Equal(prop.type == PropType.CowboyHat ? 1 : 0, Progress(MissionType.Prop));
         AmplifyColorEffect amplify = Camera.main.GetComponent<AmplifyColorEffect>();
         Run(0.6f);
+        var shot = Assert.Single(Engine.Renders);
+        Assert.Equal(scene.character.propScreenshotTransform.position.x, shot.position.x, 3);
         Assert.True(amplify.enabled);
         Assert.Equal("lut_" + prop.effectType, amplify.LutTexture.name);
         Assert.Equal(1f, amplify.BlendAmount);
