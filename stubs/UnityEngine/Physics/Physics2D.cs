@@ -53,7 +53,7 @@ namespace UnityEngine
             RaycastHit2D best = new RaycastHit2D();
             float bestZ = 0f;
             Vector2 dir = direction.normalized;
-            foreach (Collider2D c in PhysicsWorld.Colliders2D(layerMask))
+            foreach (Collider2D c in PhysicsWorld.Colliders<Collider2D>(layerMask))
             {
                 Bounds b = c.bounds;
                 float t;
@@ -105,7 +105,7 @@ namespace UnityEngine
         {
             Vector2 lo = Vector2.Min(pointA, pointB), hi = Vector2.Max(pointA, pointB);
             List<Collider2D> found = new List<Collider2D>();
-            foreach (Collider2D c in PhysicsWorld.Colliders2D(layerMask))
+            foreach (Collider2D c in PhysicsWorld.Colliders<Collider2D>(layerMask))
             {
                 Bounds b = c.bounds;
                 if (b.min.x <= hi.x && b.max.x >= lo.x && b.min.y <= hi.y && b.max.y >= lo.y)

@@ -41,27 +41,14 @@ namespace StandIn
             return (layerMask & (1 << c.gameObject.layer)) != 0;
         }
 
-        internal static List<Collider> Colliders3D(int layerMask)
+        // Live colliders of one kind (Collider or Collider2D) on the mask's layers.
+        internal static List<T> Colliders<T>(int layerMask) where T : Component
         {
-            List<Collider> result = new List<Collider>();
+            List<T> result = new List<T>();
             foreach (Component c in Engine.components)
             {
-                Collider col = c as Collider;
-                if (col != null && col.Live && InMask(col, layerMask))
-                {
-                    result.Add(col);
-                }
-            }
-            return result;
-        }
-
-        internal static List<Collider2D> Colliders2D(int layerMask)
-        {
-            List<Collider2D> result = new List<Collider2D>();
-            foreach (Component c in Engine.components)
-            {
-                Collider2D col = c as Collider2D;
-                if (col != null && col.Live && InMask(col, layerMask))
+                T col = c as T;
+                if (col != null && Live(col) && InMask(col, layerMask))
                 {
                     result.Add(col);
                 }
@@ -129,7 +116,7 @@ namespace StandIn
                 return false;
             }
             Vector3 grow = new Vector3(radius, radius, radius);
-            foreach (Collider c in Colliders3D(layerMask))
+            foreach (Collider c in Colliders<Collider>(layerMask))
             {
                 Bounds b = c.bounds;
                 float t;
