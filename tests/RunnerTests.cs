@@ -103,6 +103,8 @@ public class RunnerTests : GameTest
         Assert.Equal(15f, scene.character.TargetForwardSpeed);
         Run(1f);
         Assert.Equal(15f, scene.character.Velocity.z);
+        Run(5.5f);
+        Assert.Equal(20f, scene.character.Velocity.z);
     }
 
     [Fact]
@@ -296,6 +298,38 @@ public class RunnerTests : GameTest
         Run(1f);
         Assert.True(scene.character.IsRunning);
         Assert.False(scene.cameraRig.IsFirstPerson);
+    }
+
+    [Fact]
+    public void AfterHomeAndGoTheBackKeyStillPausesTheRunAndStepsTheContinueScreen()
+    {
+        ApplicationModel.SaveData.hasViewedIntro = true;
+        ApplicationModel.SaveData.Save();
+        StartScenes.Register();
+        RunnerScene.Register();
+        Scenes.LoadScene("InitScene");
+        Run(0.2f);
+        Object.FindObjectOfType<TitleSceneController>().OnGoPressed();
+        Run(1f);
+        RunnerScene.Current.clipboard.settingsView.OnHomeButtonPressed();
+        Run(1f);
+        Object.FindObjectOfType<TitleSceneController>().OnGoPressed();
+        Run(1f);
+        RunnerScene scene = RunnerScene.Current;
+        scene.clipboard.OnClipboardHidePressed();
+        Run(1.6f);
+        Input.PressKey(KeyCode.Escape);
+        Run(0.1f);
+        Assert.False(scene.character.IsRunning);
+        Assert.True(scene.clipboard.IsShowing);
+        scene.clipboard.OnClipboardHidePressed();
+        Run(1.5f);
+        Crash(scene);
+        Run(1.2f);
+        Input.PressKey(KeyCode.Escape);
+        Run(0.1f);
+        Assert.True(scene.continueView.coinsView.activeSelf);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Fact]

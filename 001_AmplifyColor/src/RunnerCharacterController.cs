@@ -724,11 +724,15 @@ public class RunnerCharacterController : MonoBehaviour
     private void StartForwardSpeedIncreaseTimer()
     {
         // The timer is started only while a higher tier exists, so the last tier never starts a
-        // countdown.
+        // countdown and the timer stops there.
         if (forwardSpeedIndex < forwardSpeeds.Length - 1)
         {
             fsiTimer = forwardSpeedIncreaseTimes[forwardSpeedIndex];
             fsiTimerActive = true;
+        }
+        else
+        {
+            StopForwardSpeedIncreaseTimer();
         }
     }
 

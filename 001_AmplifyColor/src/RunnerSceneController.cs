@@ -225,6 +225,11 @@ public class RunnerSceneController : SceneController
 		
 		runnerGameModel.CurrencyChangedEvent -= OnCurrencyChanged;
 		
+		// The back button manager outlives the scene, so the scene's back actions go with it.
+		DeviceBackButtonManager.UnregisterBackButtonAction( "clipboard_summon_dismiss" );
+		DeviceBackButtonManager.UnregisterBackButtonAction( "share_screen" );
+		DeviceBackButtonManager.UnregisterBackButtonAction( "continue_screen" );
+		
 		if(AudioManager.Instance != null)
 		{
 			Destroy(AudioManager.Instance.gameObject);

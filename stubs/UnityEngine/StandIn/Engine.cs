@@ -25,6 +25,8 @@ namespace StandIn
         public static readonly List<(Camera camera, RenderTexture target, Vector3 position)> Renders = new List<(Camera, RenderTexture, Vector3)>();
         /// <summary>Exceptions thrown by game code inside engine callbacks (logged and skipped, as Unity does).</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
+        /// <summary>Unity's script execution order, a project setting: among objects woken together, lower values wake first; unlisted scripts are 0.</summary>
+        public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 
         public static bool QuitRequested { get; internal set; }
 
@@ -191,17 +193,13 @@ namespace StandIn
             {
                 return;
             }
-            foreach (Component c in go.components.ToArray())
+            // Parent before child, stably sorted by the script execution order.
+            foreach (Component c in go.ComponentsInChildren(typeof(Component), false).OrderBy(c => ExecutionOrder.TryGetValue(c.GetType(), out int order) ? order : 0).ToArray())
             {
-                Activate(c);
-                if (!go.activeInHierarchy)
+                if (c.gameObject.activeInHierarchy)
                 {
-                    return;
+                    Activate(c);
                 }
-            }
-            foreach (Transform child in go.transform.children.ToArray())
-            {
-                Activate(child.gameObject);
             }
         }
 
@@ -624,6 +622,7 @@ namespace StandIn
             OpenedUrls.Clear();
             Renders.Clear();
             Exceptions.Clear();
+            ExecutionOrder.Clear();
             QuitRequested = false;
             suppressAwake = 0;
             buildTarget = null;
