@@ -236,7 +236,7 @@ public class ClipboardTests : GameTest
         Assert.True(clipboard.toDoView.pageChangeCamera.gameObject.activeSelf);
         Assert.Equal(1, missions.MissionLevel.levelIndex);
         Assert.Equal("2", clipboard.toDoView.missionNumberText.text);
-        Assert.Equal(new[] { "Help the Make Up Artist.", "Run 250 metres.", "Duck under 3 obstacles." }, EntryTexts);
+        Assert.Equal(new[] { "Help the Stunt Double.", "Run 250 metres.", "Duck under 3 obstacles." }, EntryTexts);
         Run(1.2f);
         Assert.False(clipboard.toDoView.pageChangeCamera.gameObject.activeSelf);
         Assert.Null(GameObject.Find("ToDo(Clone)"));

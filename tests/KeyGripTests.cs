@@ -5,6 +5,7 @@ using System.Linq;
 using StandIn;
 using UnityEngine;
 using Xunit;
+using Scenes = UnityEngine.SceneManagement.SceneManager;
 
 public class KeyGripTests : GameTest
 {
@@ -68,6 +69,37 @@ public class KeyGripTests : GameTest
         Assert.Contains(UnityEngine.Object.FindObjectsOfType<AudioSource>(), s => s.isPlaying && s.clip.name == "sfx_minigames_camera_correct");
         Until(() => SceneManager.LevelToLoad == "TitleScene");
         Assert.True(ApplicationModel.RunnerGameModel.lastMiniGameSuccess);
+    }
+
+    [Fact]
+    public void ARunOnTheShippedFirstLevelMeetsTheKeyGripAndAWinCompletesTheMiniGameMission()
+    {
+        UnityEngine.Random.InitState(1);
+        ApplicationModel.MINI_GAME_LOAD_ADDITIVE = true;
+        RunnerScene.Register();
+        KeyGripScene.Register();
+        Scenes.LoadScene("RunnerScene");
+        Run(0.5f);
+        RunnerScene runner = RunnerScene.Current;
+        runner.clipboard.OnClipboardHidePressed();
+        MiniGameTrigger crewMember = runner.track.GetComponentsInChildren<MiniGameTrigger>(true).Single(t => t.miniGameType == MiniGameType.KeyGrip);
+        Until(() => crewMember.gameObject.activeInHierarchy);
+        Assert.True(crewMember.arrowAnimator.gameObject.activeSelf);
+        // Short frames: at top speed a 0.1 s frame would step over the crew member.
+        for (int frames = 0; frames < 400 && Scenes.GetActiveScene().name != "MiniGame_KeyGripScene"; frames++)
+        {
+            Engine.Step(0.05f);
+        }
+        KeyGripScene scene = KeyGripScene.Current;
+        Run(1f);
+        float camera = CameraMass(scene);
+        List<Weight> weights = Weights(scene);
+        Put(Right, (from a in weights from b in weights where a != b && a.mass + b.mass == camera select new[] { a, b })
+            .Concat(weights.Where(w => w.mass == camera).Select(w => new[] { w })).First());
+        scene.game.OnGoButtonPressed();
+        Until(() => runner.character.IsRunning);
+        Assert.True(runner.missions.MissionLevel.GetMissionByType(MissionType.MiniGame).IsComplete);
+        Assert.Empty(Engine.Exceptions);
     }
 
     [Theory]

@@ -13,7 +13,7 @@ public class MiniGameTests : GameTest
     internal static RunnerScene StartRun()
     {
         ApplicationModel.MINI_GAME_LOAD_ADDITIVE = true;
-        RunnerScene.Register();
+        RunnerScene.Register(RunnerScene.Levels(new[] { new Mission { type = MissionType.MiniGame, value = 1, miniGameType = MiniGameType.ExplosivesExpert } }));
         ExplosivesExpertScene.Register();
         Scenes.LoadScene("RunnerScene");
         Run(0.5f);

@@ -29,11 +29,10 @@ public class RunnerScene
     public GameObject shadowProjector;
     static GameObject prefabs;
 
-    /// <summary>Registers the builder under "RunnerScene"; the missions default to one level of coins, distance and a cowboy hat.</summary>
+    /// <summary>Registers the builder under "RunnerScene"; the missions default to the shipped levels.</summary>
     public static void Register(MissionLevelCollection missionLevels = null)
     {
-        Engine.Scenes["RunnerScene"] = () => Current = new RunnerScene(missionLevels ?? Levels(
-            new[] { new Mission { type = MissionType.Coins, value = 50 }, new Mission { type = MissionType.Distance, value = 500 }, new Mission { type = MissionType.Prop, value = 1, propType = PropType.CowboyHat } }));
+        Engine.Scenes["RunnerScene"] = () => Current = new RunnerScene(missionLevels ?? Resources.Load<MissionLevelCollection>("MissionLevelCollection"));
     }
 
     public static MissionLevelCollection Levels(params Mission[][] levels)
@@ -206,12 +205,8 @@ public class RunnerScene
         hat.type = PropType.CowboyHat;
         gun.type = PropType.RayGun;
         gun.effectType = FilmEffectType.BMovie;
-        MiniGameTrigger crewMember = Prefab<MiniGameTrigger>("ExplosivesExpert", new Vector3(0f, 1f, 0f), new Vector3(8f, 2f, 1f));
-        crewMember.triggeredByLayerMask = 1;
-        crewMember.miniGameType = MiniGameType.ExplosivesExpert;
-        crewMember.arrowAnimator = Add<Animator>(crewMember.gameObject, "Arrow");
-        crewMember.cameraTransform = Child(crewMember.gameObject, "Camera", new Vector3(0f, 2f, -4f)).transform;
-        crewMember.speechBubbleTransform = Child(crewMember.gameObject, "Speech", new Vector3(0f, 3f, 0f)).transform;
+        // The project's script execution order wakes the crew spawners before their segment, so the segment tells their crew members.
+        Engine.ExecutionOrder[typeof(MiniGameTriggerSpawner)] = -1;
 
         track = Add<TrackController>(root, "Track");
         track.poolSize = 3;
@@ -229,8 +224,17 @@ public class RunnerScene
         });
         track.continueSegmentPrefab = SegmentPrefab("Continue");
         track.rewardSegmentPrefab = SegmentPrefab("Reward");
-        track.miniGameSegmentPrefabs = new[] { new MiniGameTypeSegment { miniGameType = MiniGameType.ExplosivesExpert, segmentPrefab = SegmentPrefab("MiniGame", go =>
-            Add<MiniGameTriggerSpawner>(go, "CrewSpawner", new Vector3(0f, 0f, 15f)).objectPrefabs = new[] { crewMember }) } };
+        track.miniGameSegmentPrefabs = new[] { MiniGameType.KeyGrip, MiniGameType.StuntWoman, MiniGameType.ExplosivesExpert, MiniGameType.Accountant }.Select(type =>
+        {
+            MiniGameTrigger crewMember = Prefab<MiniGameTrigger>(type.ToString(), new Vector3(0f, 1f, 0f), new Vector3(8f, 2f, 1f));
+            crewMember.triggeredByLayerMask = 1;
+            crewMember.miniGameType = type;
+            crewMember.arrowAnimator = Add<Animator>(crewMember.gameObject, "Arrow");
+            crewMember.cameraTransform = Child(crewMember.gameObject, "Camera", new Vector3(0f, 2f, -4f)).transform;
+            crewMember.speechBubbleTransform = Child(crewMember.gameObject, "Speech", new Vector3(0f, 3f, 0f)).transform;
+            return new MiniGameTypeSegment { miniGameType = type, segmentPrefab = SegmentPrefab("MiniGame" + type, go =>
+                Add<MiniGameTriggerSpawner>(go, "CrewSpawner", new Vector3(0f, 0f, 15f)).objectPrefabs = new[] { crewMember }) };
+        }).ToArray();
         track.segmentDifficultys = new[]
         {
             new SegmentDifficultyCollection { difficulty = 0f, segmentPrefabs = new[] { SegmentPrefab("Easy", go =>

@@ -8,18 +8,18 @@ using Scenes = UnityEngine.SceneManagement.SceneManager;
 
 public class RunnerTests : GameTest
 {
-    static RunnerScene Load()
+    static RunnerScene Load(MissionLevelCollection levels = null)
     {
-        RunnerScene.Register();
+        RunnerScene.Register(levels ?? RunnerScene.Levels(new[] { new Mission { type = MissionType.Coins, value = 50 }, new Mission { type = MissionType.Distance, value = 500 }, new Mission { type = MissionType.Prop, value = 1, propType = PropType.CowboyHat } }));
         Scenes.LoadScene("RunnerScene");
         Run(0.1f);
         return RunnerScene.Current;
     }
 
-    static RunnerScene StartRun(int savedCoins = 0)
+    static RunnerScene StartRun(int savedCoins = 0, MissionLevelCollection levels = null)
     {
         ApplicationModel.SaveData.currency = savedCoins;
-        RunnerScene scene = Load();
+        RunnerScene scene = Load(levels);
         scene.clipboard.OnClipboardHidePressed();
         Run(0.6f);
         return scene;
@@ -360,7 +360,22 @@ public class RunnerTests : GameTest
         }
         Assert.InRange(hats, 130, 170);
         RunTo(scene, 90f);
-        Assert.Equal("Easy60,Easy90,Hard120,MiniGame150,Hard180", segments());
-        Assert.True(scene.track.GetComponentInChildren<MiniGameTrigger>().IsEnabled);
+        Assert.Matches("^Easy60,Easy90,Hard120,MiniGame[A-Za-z]+150,Hard180$", segments());
+        MiniGameTrigger crewMember = scene.track.GetComponentInChildren<MiniGameTrigger>();
+        Assert.True(crewMember.IsEnabled);
+        Assert.False(crewMember.arrowAnimator.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void TheCrewMembersArrowShowsForAnUnfinishedMiniGameMissionOfItsTypeOnly()
+    {
+        RunnerScene scene = StartRun(0, RunnerScene.Levels(new[] { new Mission { type = MissionType.MiniGame, value = 1, miniGameType = MiniGameType.StuntWoman } }));
+        RunTo(scene, 90f);
+        MiniGameTrigger[] crew = scene.track.GetComponentsInChildren<MiniGameTrigger>(true);
+        Assert.Equal(MiniGameType.StuntWoman, crew.Single(t => t.gameObject.activeInHierarchy).miniGameType);
+        Assert.True(crew.Single(t => t.miniGameType == MiniGameType.StuntWoman).arrowAnimator.gameObject.activeSelf);
+        MiniGameTrigger keyGrip = crew.Single(t => t.miniGameType == MiniGameType.KeyGrip);
+        keyGrip.transform.parent.GetComponent<Segment>().OnSegmentSpawned();
+        Assert.False(keyGrip.arrowAnimator.gameObject.activeSelf);
     }
 }
