@@ -73,6 +73,9 @@ public static class StartScenes
             source.playOnAwake = false;
             source.clip = Clip(sound, 2f);
         }
+        PersistentMenuMusic music = new GameObject("PersistentMenuMusic").AddComponent<PersistentMenuMusic>();
+        music.startPaused = true;
+        music.audioClip = Clip("mux_menu", 30f);
     }
 
     static void BuildTitle()

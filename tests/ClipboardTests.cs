@@ -60,24 +60,7 @@ public class ClipboardTests : GameTest
         toDo.pageChangeCanvas.gameObject.SetActive(false);
 
         clipboard.cvView = Page<CvUIView>(root, "CV");
-        CvViewLevelDataCollection cvData = Resources.Load<CvViewLevelDataCollection>("CvViewLevelDataCollection");
-        clipboard.cvView.cvPages = Children(clipboard.cvView.gameObject, cvData.cvViewLevelData.Length).Select((p, i) =>
-        {
-            CvPage page = p.AddComponent<CvPage>();
-            CvViewLevelData data = cvData.GetCvLevelDataForCurriculumLevel(i);
-            Func<string, string, TextMesh> text = (name, value) =>
-            {
-                TextMesh mesh = Child(p, name).AddComponent<TextMesh>();
-                mesh.text = value;
-                return mesh;
-            };
-            page.personalStatementText = text("PersonalStatement", data.personalStatement);
-            page.jobTitleText = text("JobTitle", data.jobTitle);
-            page.roleText = text("Role", data.role);
-            page.skillsText = text("Skills", data.skills);
-            page.previousExperienceText = text("PreviousExperience", data.previousExperience);
-            return page;
-        }).ToArray();
+        clipboard.cvView.cvPages = RunnerScene.CvPages(clipboard.cvView.gameObject);
 
         StatsUIView stats = clipboard.statsView = Page<StatsUIView>(root, "Stats");
         stats.totalCoinsText = Child(stats.gameObject, "Coins").AddComponent<TextMesh>();

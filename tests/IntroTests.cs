@@ -102,15 +102,24 @@ public class IntroTests : GameTest
         Assert.False(Playing("spaceship_ambience"));
     }
 
-    [Fact]
-    public void PastTheLastPanelTheRunnerLoadsThroughTheLoadingScene()
+    static bool MenuMusicPlaying()
     {
+        PersistentMenuMusic music = Object.FindObjectOfType<PersistentMenuMusic>();
+        return music != null && music.GetComponent<AudioSource>().isPlaying;
+    }
+
+    [Fact]
+    public void PastTheLastPanelTheRunnerLoadsThroughTheLoadingSceneAndTheMenuMusicPlaysFromTheFifthPanelUntilThen()
+    {
+        RunnerScene.Register();
         Open(1.5f);
+        Assert.False(MenuMusicPlaying());
         for (int panel = 1; panel < 7; panel++)
         {
             intro.OnNextButtonPressed();
             Run(panel == 3 ? 4.7f : 1.1f);
             Assert.Equal(panel < 4, intro.cameraFrame.activeSelf);
+            Assert.Equal(panel >= 5, MenuMusicPlaying());
         }
         Assert.Equal(120f, CamX, 3);
         Assert.True(Playing("todolist_panel_6"));
@@ -119,8 +128,11 @@ public class IntroTests : GameTest
         Run(0.1f);
         Assert.Equal("LoadingScene", Scenes.GetActiveScene().name);
         Assert.Equal("RunnerScene", SceneManager.LevelToLoad);
+        Assert.True(MenuMusicPlaying());
         Run(0.6f);
         Assert.Equal("RunnerScene", Scenes.GetActiveScene().name);
+        Run(0.5f);
+        Assert.Null(Object.FindObjectOfType<PersistentMenuMusic>());
         Assert.Empty(Engine.Exceptions);
     }
 

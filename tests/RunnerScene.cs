@@ -90,6 +90,29 @@ public class RunnerScene
         return c;
     }
 
+    /// <summary>The CV pages under the view, one for each level of the shipped CvViewLevelDataCollection, holding its texts.</summary>
+    public static CvPage[] CvPages(GameObject view)
+    {
+        CvViewLevelDataCollection cvData = Resources.Load<CvViewLevelDataCollection>("CvViewLevelDataCollection");
+        return cvData.cvViewLevelData.Select((data, i) =>
+        {
+            GameObject p = Child(view, view.name + i);
+            CvPage page = p.AddComponent<CvPage>();
+            Func<string, string, TextMesh> text = (name, value) =>
+            {
+                TextMesh mesh = Child(p, name).AddComponent<TextMesh>();
+                mesh.text = value;
+                return mesh;
+            };
+            page.personalStatementText = text("PersonalStatement", data.personalStatement);
+            page.jobTitleText = text("JobTitle", data.jobTitle);
+            page.roleText = text("Role", data.role);
+            page.skillsText = text("Skills", data.skills);
+            page.previousExperienceText = text("PreviousExperience", data.previousExperience);
+            return page;
+        }).ToArray();
+    }
+
     /// <summary>A prefab: a trigger box holding T, kept under an inactive root as an asset is kept out of the scene.</summary>
     static T Prefab<T>(string name, Vector3 center, Vector3 size) where T : Component
     {
@@ -246,6 +269,7 @@ public class RunnerScene
         };
 
         clipboard = controller.clipboardUi = Fill(Add<ClipboardUIView>(root, "Clipboard"));
+        clipboard.cvView.cvPages = CvPages(clipboard.cvView.gameObject);
         controller.settingsView = clipboard.settingsView;
         controller.challengeView = clipboard.challengeView;
         clipboard.toDoView.missionEntries = Enumerable.Range(0, 3).Select(i => new MissionEntryUI

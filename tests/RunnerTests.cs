@@ -333,6 +333,18 @@ public class RunnerTests : GameTest
     }
 
     [Fact]
+    public void OnAFreshSaveTheCvTabTypesInTheFirstPage()
+    {
+        RunnerScene scene = Load();
+        scene.clipboard.OnCvSelected();
+        Run(1.5f);
+        CvPage page = scene.clipboard.cvView.cvPages[0];
+        Assert.True(page.gameObject.activeSelf);
+        Assert.Equal(Resources.Load<CvViewLevelDataCollection>("CvViewLevelDataCollection").cvViewLevelData[0].jobTitle, page.jobTitleText.text);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TheLightingSettingSwapsHardShadowsForTheShadowProjector()
     {
         RunnerScene scene = Load();
