@@ -336,6 +336,21 @@ public class MiniGameTests : GameTest
     }
 
     [Fact]
+    public void SkippingAPausedHintRetriesTheGameWithTimeRunning()
+    {
+        ExplosivesExpertScene scene = Miss(150, 5.1f);
+        scene.game.buyHintUi.OnBuyEventConfirmPressed();
+        Run(0.1f);
+        scene.game.helpScreen.OnPlayPressed();
+        Run(0.5f);
+        scene.game.helpScreen.OnPausePressed();
+        scene.game.helpScreen.OnSkipPressed();
+        Run(0.2f);
+        Go(50.5f, 9f);
+        Assert.True(ApplicationModel.RunnerGameModel.lastMiniGameSuccess);
+    }
+
+    [Fact]
     public void TheTimedBuyOfferShrinksItsTimerBarAndCancelsWhenItRunsOut()
     {
         BuyEventTimedUIView view = RunnerScene.Fill(new GameObject("BuyTimed").AddComponent<BuyEventTimedUIView>(), 1);

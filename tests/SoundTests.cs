@@ -262,7 +262,7 @@ public class SoundTests : GameTest
     }
 
     [Fact]
-    public void AnAdditiveSceneManagerMergesIntoTheMasterAndTakesItsClipsBackWhenItGoes()
+    public void AnAdditiveSceneManagerMergesIntoTheMasterTakesItsClipsBackWhenItGoesAndItsChannelPlaysOnItsNextLoad()
     {
         Manager(Vox("vo_a"));
         Engine.Scenes["MiniGame"] = () =>
@@ -280,10 +280,16 @@ public class SoundTests : GameTest
         AudioManager.Play("amb_mini");
         Assert.Equal("amb01", Playing("amb_mini").name);
         Assert.Equal(0.5f, Playing("amb_mini").volume, 3);
+        Run(0.05f);
 
         Scenes.UnloadScene("MiniGame");
         Assert.Null(AudioManager.GetClip("amb_mini"));
         Assert.NotNull(AudioManager.GetClip("vo_a"));
+        Run(0.05f);
+        Scenes.LoadScene("MiniGame", LoadSceneMode.Additive);
+        Run(0.05f);
+        AudioManager.Play("amb_mini");
+        Assert.NotNull(Playing("amb_mini"));
     }
 
     [Fact]

@@ -131,6 +131,8 @@ public class AudioChannelDef
 				GameObject.Destroy(item.gameObject);
 			}
 		}
+		// No players are left, so new ones are made on demand.
+		audioSources.Clear();
 	}
 	
 	public void PersistentFadeOut(float fadeTime = 0.5f)

@@ -81,6 +81,8 @@ public static class MiniGameSceneLoader
 
 	private static IEnumerator LoadMiniGameSceneRoutine(MiniGameType type, GameObject toHide, Action onLoaded)
 	{
+		// A paused hint leaves timeScale at 0, so it is reset before a game is shown.
+		Time.timeScale = 1.0f;
 		string sceneName = GetSceneNameByMiniGameType(type);
 		// A retry of the game shown loads its scene again, so that the game starts afresh.
 		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == sceneName)
