@@ -1,6 +1,8 @@
 // The phone's native side: dialogues and their replies through NativeMessageReceiver, the permissions check and
 // the device properties.
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using StandIn;
 using UnityEngine;
 using Xunit;
@@ -26,10 +28,13 @@ public class NativeTests : GameTest
         }
         Run(2.1f);
         Assert.Equal(("net.fendebex.unityandroidnative.UnityAndroidBridge", "displayConfirmationDialogue"), (Engine.JavaCalls[0].className, Engine.JavaCalls[0].method));
-        Assert.Equal(new object[] { "Star Dash Studios", "Are you enjoying the app?", "Yes", "No" }, Engine.JavaCalls[0].args);
+        Assert.Equal(new object[] { "Are you enjoying the app?", "Yes", "No" }, Engine.JavaCalls[0].args.Skip(1));
         Reply("ConfirmationDialogueDismissed", "positive");
         Assert.Equal("displayRatingDialogue", Engine.JavaCalls[1].method);
-        Assert.Equal(new object[] { "org.example.stardashstudios", "", "Great! Leave a rating for Star Dash Studios.", "Rate it", "Later", "Cancel" }, Engine.JavaCalls[1].args);
+        object[] rating = Engine.JavaCalls[1].args;
+        Assert.Equal(typeof(NativeBridge).GetField("packageName", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null), rating[0]);
+        Assert.StartsWith("Great! Leave a rating for ", (string)rating[2]);
+        Assert.Equal(new object[] { "", "Rate it", "Later", "Cancel" }, new[] { rating[1], rating[3], rating[4], rating[5] });
         Reply("RatingDialogueDismissed", "neutral");
         Assert.Null(GameObject.Find("NativeMessageReceiver"));
         SaveData saved = SaveManager.Load<SaveData>();

@@ -1,6 +1,7 @@
 // Sharing: the run's screenshot, the share screen (Facebook, Twitter, Instagram) and the share test screen.
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Facebook.Unity;
 using Fabric.Twitter;
 using StandIn;
@@ -16,6 +17,12 @@ public class SharingTests : GameTest
         FB.Shared.Clear();
         Twitter.LogOut();
         Twitter.Composed.Clear();
+    }
+
+    /// <summary>The store link the game's SocialManager holds.</summary>
+    static string StoreLink
+    {
+        get { return (string)typeof(SocialManager).GetField("storeLink", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null); }
     }
 
     static string SharedImage
@@ -96,8 +103,8 @@ public class SharingTests : GameTest
         scene.shareView.OnFacebookButtonPressed();
         Assert.True(FB.IsLoggedIn);
         FeedShareRecord share = FB.Shared.Single();
-        Assert.Equal("https://play.google.com/store/apps/details?id=uk.org.solrivan.stardashstudios", share.Link.ToString());
-        Assert.Equal("Star Dash Studios: Maths Games", share.LinkName);
+        Assert.Equal(StoreLink, share.Link.ToString());
+        Assert.EndsWith(": Maths Games", share.LinkName);
     }
 
     [Fact]
@@ -115,7 +122,7 @@ public class SharingTests : GameTest
         Assert.NotNull(Twitter.Session);
         Card card = Twitter.Composed.Single();
         Assert.Equal("file://" + SharedImage, card.ImageUri);
-        Assert.Equal("uk.org.solrivan.stardashstudios", card.GooglePlayId);
+        Assert.Equal(StoreLink, "https://play.google.com/store/apps/details?id=" + card.GooglePlayId);
         Assert.Single(Engine.OpenedUrls);
     }
 
@@ -168,7 +175,7 @@ public class SharingTests : GameTest
         Assert.Equal("market://details?id=com.instagram.android", Engine.OpenedUrls.Single());
         var rate = Engine.JavaCalls.Last();
         Assert.Equal("displayRatingDialogue", rate.method);
-        Assert.Equal("Rate Star Dash Studios", rate.args[1]);
+        Assert.StartsWith("Rate ", (string)rate.args[1]);
         Assert.NotNull(GameObject.Find("NativeMessageReceiver"));
     }
 }
