@@ -72,7 +72,7 @@ public class KeyGripTests : GameTest
     }
 
     [Fact]
-    public void ARunOnTheShippedFirstLevelMeetsTheKeyGripAndAWinCompletesTheMiniGameMission()
+    public void ARunOnTheShippedFirstLevelMeetsTheKeyGripAWinCompletesTheMiniGameMissionAndTheRunMeetsAnotherCrewMember()
     {
         UnityEngine.Random.InitState(1);
         ApplicationModel.MINI_GAME_LOAD_ADDITIVE = true;
@@ -99,6 +99,13 @@ public class KeyGripTests : GameTest
         scene.game.OnGoButtonPressed();
         Until(() => runner.character.IsRunning);
         Assert.True(runner.missions.MissionLevel.GetMissionByType(MissionType.MiniGame).IsComplete);
+        MiniGameTrigger next = null;
+        for (int frames = 0; frames < 400 && next == null; frames++)
+        {
+            Engine.Step(0.05f);
+            next = runner.track.GetComponentsInChildren<MiniGameTrigger>().FirstOrDefault(t => t.miniGameType != MiniGameType.KeyGrip);
+        }
+        Assert.NotNull(next);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -219,15 +219,14 @@ public class RunnerScene
         curves.xCurveShift = curves.yCurveShift = curves.zCurveShift = new AnimationCurve(new Keyframe(0f, -1f), new Keyframe(1f, 1f), new Keyframe(2f, -1f));
         curves.curvedMaterials.Add(new Material(Shader.Find("Custom/Curved/Diffuse")));
 
-        PropCollectable hat = Prefab<PropCollectable>("CowboyHat", Vector3.zero, Vector3.one);
-        PropCollectable gun = Prefab<PropCollectable>("RayGun", Vector3.zero, Vector3.one);
-        foreach (PropCollectable prop in new[] { hat, gun })
+        PropCollectable[] props = Enum.GetValues(typeof(PropType)).Cast<PropType>().Where(type => type != PropType.None).Select(type =>
         {
+            PropCollectable prop = Prefab<PropCollectable>(type.ToString(), Vector3.zero, Vector3.one);
             prop.collectorLayerMask = 1;
-        }
-        hat.type = PropType.CowboyHat;
-        gun.type = PropType.RayGun;
-        gun.effectType = FilmEffectType.BMovie;
+            prop.type = type;
+            return prop;
+        }).ToArray();
+        props[(int)PropType.RayGun].effectType = FilmEffectType.BMovie;
         // The project's script execution order wakes the crew spawners before their segment, so the segment tells their crew members.
         Engine.ExecutionOrder[typeof(MiniGameTriggerSpawner)] = -1;
 
@@ -242,7 +241,7 @@ public class RunnerScene
             }
             Coin(go, new Vector3(2f, 1f, 22f));
             Coin(go, new Vector3(2f, 1f, 23f));
-            Add<PropSpawner>(go, "PropSpawner", new Vector3(-2f, 1f, 15f)).objectPrefabs = new[] { hat, gun };
+            Add<PropSpawner>(go, "PropSpawner", new Vector3(-2f, 1f, 15f)).objectPrefabs = props;
             Trigger<CoinMagnetDisableTrigger>(go, "MagnetOff", new Vector3(2f, 1f, 28f), new Vector3(1.6f, 2f, 0.5f));
         });
         track.continueSegmentPrefab = SegmentPrefab("Continue");

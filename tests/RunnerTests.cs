@@ -370,7 +370,7 @@ public class RunnerTests : GameTest
             spawner.OnSpawned();
             hats += scene.track.GetComponentsInChildren<PropCollectable>().Single().type == PropType.CowboyHat ? 1 : 0;
         }
-        Assert.InRange(hats, 130, 170);
+        Assert.InRange(hats, 100, 140);
         RunTo(scene, 90f);
         Assert.Matches("^Easy60,Easy90,Hard120,MiniGame[A-Za-z]+150,Hard180$", segments());
         MiniGameTrigger crewMember = scene.track.GetComponentInChildren<MiniGameTrigger>();

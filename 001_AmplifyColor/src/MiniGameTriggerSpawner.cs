@@ -12,6 +12,8 @@ public class MiniGameTriggerSpawner : Spawner<MiniGameTrigger>, ISegmentSpawnMes
     {
         base.Awake();
         missionManager = FindObjectOfType<MissionManager>();
+        // Until a first pick, the previous trigger that a forced spawn without a match keeps is the first.
+        currentSpawnedObject = spawnedObjects[0];
     }
     #endregion
 
