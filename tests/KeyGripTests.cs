@@ -40,11 +40,12 @@ public class KeyGripTests : GameTest
         Engine.Step(0.05f);
     }
 
-    static void Until(Func<bool> done)
+    /// <summary>Runs frames of dt seconds until done, for 20 seconds at most.</summary>
+    static void Until(Func<bool> done, float dt = 0.1f)
     {
-        for (int frames = 0; !done() && frames < 200; frames++)
+        for (int frames = 0; !done() && frames < 20f / dt; frames++)
         {
-            Engine.Step(0.1f);
+            Engine.Step(dt);
         }
         Assert.True(done());
     }
@@ -86,10 +87,7 @@ public class KeyGripTests : GameTest
         Until(() => crewMember.gameObject.activeInHierarchy);
         Assert.True(crewMember.arrowAnimator.gameObject.activeSelf);
         // Short frames: at top speed a 0.1 s frame would step over the crew member.
-        for (int frames = 0; frames < 400 && Scenes.GetActiveScene().name != "MiniGame_KeyGripScene"; frames++)
-        {
-            Engine.Step(0.05f);
-        }
+        Until(() => Scenes.GetActiveScene().name == "MiniGame_KeyGripScene", 0.05f);
         KeyGripScene scene = KeyGripScene.Current;
         Run(1f);
         float camera = CameraMass(scene);
@@ -99,13 +97,7 @@ public class KeyGripTests : GameTest
         scene.game.OnGoButtonPressed();
         Until(() => runner.character.IsRunning);
         Assert.True(runner.missions.MissionLevel.GetMissionByType(MissionType.MiniGame).IsComplete);
-        MiniGameTrigger next = null;
-        for (int frames = 0; frames < 400 && next == null; frames++)
-        {
-            Engine.Step(0.05f);
-            next = runner.track.GetComponentsInChildren<MiniGameTrigger>().FirstOrDefault(t => t.miniGameType != MiniGameType.KeyGrip);
-        }
-        Assert.NotNull(next);
+        Until(() => runner.track.GetComponentsInChildren<MiniGameTrigger>().Any(t => t.miniGameType != MiniGameType.KeyGrip), 0.05f);
         Assert.Empty(Engine.Exceptions);
     }
 
