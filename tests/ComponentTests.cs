@@ -47,10 +47,15 @@ public class ComponentTests : GameTest
     }
 
     [Fact]
-    public void TheJigglerSwingsPositionAndScaleAndRampsRotation()
+    public void TheJigglerSwingsPositionAndScaleAndRampsRotationAndPositionFromTheirStart()
     {
         TheJiggler2 jiggler = new GameObject("Jiggler").AddComponent<TheJiggler2>();
         jiggler.transform.position = new Vector3(1f, 2f, 3f);
+        jiggler.transform.localEulerAngles = new Vector3(0f, 0f, 30f);
+        TheJiggler2 ramp = new GameObject("Ramp").AddComponent<TheJiggler2>();
+        ramp.transform.position = new Vector3(1f, 2f, 3f);
+        ramp.position = ramp.continuousTran = true;
+        ramp.PosSpeed = new Vector3(0.2f, 0f, 0f);
         jiggler.position = jiggler.rotation = jiggler.continuousRot = jiggler.scale = true;
         jiggler.PosSpeed = jiggler.ScaleSpeed = new Vector3(Mathf.PI, 0f, 0f);
         jiggler.PosAmplitude = new Vector3(2f, 0f, 0f);
@@ -58,8 +63,9 @@ public class ComponentTests : GameTest
         jiggler.RotSpeed = new Vector3(0f, 0f, 9f);
         Run(0.5f);
         Assert.Equal(new Vector3(3f, 2f, 3f), jiggler.transform.position);
-        Assert.Equal(45f, jiggler.transform.localEulerAngles.z, 2);
+        Assert.Equal(75f, jiggler.transform.localEulerAngles.z, 2);
         Assert.Equal(new Vector3(1.5f, 1f, 1f), jiggler.transform.localScale);
+        Assert.Equal(new Vector3(2f, 2f, 3f), ramp.transform.position);
     }
 
     [Fact]

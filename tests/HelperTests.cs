@@ -99,7 +99,7 @@ public class HelperTests : GameTest
     [Fact]
     public void EasingCurvesGiveTheirValues()
     {
-        Assert.Equal(0.0625f, EasingUtility.QuadIn(1f, 2f));
+        Assert.Equal(0.25f, EasingUtility.QuadIn(1f, 2f));
         Assert.Equal(0.875f, EasingUtility.QuadInOut(1.5f, 2f));
         Assert.Equal(0f, EasingUtility.QuadInOut(-1f, 2f));
         Assert.Equal(1f, EasingUtility.QuadInOut(3f, 2f));

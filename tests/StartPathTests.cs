@@ -109,6 +109,10 @@ public class StartPathTests : GameTest
         Assert.Equal("B", SceneManager.CurrentScene);
         Assert.Equal("A", SceneManager.PreviousScene);
         Assert.Equal("B", Scenes.GetActiveScene().name);
+        Engine.BuildScenes.AddRange(new[] { "Assets/Scenes/InitScene.unity", "Assets/Scenes/A.unity" });
+        SceneManager.LoadLevel(1);
+        Run(0.1f);
+        Assert.Equal("A", Scenes.GetActiveScene().name);
     }
 
     [Fact]

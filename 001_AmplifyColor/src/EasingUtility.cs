@@ -12,10 +12,10 @@ public class EasingUtility
     /// <returns></returns>
     public static float QuadIn(float currentTime, float duration)
     {
-        // This is t to the fourth power; at half time it gives 0.0625. There is no clamp, and a
-        // duration of 0 divides by zero.
+        // This is t squared; at half time it gives 0.25. There is no clamp, and a duration of 0
+        // divides by zero.
         float tVal = currentTime / duration;
-        return tVal * tVal * tVal * tVal;
+        return tVal * tVal;
     }
     /// <summary>
     /// Quad easing in and out - acceleration until halfway, then deceleration

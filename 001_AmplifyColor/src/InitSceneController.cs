@@ -25,9 +25,8 @@ public class InitSceneController : SceneController
 		// Loaded only for a first-time player, and kept hidden until needed.
 		if (!ApplicationModel.SaveData.hasViewedIntro) {
 			sceneLoadingOp=UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("NarrativeIntroScene", LoadSceneMode.Additive); //load intro scene
-			// The intro loads without activating; yielding on an operation that is held like this
-			// may not finish before loading completes.
-			sceneLoadingOp.allowSceneActivation=false;
+			// The intro activates as it loads, or the load would never complete; its root is hidden below.
+			sceneLoadingOp.allowSceneActivation=true;
 			yield return sceneLoadingOp; //wait for unity to finish loading intro scene
 			
 			// Assumes the intro scene's first root object holds the whole intro.

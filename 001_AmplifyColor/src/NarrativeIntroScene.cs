@@ -79,7 +79,7 @@ public class NarrativeIntroScene : SceneController
 	public void Update()
 	{
 		// Update ticking timer
-		tickingTime = tickingTime.Add(new TimeSpan(0, 0, 0, 0, (int)(Time.deltaTime * 1000f)));
+		tickingTime = tickingTime.Add(TimeSpan.FromTicks((long)(Time.deltaTime * TimeSpan.TicksPerSecond)));
 		UpdateTickingTimerDisplay();
 	}
 

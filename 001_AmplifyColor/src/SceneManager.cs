@@ -32,9 +32,8 @@ public static class SceneManager
 	}
 
 	public static void LoadLevel(int levelToLoadIndex, bool setScenes = true) {
-		// GetSceneAt indexes the scenes loaded right now, not the build list, so the index must be
-		// below the loaded scene count.
-		LoadLevel(UnityEngine.SceneManagement.SceneManager.GetSceneAt (levelToLoadIndex).name, setScenes);
+		// The index is the scene's place in the build settings' list.
+		LoadLevel(System.IO.Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(levelToLoadIndex)), setScenes);
 	}
 
 	// load a level directly (timings and everything handled elsewhere)
@@ -58,7 +57,7 @@ public static class SceneManager
 	}
 
 	public static void LoadLevelWithLoadingScene(int levelToLoadIndex, string loadingScene = "") {
-		LoadLevelWithLoadingScene(UnityEngine.SceneManagement.SceneManager.GetSceneAt(levelToLoadIndex).name, loadingScene);
+		LoadLevelWithLoadingScene(System.IO.Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(levelToLoadIndex)), loadingScene);
 	}
 
 	public static void LoadLevelWithLoadingScene(string levelToLoad, string loadingScene = "") {

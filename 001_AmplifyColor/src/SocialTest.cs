@@ -59,9 +59,10 @@ public class SocialTest : MonoBehaviour
 	private IEnumerator GetFile(string bundled, string local)
 	{
 		WWW request = new WWW(bundled);
-		while (!request.isDone)
+		while (!request.isDone || !string.IsNullOrEmpty(request.error))
 		{
-			// The loop stops and nothing is written as soon as the request reports an error.
+			// The loop stops and nothing is written as soon as the request reports an error, also one
+			// that finished with it.
 			if (!string.IsNullOrEmpty(request.error))
 			{
 				UnityEngine.Debug.Log(string.Concat(new string[]
@@ -71,6 +72,7 @@ public class SocialTest : MonoBehaviour
 					" could not be retrieved! Error: ",
 					request.error
 				}));
+				request.Dispose();
 				yield break;
 			}
 			yield return null;
@@ -89,6 +91,7 @@ public class SocialTest : MonoBehaviour
 			System.Exception e = ex;
 			UnityEngine.Debug.Log(e.ToString());
 		}
+		request.Dispose();
 		yield break;
 	}
 }

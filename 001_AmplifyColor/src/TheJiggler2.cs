@@ -48,11 +48,10 @@ public class TheJiggler2 : MonoBehaviour {
 				newPosition.y=(Mathf.Sin(sinCounter*PosSpeed.y+PosOffset.y))*PosAmplitude.y+initialPosition.y;
 				newPosition.z=(Mathf.Sin(sinCounter*PosSpeed.z+PosOffset.z))*PosAmplitude.z+initialPosition.z;
 			}else{
-				// The continuous mode multiplies the initial value by 10 as well, so the object
-				// jumps at the first frame. For example, x=1 with speed 0 gives 10.
-				newPosition.x=(sinCounter*PosSpeed.x+PosOffset.x+initialPosition.x)*10;
-				newPosition.y=(sinCounter*PosSpeed.y+PosOffset.y+initialPosition.y)*10;
-				newPosition.z=(sinCounter*PosSpeed.z+PosOffset.z+initialPosition.z)*10;
+				// The continuous mode ramps by ten times the speed and offset from the initial value.
+				newPosition.x=(sinCounter*PosSpeed.x+PosOffset.x)*10+initialPosition.x;
+				newPosition.y=(sinCounter*PosSpeed.y+PosOffset.y)*10+initialPosition.y;
+				newPosition.z=(sinCounter*PosSpeed.z+PosOffset.z)*10+initialPosition.z;
 			}
 			// Enabling position overrides any other movement every frame.
 			transform.position=newPosition;
@@ -65,9 +64,9 @@ public class TheJiggler2 : MonoBehaviour {
 				newRotation.y=(Mathf.Sin(sinCounter*RotSpeed.y+RotOffset.y))*RotAmplitude.y+initialRotation.y;
 				newRotation.z=(Mathf.Sin(sinCounter*RotSpeed.z+RotOffset.z))*RotAmplitude.z+initialRotation.z;
 			}else{
-				newRotation.x=(sinCounter*RotSpeed.x+RotOffset.x+initialRotation.x)*10;
-				newRotation.y=(sinCounter*RotSpeed.y+RotOffset.y+initialRotation.y)*10;
-				newRotation.z=(sinCounter*RotSpeed.z+RotOffset.z+initialRotation.z)*10;
+				newRotation.x=(sinCounter*RotSpeed.x+RotOffset.x)*10+initialRotation.x;
+				newRotation.y=(sinCounter*RotSpeed.y+RotOffset.y)*10+initialRotation.y;
+				newRotation.z=(sinCounter*RotSpeed.z+RotOffset.z)*10+initialRotation.z;
 			}
 			transform.localEulerAngles=newRotation;
 		}

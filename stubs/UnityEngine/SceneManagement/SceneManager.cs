@@ -81,6 +81,14 @@ namespace UnityEngine.SceneManagement
         }
     }
 
+    public static class SceneUtility
+    {
+        public static string GetScenePathByBuildIndex(int buildIndex)
+        {
+            return buildIndex >= 0 && buildIndex < Engine.BuildScenes.Count ? Engine.BuildScenes[buildIndex] : "";
+        }
+    }
+
     public static class SceneManager
     {
         public static int sceneCount

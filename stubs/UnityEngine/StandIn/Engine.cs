@@ -27,6 +27,8 @@ namespace StandIn
         public static readonly List<Exception> Exceptions = new List<Exception>();
         /// <summary>Unity's script execution order, a project setting: among objects woken together, lower values wake first; unlisted scripts are 0.</summary>
         public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
+        /// <summary>The build settings' scene list, a project setting: scene paths by build index.</summary>
+        public static readonly List<string> BuildScenes = new List<string>();
 
         public static bool QuitRequested { get; internal set; }
 
@@ -520,6 +522,12 @@ namespace StandIn
             pendingLoads.Clear();
             foreach (var load in loads)
             {
+                if (!load.op.allowSceneActivation)
+                {
+                    // As in Unity, a load held back from activation does not complete until it is allowed.
+                    pendingLoads.Add(load);
+                    continue;
+                }
                 LoadNow(load.name, load.mode);
                 load.op.Complete();
                 // As in Unity, a coroutine waiting on the load resumes as it completes, before the scene's Start.
@@ -623,6 +631,7 @@ namespace StandIn
             Renders.Clear();
             Exceptions.Clear();
             ExecutionOrder.Clear();
+            BuildScenes.Clear();
             QuitRequested = false;
             suppressAwake = 0;
             buildTarget = null;
