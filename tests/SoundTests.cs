@@ -123,12 +123,31 @@ public class SoundTests : GameTest
         early.filter = "isEarly == true";
         AudioClipDef late = Vox("vo_late");
         late.filter = "isEarly==false";
-        Manager(early, late, Container("vo_level", AudioSelectionMode.Linear, AudioSequenceMode.Single, "vo_early", "vo_late"));
+        Manager(early, late, Container("vo_level", AudioSelectionMode.Linear, AudioSequenceMode.Single, "vo_early", "vo_late"),
+            Container("vo_earlies", AudioSelectionMode.Linear, AudioSequenceMode.Group, "vo_early"));
 
+        AudioManager.Play("vo_earlies");
+        Assert.Null(Playing("vo_early"));
         Assert.Equal("vo_early", PlayOnVox("vo_level", "isEarly", true));
         Assert.Equal("vo_early", PlayOnVox("vo_level", "isEarly", true));
         Assert.Equal("vo_late", PlayOnVox("vo_level", "isEarly", false));
+        Assert.Equal("vo_early", PlayOnVox("vo_level", "isLoud", true, "isEarly", true));
         Assert.Equal("vo_late", PlayOnVox("vo_level"));
+    }
+
+    [Fact]
+    public void ARandomContainerPlaysTheOneChildAFilterPassesThoughAPlayWithoutThatFilterJustPickedIt()
+    {
+        Random.InitState(1);
+        AudioClipDef late = Vox("vo_late", 0.1f);
+        late.filter = "isEarly==false";
+        Manager(Vox("vo_any", 0.1f), late, Container("vo_pick", AudioSelectionMode.Random, AudioSequenceMode.Single, "vo_any", "vo_late"));
+        for (int i = 0; i < 8; i++)
+        {
+            PlayOnVox("vo_pick");
+            Run(0.15f);
+            Assert.Equal("vo_any", PlayOnVox("vo_pick", "isEarly", true));
+        }
     }
 
     [Fact]
@@ -230,6 +249,7 @@ public class SoundTests : GameTest
 
         AudioManager.EnableChannelCategory("sfx", false);
         Assert.Equal(0f, Playing("sfx_a").volume);
+        Assert.True(AudioManager.GetChannel("vox").Enabled);
         Assert.Equal(0.3f, Playing("vo_a").volume, 3);
         AudioManager.EnableChannelCategory("sfx", true);
         Assert.Equal(0.4f, Playing("sfx_a").volume, 3);

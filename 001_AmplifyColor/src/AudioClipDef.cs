@@ -97,6 +97,14 @@ public class AudioClipDef
 							// s clip against a 2.5 s animation gives 3 s.
 							total += Mathf.Max(((float)intParam / (float)animClip.frameRate) + clip.length, animClip.length);
 						}
+						else
+						{
+							total += clip.length;
+						}
+					}
+					else
+					{
+						total += clip.length;
 					}
 				}
 				else
@@ -130,6 +138,11 @@ public class AudioClipDef
 		if (filteredClips.Count() > 0)
 		{
 			var unplayedClips = filteredClips.Where(c => !playedIndices.Contains(children.IndexOf(c)));
+			// Every child these filters pass was played under other filters: a fresh round starts.
+			if (unplayedClips.Count() == 0)
+			{
+				ResetPlays();
+			}
 			// Set when this pick takes the last unplayed child, so the next call starts a fresh
 			// round.
 			sequenceComplete = unplayedClips.Count() == 1;
@@ -162,7 +175,11 @@ public class AudioClipDef
 			}
 		}
 
-		// Null when no child passes the filters.
+		// Null when no child passes the filters; a group ends there rather than asking again.
+		if (sequenceMode == AudioSequenceMode.Group)
+		{
+			sequenceComplete = true;
+		}
 		return null;
 	}
 }

@@ -225,7 +225,7 @@ public partial class AudioManager : MonoBehaviour
     }
 
     public static void PlayBetweenLoad(string clipName) {
-        if (Instance != null) {
+        if (Instance != null && GetClip(clipName) != null) {
             GameObject g = new GameObject(clipName);
             var p = g.AddComponent<PersistentAudioKillOnComplete>();
 
@@ -241,7 +241,7 @@ public partial class AudioManager : MonoBehaviour
         if (Instance != null) {
             // split args into TimedActions and iTween filters
             TimedAction[] callbacks = args.OfType<TimedAction>().ToArray();
-            args = args.Except<object>(callbacks).ToArray();
+            args = args.Where(a => !(a is TimedAction)).ToArray();
 
             Instance.PlayInternal(clipName, priority, callbacks, iTween.Hash(args));
         }
@@ -556,7 +556,7 @@ public partial class AudioManager : MonoBehaviour
 
                 // and any channels that are using it too
                 foreach (var channel in Instance.channels) {
-                    if (channel.category == category.name) {
+                    if (channel.category == categoryName) {
                         channel.Enabled = enabled;
                     }
                 }
