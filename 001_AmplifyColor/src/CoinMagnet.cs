@@ -44,8 +44,8 @@ public class CoinMagnet : MonoBehaviour
 			yield return null;
 		}
 		
-		// If the coin was destroyed in the pull, objTransform is null here and this throws.
-		if (objTransform.gameObject.activeSelf)
+		// A coin destroyed in the pull is skipped.
+		if (objTransform != null && objTransform.gameObject.activeSelf)
 		{
 			// The activeSelf check skips coins already collected, so a coin can't score twice.
 			objTransform.GetComponent<ScoreCollectable>().OnCollected();

@@ -60,18 +60,23 @@ public class CollectableSFXController : MonoBehaviour
 			return sourcePool[freeStack.Pop()];
 		}
 
-		return sourcePool[Random.Range(0, sourcePool.Length)];
+		CollectableAudioSource reused = sourcePool[Random.Range(0, sourcePool.Length)];
+		// Its running clip no longer calls back, so it returns to the pool once, when the new clip ends.
+		reused.StopAllCoroutines();
+		return reused;
 	}
 
 	protected void OnSourceBecameFree(CollectableAudioSource source)
 	{
-		// A stolen source that was never popped is pushed on finishing, so an index can sit on the
-		// stack twice.
+		// A reused source is pushed only when its last clip ends, so an index sits on the stack once.
 		freeStack.Push(source.index);
 	}
 
 	protected void OnDestroy()
 	{
-		GameObject.Destroy(_instance);
+		if (_instance == this)
+		{
+			GameObject.Destroy(_instance);
+		}
 	}
 }

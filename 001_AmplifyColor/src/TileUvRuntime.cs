@@ -56,6 +56,11 @@ public class TileUvRuntime : MonoBehaviour {
 		}
 	}
 	
+	public void OnDestroy() {
+		// The material instance made in Awake is this object's own, so it goes with it.
+		Destroy(material);
+	}
+	
 	public void UpdateUVOffsetValues() {
 		if (uMapping == TileUvAxis.XAxis) {
 			uv.x = transform.lossyScale.x;
