@@ -107,6 +107,7 @@ public class KeyGripTests : GameTest
     [InlineData(2)]
     [InlineData(3)]
     [InlineData(4)]
+    [InlineData(5)]
     public void AWeightOnTheCamerasSideTipsTheRigLeftAndTheHintBalancesIt(int level)
     {
         for (int seed = 4; seed <= 7; seed++)

@@ -100,10 +100,12 @@ public class StuntWomanTests : GameTest
         Assert.Empty(Engine.Exceptions);
     }
 
-    [Fact]
-    public void TheSubtractionLevelLocksTheRightRampAndAsksForAHundredMinusTheLeftRampsValue()
+    [Theory]
+    [InlineData(4)]
+    [InlineData(5)]
+    public void TheSubtractionLevelLocksTheRightRampAndAsksForAHundredMinusTheLeftRampsValue(int level)
     {
-        StuntWomanMiniGameController game = StuntWomanScene.Load(4);
+        StuntWomanMiniGameController game = StuntWomanScene.Load(level);
         int jump = Asked(game);
         Assert.StartsWith("Move the left ramp to help me make a jump of", game.characterInstructionUi.speechBubbleText.text);
         Assert.True(game.rightRamp.lockedRampDisplay.activeSelf);

@@ -147,7 +147,7 @@ public class KeyGripMiniGameController : MiniGameController
 
 			UniqueFillMassList(massCount, massList, curriculumLevel.minRandomWeight, cameraMass);
 		}
-		else if (currentCurriculumLevelIndex == 4)
+		else if (currentCurriculumLevelIndex >= 4)
 		{
 			//Double-sided: weights are needed on both sides of the rig
 			Action massRangeRandomizer = () =>

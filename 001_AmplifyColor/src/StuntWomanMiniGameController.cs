@@ -118,14 +118,14 @@ public class StuntWomanMiniGameController : MiniGameController
 		{
 			rampTarget = Random.Range(10, 101);
 		}
-		else if (currentCurriculumLevelIndex == 4)
+		else if (currentCurriculumLevelIndex >= 4)
 		{
 			// Gives 0 to 90; the jump shown is 100 minus this, so 10 to 100.
 			rampTarget = Random.Range(0, 91);
 		}
 
 		// Default behaviour is to lock the left ramp and have the player overshoot. If we are in a subtraction round, then we lock the right ramp instead.
-		if (currentCurriculumLevelIndex == 4)
+		if (currentCurriculumLevelIndex >= 4)
 		{
 			rightRamp.isLocked = true;
 			int radiusSubtraction = 100 - rampTarget;
@@ -167,7 +167,7 @@ public class StuntWomanMiniGameController : MiniGameController
 			scaleDisplay.majorPointIncrement = 100f;
 			scaleDisplay.minorPointIncrement = 100f;
 		}
-		else if (currentCurriculumLevelIndex == 4)
+		else if (currentCurriculumLevelIndex >= 4)
 		{
 			scaleDisplay.majorPointIncrement = 100f;
 			scaleDisplay.minorPointIncrement = 100f;
