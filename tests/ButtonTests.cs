@@ -50,6 +50,20 @@ public class ButtonTests : GameTest
     }
 
     [Fact]
+    public void AButtonLeftAndReenteredWhileShrinkingGrowsBackOnRelease()
+    {
+        UIOpenUrlButton button = UrlButton();
+        button.gameObject.AddComponent<ScaleOnClickButtonEffect>();
+        Run(0.2f);
+        TouchScene.Frame(TouchScene.Finger(TouchPhase.Began, 512f));
+        TouchScene.Frame(TouchScene.Finger(TouchPhase.Moved, 600f));
+        TouchScene.Frame(TouchScene.Finger(TouchPhase.Moved, 512f));
+        TouchScene.Frame(TouchScene.Finger(TouchPhase.Ended, 512f));
+        Run(0.5f);
+        Assert.Equal(1f, button.transform.localScale.x, 4);
+    }
+
+    [Fact]
     public void WithoutImmediateActionTheButtonActsOnceEveryEffectHasFinished()
     {
         UIOpenUrlButton button = UrlButton();

@@ -86,6 +86,8 @@ public class ScaleOnClickButtonEffect : UIBaseButtonEffect
 
 	public override void ExecuteTouchCancelledEffect ()
 	{
+		// Stopping the press shrink ends the begin effect, so a later release is not queued for it.
+		this.isDuringBeginEffect = false;
 		iTween.Stop(this.gameObject);
 		iTween.ScaleTo(this.gameObject, iTween.Hash("scale", this.initialScale, "time", this.time, "ignoretimescale", this.ignoreTimeScale));
 	}
