@@ -32,6 +32,7 @@ public class ScaleOnClickButtonEffect : UIBaseButtonEffect
 		iTween.Stop(this.gameObject);
 		this.isDuringBeginEffect = false;
         this.isDuringEndEffect = false;
+		this.effectQueue.Clear();
 	}
 
 	void Update()
@@ -50,6 +51,7 @@ public class ScaleOnClickButtonEffect : UIBaseButtonEffect
 
 	public override void ExecuteTouchBeginEffect()
 	{
+		bool playSound = this.canCreateSound;
 		if (this.canCreateSound)
 		{
 			this.canCreateSound = false;
@@ -66,8 +68,8 @@ public class ScaleOnClickButtonEffect : UIBaseButtonEffect
         }
 
 
-		// Play this sound for the callsheet plus and minus buttons
-		if ((gameObject.name == "nn_minigame_callsheet_minus") || (gameObject.name == "nn_minigame_callsheet_plus"))
+		// Play this sound for the callsheet plus and minus buttons, at most once per cooldown
+		if (playSound && ((gameObject.name == "nn_minigame_callsheet_minus") || (gameObject.name == "nn_minigame_callsheet_plus")))
 		{
 			AudioManager.Play("sfx_minigames_makeup_buttonout");
 		}
