@@ -168,12 +168,24 @@ public class TouchTests : GameTest
         });
         TouchController controller = TouchScene.Build();
         TouchLog box = TouchScene.Add<TouchLog>("Box", Vector3.zero);
+        TouchLog side = TouchScene.Add<TouchLog>("Side", new Vector3(3f, 0f, 0f));
         bool defaultRan = false;
         controller.defaultTouchDownHandler = t => defaultRan = true;
         Run(0.2f);
         TouchScene.Tap(512f);
         Assert.Empty(box.log);
         Assert.False(defaultRan);
+        TouchScene.Tap(600f, 600f);
+        Assert.True(defaultRan);
+
+        // Touches begun off the canvas and lifted over it still end, so the next ones are seen.
+        TouchScene.Frame(TouchScene.Finger(TouchPhase.Began, 742f));
+        TouchScene.Frame(TouchScene.Finger(TouchPhase.Ended, 512f));
+        TouchScene.Tap(742f);
+        Assert.Equal(new[] { "Begin", "Cancelled", "Begin", "End" }, side.log);
+        TouchScene.Frame(TouchScene.Finger(TouchPhase.Began, 600f, 600f));
+        TouchScene.Frame(TouchScene.Finger(TouchPhase.Ended, 512f));
+        defaultRan = false;
         TouchScene.Tap(600f, 600f);
         Assert.True(defaultRan);
     }

@@ -277,8 +277,10 @@ public class TouchController : MonoBehaviour
 	{
 		Vector3 tPos = touch.position;
 
-		// UI elements take the touch first unless the default handler must always run.
-		if(canvasConsumeTouch && DidPressCanvas(tPos) && !alwaysExecDefaultHandler)
+		// UI elements take the touch first unless the default handler must always run; a touch that
+		// began on the world still ends there.
+		bool endsTouch = (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) && (capturedTouchObjects[touch.fingerId] != null || touchSentToDefaultHandler);
+		if(canvasConsumeTouch && !endsTouch && DidPressCanvas(tPos) && !alwaysExecDefaultHandler)
 			return;
 
 		// Also stores the hit target used below as the current target.
@@ -458,7 +460,8 @@ public class TouchController : MonoBehaviour
 	{
 		Vector3 tPos = Input.mousePosition;
 
-		if(canvasConsumeTouch && DidPressCanvas(tPos) && !alwaysExecDefaultHandler)
+		bool endsClick = Input.GetMouseButtonUp(btn) && (capturedTouchObjects[0] != null || touchSentToDefaultHandler);
+		if(canvasConsumeTouch && !endsClick && DidPressCanvas(tPos) && !alwaysExecDefaultHandler)
 			return;
 
 		bool isTouchClaimed = IsTouchClaimedAtPosition(tPos);
