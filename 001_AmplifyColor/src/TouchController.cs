@@ -85,6 +85,7 @@ public class TouchController : MonoBehaviour
 		// handled.
 		capturedTouchObjects = new GameObject[enableMultiTouch ? MAX_CONCURRENT_TOUCHES : 1];
 		Input.multiTouchEnabled = enableMultiTouch;
+		previousEnableMultiTouch = enableMultiTouch;
 
 		graphicRaycaster = FindObjectOfType<GraphicRaycaster>();
 
@@ -570,12 +571,9 @@ public class TouchController : MonoBehaviour
 			}
 			else // there was a captured object without a mouse press, meaning there is an open touch
 			{
-				// Touches are looked up by index here, so slots past the touch count stop the
-				// loop.
-				if (i >= Input.touchCount)
-					break;
-				Touch touch = Input.GetTouch(i);
-				data = BuildTouchData(touch.position, touch.deltaPosition, Time.deltaTime, touch.fingerId);
+				// Capture slots are finger ids, so the slot's finger is looked up among the touches.
+				Touch touch = Input.touches.FirstOrDefault(t => t.fingerId == i);
+				data = BuildTouchData(touch.position, touch.deltaPosition, Time.deltaTime, i);
 			}
 
 		    SendTouchEvent(capturedTouchObjects[i], capturedTouchObjects[i], onTouchEndMessage, data);
