@@ -37,6 +37,32 @@ public class ComponentTests : GameTest
     }
 
     [Fact]
+    public void ABubbleShownAtOnceDuringItsHideStaysShown()
+    {
+        SpeechBubble bubble = new GameObject("Bubble").AddComponent<SpeechBubble>();
+        CharacterInstructionUI ui = null;
+        Engine.Build(() =>
+        {
+            ui = new GameObject("Instruction").AddComponent<CharacterInstructionUI>();
+            ui.speechBubbleDisplay = new GameObject("Speech");
+            ui.characterClosedDisplay = new GameObject("Closed");
+            ui.characterOpenDisplay = new GameObject("Open");
+        });
+        bubble.Show(true);
+        ui.ShowSpeechBubble(true);
+        bubble.Hide();
+        ui.HideSpeechBubble();
+        Run(0.2f);
+        bubble.Show(true);
+        ui.ShowSpeechBubble(true);
+        Run(1.5f);
+        Assert.True(bubble.gameObject.activeSelf);
+        Assert.Equal(Vector3.one, bubble.transform.localScale);
+        Assert.True(ui.speechBubbleDisplay.activeSelf);
+        Assert.Equal(Vector3.one, ui.speechBubbleDisplay.transform.localScale);
+    }
+
+    [Fact]
     public void RotSpinsFromARandomAngleAtFortyFiveDegreesASecond()
     {
         Transform a = new GameObject("A").AddComponent<Rot>().transform, b = new GameObject("B").AddComponent<Rot>().transform;

@@ -69,6 +69,7 @@ public class CharacterInstructionUI : MonoBehaviour
 
         if (instant)
         {
+            iTween.Stop(speechBubbleDisplay);
             speechBubbleDisplay.transform.localScale = showScale;
 
             ShowSpeechBubbleComplete();
@@ -92,6 +93,7 @@ public class CharacterInstructionUI : MonoBehaviour
 
         if (instant)
         {
+            Utility.CancelAction(this, "HideSpeechBubbleAction");
             speechBubbleDisplay.transform.localScale = Vector3.zero;
 
             HideSpeechBubbleComplete();

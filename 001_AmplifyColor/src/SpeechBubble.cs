@@ -25,6 +25,7 @@ public class SpeechBubble : MonoBehaviour
         this.transform.localScale = Vector3.zero;
         if (instant)
         {
+            iTween.Stop(this.gameObject);
             this.transform.localScale = showScale;
             ShowSpeechBubbleComplete();
         }
