@@ -282,8 +282,6 @@ public class KeyGripMiniGameController : MiniGameController
 				massList.AddRange(backupList);
 
 				FillMassList(massCount, massList, min, max);
-
-				timeoutCounter++;
 			}
 		}
 	}

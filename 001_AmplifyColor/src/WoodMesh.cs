@@ -74,6 +74,12 @@ public class WoodMesh : MonoBehaviour
 			length = Mathf.Abs(rightLimit.position.x - leftLimit.position.x);
 	}
 
+	/** The mesh made in Awake is not destroyed with the object, so it is destroyed here.*/
+	public void OnDestroy()
+	{
+		Destroy(mesh);
+	}
+
 	public void Start()
 	{
 		MeshRenderer meshRend = GetComponent<MeshRenderer>();
