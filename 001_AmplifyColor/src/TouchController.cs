@@ -85,6 +85,7 @@ public class TouchController : MonoBehaviour
 		// handled.
 		capturedTouchObjects = new GameObject[enableMultiTouch ? MAX_CONCURRENT_TOUCHES : 1];
 		Input.multiTouchEnabled = enableMultiTouch;
+		previousEnableMultiTouch = enableMultiTouch;
 
 		graphicRaycaster = FindObjectOfType<GraphicRaycaster>();
 
@@ -277,8 +278,10 @@ public class TouchController : MonoBehaviour
 	{
 		Vector3 tPos = touch.position;
 
-		// UI elements take the touch first unless the default handler must always run.
-		if(canvasConsumeTouch && DidPressCanvas(tPos) && !alwaysExecDefaultHandler)
+		// UI elements take the touch first unless the default handler must always run; a touch that
+		// began on the world still ends there.
+		bool endsTouch = (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) && (capturedTouchObjects[touch.fingerId] != null || touchSentToDefaultHandler);
+		if(canvasConsumeTouch && !endsTouch && DidPressCanvas(tPos) && !alwaysExecDefaultHandler)
 			return;
 
 		// Also stores the hit target used below as the current target.
@@ -458,7 +461,8 @@ public class TouchController : MonoBehaviour
 	{
 		Vector3 tPos = Input.mousePosition;
 
-		if(canvasConsumeTouch && DidPressCanvas(tPos) && !alwaysExecDefaultHandler)
+		bool endsClick = Input.GetMouseButtonUp(btn) && (capturedTouchObjects[0] != null || touchSentToDefaultHandler);
+		if(canvasConsumeTouch && !endsClick && DidPressCanvas(tPos) && !alwaysExecDefaultHandler)
 			return;
 
 		bool isTouchClaimed = IsTouchClaimedAtPosition(tPos);
@@ -567,12 +571,9 @@ public class TouchController : MonoBehaviour
 			}
 			else // there was a captured object without a mouse press, meaning there is an open touch
 			{
-				// Touches are looked up by index here, so slots past the touch count stop the
-				// loop.
-				if (i >= Input.touchCount)
-					break;
-				Touch touch = Input.GetTouch(i);
-				data = BuildTouchData(touch.position, touch.deltaPosition, Time.deltaTime, touch.fingerId);
+				// Capture slots are finger ids, so the slot's finger is looked up among the touches.
+				Touch touch = Input.touches.FirstOrDefault(t => t.fingerId == i);
+				data = BuildTouchData(touch.position, touch.deltaPosition, Time.deltaTime, i);
 			}
 
 		    SendTouchEvent(capturedTouchObjects[i], capturedTouchObjects[i], onTouchEndMessage, data);
