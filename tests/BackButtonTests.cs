@@ -52,6 +52,24 @@ public class BackButtonTests : GameTest
     }
 
     [Fact]
+    public void DestroyingAnActionSkippedForItsKeyKeepsTheRegisteredOne()
+    {
+        GameObject[] buttons = new[] { "a", "b" }.Select(url =>
+        {
+            UIOpenUrlButton button = new GameObject(url).AddComponent<UIOpenUrlButton>();
+            button.url = url;
+            button.gameObject.AddComponent<UIButtonDeviceBackButtonAction>().key = "rate";
+            return button.gameObject;
+        }).ToArray();
+        Engine.Step(0.05f);
+        Object.Destroy(buttons[1]);
+        Engine.Step(0.05f);
+        DeviceBackButtonManager.DefaultBackActionKey = "rate";
+        Escape();
+        Assert.Equal("a", Engine.OpenedUrls.Single());
+    }
+
+    [Fact]
     public void KeysNoLongerRegisteredAreSkippedAndAFlushedStackLeavesTheDefault()
     {
         Register("menu", "popup", "shop", "title");

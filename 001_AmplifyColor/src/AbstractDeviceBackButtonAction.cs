@@ -21,8 +21,7 @@ public abstract class AbstractDeviceBackButtonAction : MonoBehaviour
 
     public virtual void OnDestroy()
     {
-        // Unregisters by this action's key, which removes whatever action holds that key, even if
-        // it is another one.
+        // Unregisters this action only; another action registered under the same key stays.
         DeviceBackButtonManager.UnregisterBackButtonAction(this);
     }
 }

@@ -265,7 +265,7 @@ public class DeviceBackButtonManager : MonoBehaviour
 
     protected void UnregisterBackButtonActionInternal(AbstractDeviceBackButtonAction action)
     {
-        if (actionDict.ContainsKey(action.key))
+        if (actionDict.ContainsKey(action.key) && actionDict[action.key] == action)
         {
             actionDict.Remove(action.key);
         }
