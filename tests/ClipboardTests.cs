@@ -211,6 +211,14 @@ public class ClipboardTests : GameTest
     }
 
     [Fact]
+    public void AnyTakesOneMissionOfATypeNotListedAndTheRestFillTheEmptySlots()
+    {
+        clipboard.toDoView.missionEntryOrderPriority = new[] { MissionType.Prop, MissionType.Any };
+        clipboard.Show();
+        Assert.Equal(new[] { "Collect 50 coins.", "Help the Key Grip.", "Jump over 3 obstacles." }, EntryTexts);
+    }
+
+    [Fact]
     public void AllDoneTurnsThePageToTheNextLevel()
     {
         RunAndShow(3);

@@ -280,8 +280,8 @@ public class MissionUIView : MonoBehaviour
   }
 
   /// <summary>
-  /// Places missions into the slots named by priority; Any takes missions whose type is in no
-  /// priority slot, and remaining empty slots are filled in list order.
+  /// Places missions into the slots named by priority; each Any takes the first mission whose type
+  /// is in no priority slot, and remaining empty slots are filled in list order.
   /// </summary>
   private Mission[] GetOrderedMissionList(List<Mission> missions, MissionType[] priority)
   {
@@ -302,6 +302,7 @@ public class MissionUIView : MonoBehaviour
             {
               orderedMissions[i] = missionsClone[j];
               missionsClone.RemoveAt(j);
+              break;
             }
           }
         }
