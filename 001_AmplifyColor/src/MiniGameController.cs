@@ -97,7 +97,11 @@ public abstract class MiniGameController : MonoBehaviour
         if (helpScreen != null) {
             helpScreen.gameObject.SetActive(false);
 
-            // help screen event handlers
+            // help screen event handlers, removed first so a repeat Init does not add them twice
+            helpScreen.PlayEvent -= PlayHint;
+            helpScreen.PauseEvent -= PauseHint;
+            helpScreen.ReplayEvent -= ResetHint;
+            helpScreen.CloseEvent -= CloseHint;
             helpScreen.PlayEvent += PlayHint;
             helpScreen.PauseEvent += PauseHint;
             helpScreen.ReplayEvent += ResetHint;
