@@ -336,6 +336,30 @@ public class MiniGameTests : GameTest
     }
 
     [Fact]
+    public void AfterAnotherGamesHintWasUnloadedTheBackButtonClosesTheShownGamesHint()
+    {
+        KeyGripScene.Register();
+        ExplosivesExpertScene scene = Miss(150, 5.1f);
+        scene.game.buyHintUi.OnBuyEventConfirmPressed();
+        Run(0.1f);
+        scene.game.helpScreen.OnSkipPressed();
+        Run(0.2f);
+        Go(50.5f, 9f);
+        RunnerScene.Current.controller.EnterMiniGame(MiniGameType.KeyGrip);
+        Run(0.2f);
+        KeyGripMiniGameController keyGrip = KeyGripScene.Current.game;
+        keyGrip.OnGoButtonPressed();
+        Run(6f);
+        ApplicationModel.RunnerGameModel.TotalCurrency = 100;
+        keyGrip.buyHintUi.OnBuyEventConfirmPressed();
+        Run(0.1f);
+        Input.PressKey(KeyCode.Escape);
+        Run(0.2f);
+        // The entry, the closed hint and the retry.
+        Assert.Equal(3, ApplicationModel.SaveData.mgAttempted[(int)MiniGameType.KeyGrip]);
+    }
+
+    [Fact]
     public void SkippingAPausedHintRetriesTheGameWithTimeRunning()
     {
         ExplosivesExpertScene scene = Miss(150, 5.1f);

@@ -111,6 +111,8 @@ public class HelpScreen : MonoBehaviour
         helpRT.Release();
 
         miniGameController.HintPlaybackCompleteEvent -= OnHintPlaybackComplete;
+
+        DeviceBackButtonManager.UnregisterBackButtonAction("help_screen");
     }
 
     public void SetTitleText(string text)
