@@ -180,6 +180,12 @@ public class ClipboardTests : GameTest
         Assert.False(clipboard.clipboardHideTouchArea.enabled);
         Run(1.2f);
         Assert.Equal(new[] { "hide", "hideComplete" }, events);
+        clipboard.Hide();
+        Assert.True(clipboard.IsTransitionComplete);
+        clipboard.Show();
+        Run(1.2f);
+        clipboard.Show(View.CV);
+        Assert.True(clipboard.IsTransitionComplete);
         clipboard.OnTermsButtonPressed();
         Assert.Equal("terms", events.Last());
     }

@@ -72,12 +72,12 @@ public class ClipboardUIView : MonoBehaviour {
 		if(!isShowing) {
             AnimationUtility.PlayAnimationUsingTriggerWithCallback(clipboardAnim, "show", "IntroAnimation", OnShowComplete, this);
 			AudioManager.Play("sfx_runner_ui_clipboard_appears");
+			// Stays false until OnShowComplete runs, so callers can wait out the intro through
+			// IsTransitionComplete.
+			isTransitionComplete = false;
 		}
         clipboardHideTouchArea.enabled = true;
         this.isShowing = true;
-		// Stays false until OnShowComplete runs, so callers can wait out the intro through
-		// IsTransitionComplete.
-		isTransitionComplete = false;
 
         SwitchToView(view, false);
 	}
@@ -101,16 +101,16 @@ public class ClipboardUIView : MonoBehaviour {
 	public void Hide() {
 
         // The hide sound, HideEvent and the disabled touch area happen even when already hidden;
-        // only the exit animation is skipped.
+        // only the exit animation and its transition are skipped.
         if(isShowing) {
             AnimationUtility.PlayAnimationUsingTriggerWithCallback(clipboardAnim, "hide", "ExitAnimation", OnHideComplete, this);
+            isTransitionComplete = false;
         }
 		AudioManager.Play("sfx_runner_ui_clipboard_down");
         clipboardHideTouchArea.enabled = false;
         this.isShowing = false;
 
 		HideEvent();
-		isTransitionComplete = false;
 	}
 
 	private void OnHideComplete() {
