@@ -109,9 +109,9 @@ public class MiniGameTests : GameTest
         Assert.Equal(122f, scene.rocket.Angle, 1);
         Assert.Equal(32f, scene.rocket.transform.localEulerAngles.z, 1);
         Assert.Equal(scene.rocket.transform.parent.position, new Vector3(0f, -3f, 0f));
-        Assert.Equal(Enumerable.Range(0, 13).Select(i => i == 8), Lit());
-        Drag(127f);
         Assert.True(Lit().All(lit => !lit));
+        Drag(121f);
+        Assert.Equal(Enumerable.Range(0, 13).Select(i => i == 8), Lit());
         Drag(200f);
         Assert.Equal(180f, scene.rocket.Angle, 1);
         Drag(-20f);

@@ -159,9 +159,9 @@ public class ExplosivesExpertMiniGameController : MiniGameController
 		float rocketAngleInTotalScaleSpace = (rocket.Angle / curriculumLevel.maxRocketAngle);
 
 		const float CIRCLE_RADIUS = 9;		
-		// Arc length of the highlight range on a radius-9 circle spanning maxAngle degrees; it is
-		// used to turn each point's highlight extent into scale space.
-		float highlightRangeArcLength = (2 * Mathf.PI * CIRCLE_RADIUS) * (curriculumLevel.maxAngle / (float)360.0);
+		// Arc length of the highlight range on a radius-9 circle spanning maxRocketAngle degrees; it
+		// is used to turn each point's highlight extent into scale space.
+		float highlightRangeArcLength = (2 * Mathf.PI * CIRCLE_RADIUS) * (curriculumLevel.maxRocketAngle / (float)360.0);
 		
 		int numOfPoints = protractorScalePoints.Count;
 		// Points are evenly spaced in scale space; with 19 points each step is 1/18.
