@@ -201,6 +201,8 @@ public class ClipboardTests : GameTest
         Run(1.7f);
         Assert.True(Striking(0));
         Assert.False(Striking(1));
+        clipboard.OnClipboardHidePressed();
+        Assert.True(clipboard.IsShowing);
         Run(1.55f);
         Assert.True(Striking(1));
         Run(3f);
@@ -209,7 +211,8 @@ public class ClipboardTests : GameTest
         Assert.False(clipboard.toDoView.pageChangeCamera.gameObject.activeSelf);
         // The next run caches the level as it stands: nothing is struck again.
         ApplicationModel.RunnerGameModel.CachedMissionLevel = missions.MissionLevel.Clone();
-        clipboard.Hide();
+        clipboard.OnClipboardHidePressed();
+        Assert.False(clipboard.IsShowing);
         Run(1.2f);
         clipboard.Show();
         Run(1.7f);

@@ -34,7 +34,8 @@ public class MissionUIView : MonoBehaviour
   private GameObject pageChangeCopy;
   private bool isAnimating = false;
   public float strikeThroughDelay = 0.5f;
-  public bool IsAnimating { get { return isAnimating; } }
+  // A strike stopped by hiding the page no longer counts.
+  public bool IsAnimating { get { return isAnimating && isActiveAndEnabled; } }
 
   public void Awake()
   {
@@ -168,6 +169,7 @@ public class MissionUIView : MonoBehaviour
 
   private void StrikeThroughAnimation(float delay)
   {
+    isAnimating = true;
     Utility.PerformAction(this, delay, () =>
     {
       // Runs after the delay, so entriesToComplete must not be cleared while a strike is waiting.
@@ -201,6 +203,7 @@ public class MissionUIView : MonoBehaviour
 
   private void OnAllStrikeThroughAnimationsComplete()
   {
+    isAnimating = false;
     if (missionManager.MissionLevel.IsComplete)
     {
       PageChange();
@@ -258,6 +261,7 @@ public class MissionUIView : MonoBehaviour
     Init(); // Update UI to show next mission level
     InitMissionEntries(); // Correctly update the check marks for ingame levels
 
+    isAnimating = true;
     pageChangeCamera.gameObject.SetActive(true);
     pageChangeCanvas.gameObject.SetActive(true);
     AnimationUtility.PlayAnimationUsingTriggerWithCallback(pageChangeAnimator, "pageChange", "PageTransition", OnPageChangeAnimationComplete, this, "Base Layer");
