@@ -155,10 +155,12 @@ public class HelpScreen : MonoBehaviour
         videoQuad.material.color = Color.white;
 
         // Playing again after completion goes through a replay first. Replay calls back into this
-        // method with the state already set to Ready, so the recursion stops after one step.
+        // method with the state already set to Ready, so the recursion stops after one step, and
+        // this call ends there, having played once.
         if (playbackState == HelpScreenPlaybackState.Complete)
         {
             OnReplayPressed();
+            return;
         }
 
         playbackState = HelpScreenPlaybackState.Playing;
