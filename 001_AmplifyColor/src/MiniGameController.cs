@@ -172,10 +172,9 @@ public abstract class MiniGameController : MonoBehaviour
 
         // Play via Direct Scene Load
         // Override on scene entry; Currently set in the inspector before entering scene from editor
-        if (SceneManager.PreviousScene == SceneManager.CurrentScene)
+        // Only a debug level that was set replaces the clamped saved level.
+        if (SceneManager.PreviousScene == SceneManager.CurrentScene && sceneLevelDebug != -1)
         {
-            // This can leave the index at -1 when no debug level was set, because it is assigned
-            // after the clamp.
             currentCurriculumLevelIndex = sceneLevelDebug;
             sceneLevelDebug = -1;
         }
