@@ -72,7 +72,7 @@ public class ScaleDisplay : MonoBehaviour
                 InstantiateEndScalePoint(dispMajorIncrementValue, scaleLine, scaleLineNormalisedPos);
             }
             // Add major point if applicable
-            else if (minorScalePointPrefab != null && Mathf.Approximately(dispMajorIncrementValue % majorPointIncrement, 0))
+            else if (majorScalePointPrefab != null && Mathf.Approximately(dispMajorIncrementValue % majorPointIncrement, 0))
             {
                 InstantiateMajorScalePoint(dispMajorIncrementValue, scaleLine, scaleLineNormalisedPos);
             }
@@ -202,5 +202,6 @@ public class ScaleDisplay : MonoBehaviour
         }
         
         scalePointInstances.Clear();
+        previousActivePointIndex = -1;
     }
 }
