@@ -180,6 +180,12 @@ public class ClipboardTests : GameTest
         Assert.False(clipboard.clipboardHideTouchArea.enabled);
         Run(1.2f);
         Assert.Equal(new[] { "hide", "hideComplete" }, events);
+        clipboard.Hide();
+        Assert.True(clipboard.IsTransitionComplete);
+        clipboard.Show();
+        Run(1.2f);
+        clipboard.Show(View.CV);
+        Assert.True(clipboard.IsTransitionComplete);
         clipboard.OnTermsButtonPressed();
         Assert.Equal("terms", events.Last());
     }
@@ -195,6 +201,8 @@ public class ClipboardTests : GameTest
         Run(1.7f);
         Assert.True(Striking(0));
         Assert.False(Striking(1));
+        clipboard.OnClipboardHidePressed();
+        Assert.True(clipboard.IsShowing);
         Run(1.55f);
         Assert.True(Striking(1));
         Run(3f);
@@ -203,11 +211,20 @@ public class ClipboardTests : GameTest
         Assert.False(clipboard.toDoView.pageChangeCamera.gameObject.activeSelf);
         // The next run caches the level as it stands: nothing is struck again.
         ApplicationModel.RunnerGameModel.CachedMissionLevel = missions.MissionLevel.Clone();
-        clipboard.Hide();
+        clipboard.OnClipboardHidePressed();
+        Assert.False(clipboard.IsShowing);
         Run(1.2f);
         clipboard.Show();
         Run(1.7f);
         Assert.False(Striking(0));
+    }
+
+    [Fact]
+    public void AnyTakesOneMissionOfATypeNotListedAndTheRestFillTheEmptySlots()
+    {
+        clipboard.toDoView.missionEntryOrderPriority = new[] { MissionType.Prop, MissionType.Any };
+        clipboard.Show();
+        Assert.Equal(new[] { "Collect 50 coins.", "Help the Key Grip.", "Jump over 3 obstacles." }, EntryTexts);
     }
 
     [Fact]

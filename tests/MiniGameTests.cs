@@ -109,9 +109,9 @@ public class MiniGameTests : GameTest
         Assert.Equal(122f, scene.rocket.Angle, 1);
         Assert.Equal(32f, scene.rocket.transform.localEulerAngles.z, 1);
         Assert.Equal(scene.rocket.transform.parent.position, new Vector3(0f, -3f, 0f));
-        Assert.Equal(Enumerable.Range(0, 13).Select(i => i == 8), Lit());
-        Drag(127f);
         Assert.True(Lit().All(lit => !lit));
+        Drag(121f);
+        Assert.Equal(Enumerable.Range(0, 13).Select(i => i == 8), Lit());
         Drag(200f);
         Assert.Equal(180f, scene.rocket.Angle, 1);
         Drag(-20f);
@@ -333,6 +333,30 @@ public class MiniGameTests : GameTest
         Assert.True(ApplicationModel.RunnerGameModel.lastMiniGameSuccess);
         Assert.Equal("RunnerScene", Scenes.GetActiveScene().name);
         Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AfterAnotherGamesHintWasUnloadedTheBackButtonClosesTheShownGamesHint()
+    {
+        KeyGripScene.Register();
+        ExplosivesExpertScene scene = Miss(150, 5.1f);
+        scene.game.buyHintUi.OnBuyEventConfirmPressed();
+        Run(0.1f);
+        scene.game.helpScreen.OnSkipPressed();
+        Run(0.2f);
+        Go(50.5f, 9f);
+        RunnerScene.Current.controller.EnterMiniGame(MiniGameType.KeyGrip);
+        Run(0.2f);
+        KeyGripMiniGameController keyGrip = KeyGripScene.Current.game;
+        keyGrip.OnGoButtonPressed();
+        Run(6f);
+        ApplicationModel.RunnerGameModel.TotalCurrency = 100;
+        keyGrip.buyHintUi.OnBuyEventConfirmPressed();
+        Run(0.1f);
+        Input.PressKey(KeyCode.Escape);
+        Run(0.2f);
+        // The entry, the closed hint and the retry.
+        Assert.Equal(3, ApplicationModel.SaveData.mgAttempted[(int)MiniGameType.KeyGrip]);
     }
 
     [Fact]

@@ -97,7 +97,11 @@ public abstract class MiniGameController : MonoBehaviour
         if (helpScreen != null) {
             helpScreen.gameObject.SetActive(false);
 
-            // help screen event handlers
+            // help screen event handlers, removed first so a repeat Init does not add them twice
+            helpScreen.PlayEvent -= PlayHint;
+            helpScreen.PauseEvent -= PauseHint;
+            helpScreen.ReplayEvent -= ResetHint;
+            helpScreen.CloseEvent -= CloseHint;
             helpScreen.PlayEvent += PlayHint;
             helpScreen.PauseEvent += PauseHint;
             helpScreen.ReplayEvent += ResetHint;
@@ -168,10 +172,9 @@ public abstract class MiniGameController : MonoBehaviour
 
         // Play via Direct Scene Load
         // Override on scene entry; Currently set in the inspector before entering scene from editor
-        if (SceneManager.PreviousScene == SceneManager.CurrentScene)
+        // Only a debug level that was set replaces the clamped saved level.
+        if (SceneManager.PreviousScene == SceneManager.CurrentScene && sceneLevelDebug != -1)
         {
-            // This can leave the index at -1 when no debug level was set, because it is assigned
-            // after the clamp.
             currentCurriculumLevelIndex = sceneLevelDebug;
             sceneLevelDebug = -1;
         }

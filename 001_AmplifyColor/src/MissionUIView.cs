@@ -34,7 +34,8 @@ public class MissionUIView : MonoBehaviour
   private GameObject pageChangeCopy;
   private bool isAnimating = false;
   public float strikeThroughDelay = 0.5f;
-  public bool IsAnimating { get { return isAnimating; } }
+  // A strike stopped by hiding the page no longer counts.
+  public bool IsAnimating { get { return isAnimating && isActiveAndEnabled; } }
 
   public void Awake()
   {
@@ -168,6 +169,7 @@ public class MissionUIView : MonoBehaviour
 
   private void StrikeThroughAnimation(float delay)
   {
+    isAnimating = true;
     Utility.PerformAction(this, delay, () =>
     {
       // Runs after the delay, so entriesToComplete must not be cleared while a strike is waiting.
@@ -201,6 +203,7 @@ public class MissionUIView : MonoBehaviour
 
   private void OnAllStrikeThroughAnimationsComplete()
   {
+    isAnimating = false;
     if (missionManager.MissionLevel.IsComplete)
     {
       PageChange();
@@ -258,6 +261,7 @@ public class MissionUIView : MonoBehaviour
     Init(); // Update UI to show next mission level
     InitMissionEntries(); // Correctly update the check marks for ingame levels
 
+    isAnimating = true;
     pageChangeCamera.gameObject.SetActive(true);
     pageChangeCanvas.gameObject.SetActive(true);
     AnimationUtility.PlayAnimationUsingTriggerWithCallback(pageChangeAnimator, "pageChange", "PageTransition", OnPageChangeAnimationComplete, this, "Base Layer");
@@ -280,8 +284,8 @@ public class MissionUIView : MonoBehaviour
   }
 
   /// <summary>
-  /// Places missions into the slots named by priority; Any takes missions whose type is in no
-  /// priority slot, and remaining empty slots are filled in list order.
+  /// Places missions into the slots named by priority; each Any takes the first mission whose type
+  /// is in no priority slot, and remaining empty slots are filled in list order.
   /// </summary>
   private Mission[] GetOrderedMissionList(List<Mission> missions, MissionType[] priority)
   {
@@ -302,6 +306,7 @@ public class MissionUIView : MonoBehaviour
             {
               orderedMissions[i] = missionsClone[j];
               missionsClone.RemoveAt(j);
+              break;
             }
           }
         }
