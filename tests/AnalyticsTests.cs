@@ -55,10 +55,10 @@ public class AnalyticsTests : GameTest
         scene.game.helpScreen.OnSkipPressed();
         Run(0.2f);
         MiniGameTests.Go(50.5f, 9f);
-        // The replay counts an attempt, not a replay; the retry counts another.
+        // The replay counts an attempt and a replay; the retry counts another attempt.
         Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1,totalAttempted=1 miniGameType=ExplosivesExpert,curriculumLevel=1,totalAttempted=3", Values("miniGameAttempted"));
         Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1,totalFailed=1", Values("miniGameFailed"));
-        Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1,totalReplayed=0", Values("miniGameReplayed"));
+        Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1,totalReplayed=1", Values("miniGameReplayed"));
         Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1,totalCompleted=1", Values("miniGameCompleted"));
         Assert.Equal("miniGameType=ExplosivesExpert,curriculumLevel=1", Values("highestCurriculumLevelCompleted"));
     }

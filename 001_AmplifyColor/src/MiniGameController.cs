@@ -486,12 +486,11 @@ public abstract class MiniGameController : MonoBehaviour
     {
         // Replaying counts as 1 extra attempt
         ApplicationModel.SaveData.mgAttempted [(int)miniGameType]++;
+        ApplicationModel.SaveData.mgReplayed [(int)miniGameType]++;
 
         Dictionary<string, object> dict = new Dictionary<string, object>();
         dict.Add("miniGameType", miniGameType.ToString());
         dict.Add("curriculumLevel", (currentCurriculumLevelIndex + 1));
-        // mgReplayed is reported here but this method never increments it; only mgAttempted is
-        // incremented.
         dict.Add("totalReplayed", ApplicationModel.SaveData.mgReplayed [(int)miniGameType]);
         Analytics.CustomEvent("miniGameReplayed", dict);
     }
