@@ -29,10 +29,10 @@ public class RunnerScene
     public GameObject shadowProjector;
     static GameObject prefabs;
 
-    /// <summary>Registers the builder under "RunnerScene"; the missions default to the shipped levels.</summary>
-    public static void Register(MissionLevelCollection missionLevels = null)
+    /// <summary>Registers the builder under "RunnerScene"; the missions default to the shipped levels; setup changes the inspector's values.</summary>
+    public static void Register(MissionLevelCollection missionLevels = null, Action<RunnerScene> setup = null)
     {
-        Engine.Scenes["RunnerScene"] = () => Current = new RunnerScene(missionLevels ?? Resources.Load<MissionLevelCollection>("MissionLevelCollection"));
+        Engine.Scenes["RunnerScene"] = () => (setup ?? (s => { }))(Current = new RunnerScene(missionLevels ?? Resources.Load<MissionLevelCollection>("MissionLevelCollection")));
     }
 
     public static MissionLevelCollection Levels(params Mission[][] levels)

@@ -8,18 +8,18 @@ using Scenes = UnityEngine.SceneManagement.SceneManager;
 
 public class RunnerTests : GameTest
 {
-    static RunnerScene Load(MissionLevelCollection levels = null)
+    static RunnerScene Load(MissionLevelCollection levels = null, System.Action<RunnerScene> setup = null)
     {
-        RunnerScene.Register(levels ?? RunnerScene.Levels(new[] { new Mission { type = MissionType.Coins, value = 50 }, new Mission { type = MissionType.Distance, value = 500 }, new Mission { type = MissionType.Prop, value = 1, propType = PropType.CowboyHat } }));
+        RunnerScene.Register(levels ?? RunnerScene.Levels(new[] { new Mission { type = MissionType.Coins, value = 50 }, new Mission { type = MissionType.Distance, value = 500 }, new Mission { type = MissionType.Prop, value = 1, propType = PropType.CowboyHat } }), setup);
         Scenes.LoadScene("RunnerScene");
         Run(0.1f);
         return RunnerScene.Current;
     }
 
-    static RunnerScene StartRun(int savedCoins = 0, MissionLevelCollection levels = null)
+    static RunnerScene StartRun(int savedCoins = 0, MissionLevelCollection levels = null, System.Action<RunnerScene> setup = null)
     {
         ApplicationModel.SaveData.currency = savedCoins;
-        RunnerScene scene = Load(levels);
+        RunnerScene scene = Load(levels, setup);
         scene.clipboard.OnClipboardHidePressed();
         Run(0.6f);
         return scene;
@@ -376,6 +376,34 @@ public class RunnerTests : GameTest
         MiniGameTrigger crewMember = scene.track.GetComponentInChildren<MiniGameTrigger>();
         Assert.True(crewMember.IsEnabled);
         Assert.False(crewMember.arrowAnimator.gameObject.activeSelf);
+    }
+
+    static string Segments(RunnerScene scene)
+    {
+        return string.Join(",", scene.track.GetComponentsInChildren<AbstractSegment>().OrderBy(s => s.transform.position.z)
+            .Select(s => s.name.Replace("(Clone)", "") + Mathf.Round(s.transform.position.z)));
+    }
+
+    [Fact]
+    public void WithEveryPoolOfTheTierInUseTheTrackWaitsForARecycledSegment()
+    {
+        RunnerScene scene = StartRun(0, null, s => s.track.poolSize = 1);
+        Assert.Equal("Start0,Easy30", Segments(scene));
+        RunTo(scene, 150f);
+        Assert.Equal("Hard120", Segments(scene));
+        Assert.True(scene.character.IsRunning);
+    }
+
+    [Fact]
+    public void AMiniGameDueWhileEveryMiniGameSegmentIsOnTheTrackIsSkippedInsteadOfFreezing()
+    {
+        RunnerScene scene = StartRun(0, null, s =>
+        {
+            s.track.nextMiniGameRangeMin = s.track.nextMiniGameRangeMax = 1;
+            s.track.miniGameSegmentPrefabs = s.track.miniGameSegmentPrefabs.Take(1).ToArray();
+        });
+        RunTo(scene, 30f);
+        Assert.Equal("Start0,MiniGameKeyGrip30,Easy60,Easy90", Segments(scene));
     }
 
     [Fact]

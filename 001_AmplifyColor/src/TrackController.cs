@@ -164,6 +164,7 @@ public class TrackController : MonoBehaviour
         //Make sure the track queue is clear before spawning the new track.
         activeSegmentsQueue.Clear();
         frontOfQueue = null;
+        lastSpawnedSegment = null;
 
         // A continued run keeps the mini-game countdown, so mini-games are not pushed further
         // away.
@@ -219,7 +220,16 @@ public class TrackController : MonoBehaviour
         while (lastSpawnedSegment.endTransform.position.z - spawnBeforeCameraFrustumLength <=
                (mainCamera.transform.position.z + mainCamera.farClipPlane))
         {
+            AbstractSegment previousSegment = lastSpawnedSegment;
             SpawnNextSegment();
+
+            // Every pool of the tier is in use: nothing was placed, so the attempt does not count
+            // towards the next mini-game and the spawn is tried again next frame.
+            if (lastSpawnedSegment == previousSegment)
+            {
+                nextMiniGameCountdown++;
+                break;
+            }
         }
     }
 
@@ -282,7 +292,12 @@ public class TrackController : MonoBehaviour
                 .segmentPrefab;
         }
 
-        //Make sure the selected map isn't being used
+        //Make sure the selected map isn't being used; with every one on the track, none is spawned
+        if (miniGameSegmentInstances.TrueForAll(m => m.segmentPrefab.gameObject.activeInHierarchy))
+        {
+            return;
+        }
+
         while (segment.gameObject.activeInHierarchy)
         {
             segment = miniGameSegmentInstances[UnityEngine.Random.Range(0, miniGameSegmentInstances.Count)]
