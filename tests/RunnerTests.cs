@@ -407,6 +407,15 @@ public class RunnerTests : GameTest
     }
 
     [Fact]
+    public void WithoutAContinueSegmentAContinuedRunsTrackStartsWhereTheContinueAsks()
+    {
+        RunnerScene scene = Crash(StartRun(600, null, s => s.track.continueSegmentPrefab = null));
+        Run(1.2f);
+        scene.continueView.OnContinueConfirm();
+        Assert.StartsWith("Easy" + Mathf.Round(scene.cameraRig.thirdPersonTransform.position.z) + ",", Segments(scene));
+    }
+
+    [Fact]
     public void TheCrewMembersArrowShowsForAnUnfinishedMiniGameMissionOfItsTypeOnly()
     {
         RunnerScene scene = StartRun(0, RunnerScene.Levels(new[] { new Mission { type = MissionType.MiniGame, value = 1, miniGameType = MiniGameType.StuntWoman } }));

@@ -165,6 +165,7 @@ public class TrackController : MonoBehaviour
         activeSegmentsQueue.Clear();
         frontOfQueue = null;
         lastSpawnedSegment = null;
+        resetZPosition = zPosition;
 
         // A continued run keeps the mini-game countdown, so mini-games are not pushed further
         // away.
@@ -209,8 +210,8 @@ public class TrackController : MonoBehaviour
 
     private void SpawnSegmentsToFill()
     {
-        // If no segment exists yet, the first one is placed at the origin so the loop below has an
-        // end transform to measure from.
+        // If no segment exists yet, the first one is placed at the z position of the last Reset so
+        // the loop below has an end transform to measure from.
         if (lastSpawnedSegment == null)
         {
             SpawnNextSegment();
@@ -358,7 +359,7 @@ public class TrackController : MonoBehaviour
         }
         else
         {
-            segment.transform.position = Vector3.zero;
+            segment.transform.position = Vector3.forward * resetZPosition;
         }
 
         //Update tile UV if they are shifted between segments
@@ -474,6 +475,7 @@ public class TrackController : MonoBehaviour
 
     // self cache variables
     private AbstractSegment lastSpawnedSegment;
+    private float resetZPosition;
 
     public int DEBUGTestSegmentIndex = -1;
 
