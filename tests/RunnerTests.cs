@@ -121,6 +121,8 @@ public class RunnerTests : GameTest
         Run(0.3f);
         Assert.Equal(0f, scene.character.transform.position.x);
 
+        // A duck ended by a jump: its timer must not end the duck the fast fall lands in.
+        Swipe(0f, -100f);
         Swipe(0f, 100f);
         Run(0.2f);
         Assert.True(scene.character.transform.position.y > 1f);
@@ -129,10 +131,26 @@ public class RunnerTests : GameTest
         Assert.Equal(0.1f, scene.character.transform.position.y, 3);
         BoxCollider body = scene.character.GetComponent<BoxCollider>();
         Assert.Equal(1f, body.size.y);
-        Run(1f);
+        Run(0.7f);
+        Assert.Equal(1f, body.size.y);
+        Run(0.3f);
         Assert.Equal(2f, body.size.y);
         Swipe(0f, -100f);
         Assert.Equal(1f, body.size.y);
+    }
+
+    [Fact]
+    public void AJumpLandsOnAFloorAtHeightZero()
+    {
+        RunnerScene scene = StartRun();
+        foreach (Segment segment in scene.track.GetComponentsInChildren<Segment>(true))
+        {
+            segment.floorTransform.localPosition = new Vector3(0f, -0.5f, 15f);
+        }
+        Run(0.2f);
+        Swipe(0f, 100f);
+        Run(2f);
+        Assert.False(scene.character.isJumping);
     }
 
     [Fact]
@@ -246,6 +264,33 @@ public class RunnerTests : GameTest
         Assert.True(scene.character.IsRunning);
         Assert.Equal(0f, scene.character.transform.position.x);
         Assert.False(scene.continueView.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void AMidAirCrashIsOneImpactTakingOneScreenshot()
+    {
+        RunnerScene scene = StartRun();
+        RunTo(scene, 20f);
+        Swipe(-100f, 0f);
+        RunTo(scene, 40f);
+        Swipe(0f, 100f);
+        RunTo(scene, 100f);
+        Run(0.5f);
+        Assert.False(scene.character.IsRunning);
+        Assert.Single(Engine.Renders);
+    }
+
+    [Fact]
+    public void AStumbleBeforeTheFirstSpeedUpGetsBackToTheTierSpeed()
+    {
+        RunnerScene scene = StartRun(0, null, s => s.character.forwardSpeedIncreaseTimes = new[] { 20f, 20f });
+        Swipe(100f, 0f);
+        RunTo(scene, 43f);
+        Swipe(-100f, 0f);
+        Run(0.5f);
+        Assert.True(scene.character.Velocity.z < 10f);
+        Run(2f);
+        Assert.Equal(10f, scene.character.Velocity.z);
     }
 
     [Fact]

@@ -19,8 +19,8 @@ public class RunnerCharacterController : MonoBehaviour
     [HideInInspector]
     public AnimationEventRelay collideAnimMidPointEvent;
 
-    private float targetForwardSpeed = 1f, speedModifier = 1f;
-    private int forwardSpeedIndex = 0, prevForwardSpeedIndex = 0;
+    private float targetForwardSpeed = 1f, speedModifier = 1f, rampFromSpeed;
+    private int forwardSpeedIndex = 0;
     public Vector3 velocity = Vector3.zero;
     private CharacterMovementState movementState;
     private float directionBlend;
@@ -212,11 +212,11 @@ public class RunnerCharacterController : MonoBehaviour
             }
             else
             {
-                // Ramps toward the target by a fixed fraction of the gap between the new and
-                // previous tier speeds, so a tier change takes about speedChangeOverTime seconds.
+                // Ramps toward the target by a fixed fraction of the gap between the target and
+                // the speed when it was set, so a change takes about speedChangeOverTime seconds.
                 // For example, tiers 10 to 14 over 10 s add 0.4 per second. When slowed, the
                 // divisor is 1 and the change lands in about a second.
-                velocity.z += (targetForwardSpeed - forwardSpeeds[prevForwardSpeedIndex]) * (Time.deltaTime / (isSlowDown ? 1f : speedChangeOverTime));
+                velocity.z += (targetForwardSpeed - rampFromSpeed) * (Time.deltaTime / (isSlowDown ? 1f : speedChangeOverTime));
             }
         }
 
@@ -256,7 +256,8 @@ public class RunnerCharacterController : MonoBehaviour
         // it fires only after the body has actually reached the floor.
         if (IsState(CharacterMovementState.Jumping) && newPos.y < rayHitPoint.y)
         {
-            if (transform.position.y < rayHitPoint.y)
+            // At the floor, not only below it: the body never goes below height 0.
+            if (transform.position.y <= rayHitPoint.y)
                 OnJumpComplete();
         }
 
@@ -554,14 +555,15 @@ public class RunnerCharacterController : MonoBehaviour
 
             SetDuckColliderShape();
 
-            // The duck ends by timer after duckTime. A jump ends it early through OnDuckComplete.
-            // The timer still fires later and clears the state again.
-            Utility.PerformAction(this, duckTime, delegate { OnDuckComplete(); });
+            // The duck ends by timer after duckTime. A jump ends it early through OnDuckComplete,
+            // which cancels the timer, so it cannot end a later duck.
+            Utility.PerformAction(this, duckTime, delegate { OnDuckComplete(); }, "duck");
         }
     }
 
     private void OnDuckComplete()
     {
+        Utility.CancelAction(this, "duck");
         UnsetState(CharacterMovementState.Ducking);
         SetRunningColliderShape();
 
@@ -594,8 +596,9 @@ public class RunnerCharacterController : MonoBehaviour
         AudioManager.Play("sfx_runner_stumble");
         // A stumble runs at slowDownModifier of the current tier for one second, then goes back to
         // the tier speed at that moment. A tier change in between is picked up by that restore.
+        rampFromSpeed = velocity.z;
         targetForwardSpeed = forwardSpeeds[forwardSpeedIndex] * slowDownModifier;
-        Utility.PerformAction(this, 1, delegate { targetForwardSpeed = forwardSpeeds[forwardSpeedIndex]; });
+        Utility.PerformAction(this, 1, delegate { rampFromSpeed = velocity.z; targetForwardSpeed = forwardSpeeds[forwardSpeedIndex]; });
         StumbleEvent();
     }
 
@@ -621,8 +624,6 @@ public class RunnerCharacterController : MonoBehaviour
             animator.SetTrigger("jumpSplat");
 
             Debug.Log("Collided with " + other.gameObject.name + other.gameObject.tag);
-
-            CollisionImpactEvent();
         }
         else
         {
@@ -748,9 +749,8 @@ public class RunnerCharacterController : MonoBehaviour
             fsiTimer -= Time.deltaTime;
             if (fsiTimer <= 0f)
             {
-                // prevForwardSpeedIndex is kept so Update can ramp by the gap between the old tier
-                // and the new one.
-                prevForwardSpeedIndex = forwardSpeedIndex;
+                // The speed now is kept so Update can ramp by the gap between it and the new tier.
+                rampFromSpeed = velocity.z;
 
                 ++forwardSpeedIndex;
                 if (forwardSpeedIndex >= forwardSpeeds.Length)
