@@ -325,6 +325,35 @@ public class RunnerTests : GameTest
     }
 
     [Fact]
+    public void PropsAreSavedOnceWhenAContinuedRunCrashesAgain()
+    {
+        RunnerScene scene = StartRun(600);
+        scene.controller.OnPropCollected(PropType.CowboyHat, FilmEffectType.Western);
+        Crash(scene);
+        Run(1.2f);
+        Assert.Equal(1, SaveManager.Load<SaveData>().propsCollectedCount);
+        scene.continueView.OnContinueConfirm();
+        RunTo(scene, 200f);
+        Run(1.2f);
+        Assert.Equal(1, SaveManager.Load<SaveData>().propsCollectedCount);
+    }
+
+    [Fact]
+    public void ATrackedRotationTurnsThePivotOffsetByItsAngle()
+    {
+        Transform target = new GameObject("Target").transform, pivot = new GameObject("Pivot").transform;
+        target.position = new Vector3(5f, 0f, 0f);
+        target.rotation = Quaternion.Euler(0f, 0f, 90f);
+        pivot.position = Vector3.right;
+        TrackActiveTransform tracker = new GameObject("Tracker").AddComponent<TrackActiveTransform>();
+        tracker.targetTransforms = new[] { target };
+        tracker.trackRotationPivotTransform = pivot;
+        Engine.Step(0.05f);
+        Assert.Equal(5f, tracker.transform.position.x, 3);
+        Assert.Equal(-1f, tracker.transform.position.y, 3);
+    }
+
+    [Fact]
     public void TheBackButtonPausesTheRunAndHidingTheClipboardCountsDownAndResumes()
     {
         RunnerScene scene = StartRun();

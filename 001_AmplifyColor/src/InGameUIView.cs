@@ -48,6 +48,7 @@ public class InGameUIView : MonoBehaviour
   public void Init()
   {
     coinsCurrentText.text = gameModel.Currency.ToString();
+    distanceText.text = ((int) gameModel.Distance).ToString() + " m";
     // Seeds the last-drawn value so Update skips redrawing until the whole-metre distance changes.
     prevDistanceVal = (int) gameModel.Distance;   
     pauseButtonToggle.SetFull(false);

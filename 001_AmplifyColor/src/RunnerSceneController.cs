@@ -504,6 +504,8 @@ public class RunnerSceneController : SceneController
 		
 		saveData.currency = runnerGameModel.TotalCurrency;
 		saveData.propsCollectedCount += runnerGameModel.FilmPropCount;
+		// Cleared once saved, so a continued run's next crash adds only the props found since.
+		runnerGameModel.FilmPropCount = 0;
 		saveData.Save();
 	}
 	

@@ -92,7 +92,7 @@ public class TrackActiveTransform : MonoBehaviour {
 						
 					cachedTransform.rotation = Quaternion.Euler(euler);
 					
-					var rotatedOffset = Quaternion.AngleAxis(cachedTransform.rotation.z, Vector3.forward) * rotationPivotPositionOffset;
+					var rotatedOffset = Quaternion.AngleAxis(cachedTransform.rotation.eulerAngles.z, Vector3.forward) * rotationPivotPositionOffset;
 					
 					// This position leaves out positionOffsetLocal.
 					cachedTransform.position = transformToTrack.position + positionOffset - rotatedOffset;

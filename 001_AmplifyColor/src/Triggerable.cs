@@ -27,7 +27,7 @@ public abstract class Triggerable : MonoBehaviour {
 
     public virtual void OnTriggerEnter (Collider other) {
         // Bit test on the mask; for example, layer 8 checks bit 1<<8 = 256.
-        if((triggeredByLayerMask.value & 1 << other.gameObject.layer) > 0) {
+        if((triggeredByLayerMask.value & 1 << other.gameObject.layer) != 0) {
             Triggered();
 
             // Disabling the collider ends further entries; OnSpawned re-enables it in
