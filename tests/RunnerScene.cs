@@ -231,7 +231,8 @@ public class RunnerScene
         Engine.ExecutionOrder[typeof(MiniGameTriggerSpawner)] = -1;
 
         track = Add<TrackController>(root, "Track");
-        track.poolSize = 3;
+        // Enough of each segment for the whole view, 50 behind to 70 ahead of the camera: no tier waits for a recycled one.
+        track.poolSize = 5;
         track.nextMiniGameRangeMin = track.nextMiniGameRangeMax = 5;
         track.startSegmentPrefab = SegmentPrefab("Start", go =>
         {
