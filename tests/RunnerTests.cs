@@ -8,18 +8,18 @@ using Scenes = UnityEngine.SceneManagement.SceneManager;
 
 public class RunnerTests : GameTest
 {
-    static RunnerScene Load(MissionLevelCollection levels = null)
+    static RunnerScene Load(MissionLevelCollection levels = null, System.Action<RunnerScene> setup = null)
     {
-        RunnerScene.Register(levels ?? RunnerScene.Levels(new[] { new Mission { type = MissionType.Coins, value = 50 }, new Mission { type = MissionType.Distance, value = 500 }, new Mission { type = MissionType.Prop, value = 1, propType = PropType.CowboyHat } }));
+        RunnerScene.Register(levels ?? RunnerScene.Levels(new[] { new Mission { type = MissionType.Coins, value = 50 }, new Mission { type = MissionType.Distance, value = 500 }, new Mission { type = MissionType.Prop, value = 1, propType = PropType.CowboyHat } }), setup);
         Scenes.LoadScene("RunnerScene");
         Run(0.1f);
         return RunnerScene.Current;
     }
 
-    static RunnerScene StartRun(int savedCoins = 0, MissionLevelCollection levels = null)
+    static RunnerScene StartRun(int savedCoins = 0, MissionLevelCollection levels = null, System.Action<RunnerScene> setup = null)
     {
         ApplicationModel.SaveData.currency = savedCoins;
-        RunnerScene scene = Load(levels);
+        RunnerScene scene = Load(levels, setup);
         scene.clipboard.OnClipboardHidePressed();
         Run(0.6f);
         return scene;
@@ -121,6 +121,8 @@ public class RunnerTests : GameTest
         Run(0.3f);
         Assert.Equal(0f, scene.character.transform.position.x);
 
+        // A duck ended by a jump: its timer must not end the duck the fast fall lands in.
+        Swipe(0f, -100f);
         Swipe(0f, 100f);
         Run(0.2f);
         Assert.True(scene.character.transform.position.y > 1f);
@@ -129,10 +131,26 @@ public class RunnerTests : GameTest
         Assert.Equal(0.1f, scene.character.transform.position.y, 3);
         BoxCollider body = scene.character.GetComponent<BoxCollider>();
         Assert.Equal(1f, body.size.y);
-        Run(1f);
+        Run(0.7f);
+        Assert.Equal(1f, body.size.y);
+        Run(0.3f);
         Assert.Equal(2f, body.size.y);
         Swipe(0f, -100f);
         Assert.Equal(1f, body.size.y);
+    }
+
+    [Fact]
+    public void AJumpLandsOnAFloorAtHeightZero()
+    {
+        RunnerScene scene = StartRun();
+        foreach (Segment segment in scene.track.GetComponentsInChildren<Segment>(true))
+        {
+            segment.floorTransform.localPosition = new Vector3(0f, -0.5f, 15f);
+        }
+        Run(0.2f);
+        Swipe(0f, 100f);
+        Run(2f);
+        Assert.False(scene.character.isJumping);
     }
 
     [Fact]
@@ -249,6 +267,33 @@ public class RunnerTests : GameTest
     }
 
     [Fact]
+    public void AMidAirCrashIsOneImpactTakingOneScreenshot()
+    {
+        RunnerScene scene = StartRun();
+        RunTo(scene, 20f);
+        Swipe(-100f, 0f);
+        RunTo(scene, 40f);
+        Swipe(0f, 100f);
+        RunTo(scene, 100f);
+        Run(0.5f);
+        Assert.False(scene.character.IsRunning);
+        Assert.Single(Engine.Renders);
+    }
+
+    [Fact]
+    public void AStumbleBeforeTheFirstSpeedUpGetsBackToTheTierSpeed()
+    {
+        RunnerScene scene = StartRun(0, null, s => s.character.forwardSpeedIncreaseTimes = new[] { 20f, 20f });
+        Swipe(100f, 0f);
+        RunTo(scene, 43f);
+        Swipe(-100f, 0f);
+        Run(0.5f);
+        Assert.True(scene.character.Velocity.z < 10f);
+        Run(2f);
+        Assert.Equal(10f, scene.character.Velocity.z);
+    }
+
+    [Fact]
     public void AContinueCostsMoreEachTimeAndDecliningEndsTheRunAndReArmsTheTrack()
     {
         RunnerScene scene = Crash(StartRun(600));
@@ -277,6 +322,35 @@ public class RunnerTests : GameTest
         Assert.Equal(0, ApplicationModel.RunnerGameModel.continueCount);
         Assert.Equal(5, scene.track.GetComponentsInChildren<ScoreCollectable>().Length);
         Assert.True(scene.track.GetComponentInChildren<CoinMagnetDisableTrigger>().IsEnabled);
+    }
+
+    [Fact]
+    public void PropsAreSavedOnceWhenAContinuedRunCrashesAgain()
+    {
+        RunnerScene scene = StartRun(600);
+        scene.controller.OnPropCollected(PropType.CowboyHat, FilmEffectType.Western);
+        Crash(scene);
+        Run(1.2f);
+        Assert.Equal(1, SaveManager.Load<SaveData>().propsCollectedCount);
+        scene.continueView.OnContinueConfirm();
+        RunTo(scene, 200f);
+        Run(1.2f);
+        Assert.Equal(1, SaveManager.Load<SaveData>().propsCollectedCount);
+    }
+
+    [Fact]
+    public void ATrackedRotationTurnsThePivotOffsetByItsAngle()
+    {
+        Transform target = new GameObject("Target").transform, pivot = new GameObject("Pivot").transform;
+        target.position = new Vector3(5f, 0f, 0f);
+        target.rotation = Quaternion.Euler(0f, 0f, 90f);
+        pivot.position = Vector3.right;
+        TrackActiveTransform tracker = new GameObject("Tracker").AddComponent<TrackActiveTransform>();
+        tracker.targetTransforms = new[] { target };
+        tracker.trackRotationPivotTransform = pivot;
+        Engine.Step(0.05f);
+        Assert.Equal(5f, tracker.transform.position.x, 3);
+        Assert.Equal(-1f, tracker.transform.position.y, 3);
     }
 
     [Fact]
@@ -376,6 +450,43 @@ public class RunnerTests : GameTest
         MiniGameTrigger crewMember = scene.track.GetComponentInChildren<MiniGameTrigger>();
         Assert.True(crewMember.IsEnabled);
         Assert.False(crewMember.arrowAnimator.gameObject.activeSelf);
+    }
+
+    static string Segments(RunnerScene scene)
+    {
+        return string.Join(",", scene.track.GetComponentsInChildren<AbstractSegment>().OrderBy(s => s.transform.position.z)
+            .Select(s => s.name.Replace("(Clone)", "") + Mathf.Round(s.transform.position.z)));
+    }
+
+    [Fact]
+    public void WithEveryPoolOfTheTierInUseTheTrackWaitsForARecycledSegment()
+    {
+        RunnerScene scene = StartRun(0, null, s => s.track.poolSize = 1);
+        Assert.Equal("Start0,Easy30", Segments(scene));
+        RunTo(scene, 150f);
+        Assert.Equal("Hard120", Segments(scene));
+        Assert.True(scene.character.IsRunning);
+    }
+
+    [Fact]
+    public void AMiniGameDueWhileEveryMiniGameSegmentIsOnTheTrackIsSkippedInsteadOfFreezing()
+    {
+        RunnerScene scene = StartRun(0, null, s =>
+        {
+            s.track.nextMiniGameRangeMin = s.track.nextMiniGameRangeMax = 1;
+            s.track.miniGameSegmentPrefabs = s.track.miniGameSegmentPrefabs.Take(1).ToArray();
+        });
+        RunTo(scene, 30f);
+        Assert.Equal("Start0,MiniGameKeyGrip30,Easy60,Easy90", Segments(scene));
+    }
+
+    [Fact]
+    public void WithoutAContinueSegmentAContinuedRunsTrackStartsWhereTheContinueAsks()
+    {
+        RunnerScene scene = Crash(StartRun(600, null, s => s.track.continueSegmentPrefab = null));
+        Run(1.2f);
+        scene.continueView.OnContinueConfirm();
+        Assert.StartsWith("Easy" + Mathf.Round(scene.cameraRig.thirdPersonTransform.position.z) + ",", Segments(scene));
     }
 
     [Fact]

@@ -164,6 +164,8 @@ public class TrackController : MonoBehaviour
         //Make sure the track queue is clear before spawning the new track.
         activeSegmentsQueue.Clear();
         frontOfQueue = null;
+        lastSpawnedSegment = null;
+        resetZPosition = zPosition;
 
         // A continued run keeps the mini-game countdown, so mini-games are not pushed further
         // away.
@@ -208,8 +210,8 @@ public class TrackController : MonoBehaviour
 
     private void SpawnSegmentsToFill()
     {
-        // If no segment exists yet, the first one is placed at the origin so the loop below has an
-        // end transform to measure from.
+        // If no segment exists yet, the first one is placed at the z position of the last Reset so
+        // the loop below has an end transform to measure from.
         if (lastSpawnedSegment == null)
         {
             SpawnNextSegment();
@@ -219,7 +221,16 @@ public class TrackController : MonoBehaviour
         while (lastSpawnedSegment.endTransform.position.z - spawnBeforeCameraFrustumLength <=
                (mainCamera.transform.position.z + mainCamera.farClipPlane))
         {
+            AbstractSegment previousSegment = lastSpawnedSegment;
             SpawnNextSegment();
+
+            // Every pool of the tier is in use: nothing was placed, so the attempt does not count
+            // towards the next mini-game and the spawn is tried again next frame.
+            if (lastSpawnedSegment == previousSegment)
+            {
+                nextMiniGameCountdown++;
+                break;
+            }
         }
     }
 
@@ -282,7 +293,12 @@ public class TrackController : MonoBehaviour
                 .segmentPrefab;
         }
 
-        //Make sure the selected map isn't being used
+        //Make sure the selected map isn't being used; with every one on the track, none is spawned
+        if (miniGameSegmentInstances.TrueForAll(m => m.segmentPrefab.gameObject.activeInHierarchy))
+        {
+            return;
+        }
+
         while (segment.gameObject.activeInHierarchy)
         {
             segment = miniGameSegmentInstances[UnityEngine.Random.Range(0, miniGameSegmentInstances.Count)]
@@ -343,7 +359,7 @@ public class TrackController : MonoBehaviour
         }
         else
         {
-            segment.transform.position = Vector3.zero;
+            segment.transform.position = Vector3.forward * resetZPosition;
         }
 
         //Update tile UV if they are shifted between segments
@@ -459,6 +475,7 @@ public class TrackController : MonoBehaviour
 
     // self cache variables
     private AbstractSegment lastSpawnedSegment;
+    private float resetZPosition;
 
     public int DEBUGTestSegmentIndex = -1;
 
