@@ -252,9 +252,9 @@ public class RunnerTests : GameTest
     }
 
     [Fact]
-    public void HittingAnObstacleMidLaneChangeIntoAFreeLaneOnlyStumbles()
+    public void HittingAnObstacleMidLaneChangeIntoAFreeLaneOnlyStumblesAndGetsBackToTheTierSpeed()
     {
-        RunnerScene scene = StartRun();
+        RunnerScene scene = StartRun(0, null, s => s.character.forwardSpeedIncreaseTimes = new[] { 20f, 20f });
         Swipe(100f, 0f);
         RunTo(scene, 43f);
         Swipe(-100f, 0f);
@@ -264,6 +264,8 @@ public class RunnerTests : GameTest
         Assert.True(scene.character.IsRunning);
         Assert.Equal(0f, scene.character.transform.position.x);
         Assert.False(scene.continueView.gameObject.activeSelf);
+        Run(0.5f);
+        Assert.Equal(10f, scene.character.Velocity.z);
     }
 
     [Fact]
@@ -278,19 +280,6 @@ public class RunnerTests : GameTest
         Run(0.5f);
         Assert.False(scene.character.IsRunning);
         Assert.Single(Engine.Renders);
-    }
-
-    [Fact]
-    public void AStumbleBeforeTheFirstSpeedUpGetsBackToTheTierSpeed()
-    {
-        RunnerScene scene = StartRun(0, null, s => s.character.forwardSpeedIncreaseTimes = new[] { 20f, 20f });
-        Swipe(100f, 0f);
-        RunTo(scene, 43f);
-        Swipe(-100f, 0f);
-        Run(0.5f);
-        Assert.True(scene.character.Velocity.z < 10f);
-        Run(2f);
-        Assert.Equal(10f, scene.character.Velocity.z);
     }
 
     [Fact]

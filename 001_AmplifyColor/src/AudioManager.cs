@@ -225,11 +225,11 @@ public partial class AudioManager : MonoBehaviour
     }
 
     public static void PlayBetweenLoad(string clipName) {
-        if (Instance != null && GetClip(clipName) != null) {
+        AudioClipDef clip = GetClip(clipName);
+        if (clip != null) {
             GameObject g = new GameObject(clipName);
             var p = g.AddComponent<PersistentAudioKillOnComplete>();
 
-            AudioClipDef clip = GetClip(clipName);
             AudioChannelDef channel = GetChannel(clip.channel);
             var audioSource = p.audioSource;
             audioSource.volume = GetChannelCategory(channel.category).Volume * channel.Volume * clip.volume;
