@@ -70,7 +70,7 @@ public class NativeMessageReceiver : MonoBehaviour
 	{
 		// Only the exact string "true" counts as granted; anything else, including "True", is
 		// treated as denied.
-		var granted = (grantedMessage == "true") ? true : false;
+		var granted = grantedMessage == "true";
 		NativeBridge.CheckApplicationPermissionsCallback(granted);
 		
 		// Dispose object used to message from native.
