@@ -167,9 +167,9 @@ public static class AnimationUtility
 	// use this method is you don't care how it ends (we add another state once playState == false to 'exit' the animation), otherwise use one with a callback
 	public static IEnumerator PlayAnimationWithCallback(this Animator animator, string paramName, bool playValue, string animStateName, string layerName, System.Action onComplete, MonoBehaviour attachedTo) {
 		animator.SetBool(paramName, playValue);
-		IEnumerator mecAnimPlayWithCallbackInternal = MecAnimPlayWithCallbackInternal(animator, paramName, playValue, animStateName, layerName, onComplete);
-		attachedTo.StartCoroutine(mecAnimPlayWithCallbackInternal);
-		return mecAnimPlayWithCallbackInternal;
+		IEnumerator coroutine = MecAnimPlayWithCallbackInternal(animator, paramName, playValue, animStateName, layerName, onComplete);
+		attachedTo.StartCoroutine(coroutine);
+		return coroutine;
 	}
 
 	static IEnumerator MecAnimPlayWithCallbackInternal(Animator animator, string paramName, bool playValue, string animStateName, string layerName, System.Action onComplete = null) {

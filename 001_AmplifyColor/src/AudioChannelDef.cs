@@ -200,9 +200,9 @@ public class AudioChannelDef
 		}
 		else
 		{
-			var emptyAudioSource = GameObject.Instantiate(audioSources.First().gameObject);
-			emptyAudioSource.transform.SetParent(AudioManager.Instance.transform);
-			newSource = emptyAudioSource.GetComponent<AudioQueueManager>();
+			var clone = GameObject.Instantiate(audioSources.First().gameObject);
+			clone.transform.SetParent(AudioManager.Instance.transform);
+			newSource = clone.GetComponent<AudioQueueManager>();
 		}
 		
 		// Players are named channel plus a two-digit count, e.g. "Music03" for the third.

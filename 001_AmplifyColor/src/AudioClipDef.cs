@@ -95,7 +95,7 @@ public class AudioClipDef
 							// With an animation, the length is the larger of the clip shifted by
 							// intParam frames and the animation; e.g. 30 frames at 30 fps plus a 2
 							// s clip against a 2.5 s animation gives 3 s.
-							total += Mathf.Max(((float)intParam / (float)animClip.frameRate) + clip.length, animClip.length);
+							total += Mathf.Max((intParam / animClip.frameRate) + clip.length, animClip.length);
 						}
 						else
 						{

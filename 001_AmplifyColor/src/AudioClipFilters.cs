@@ -38,7 +38,7 @@ public static class AudioClipFilters
 		// A missing isEarly key counts as false; a present value must be a bool or the cast
 		// throws.
 		if (!funcs.ContainsKey("isEarly==false")) { funcs.Add("isEarly==false", d => { var earlyLevel = d.ContainsKey("isEarly") ? (bool)d["isEarly"] : false; return earlyLevel == false;}); }
-		if (!funcs.ContainsKey("isEarly==true")) { funcs.Add("isEarly==true", d => { var test = true; var earlyLevel = d.ContainsKey("isEarly") ? (bool)d["isEarly"] : false; return earlyLevel == test;}); }
+		if (!funcs.ContainsKey("isEarly==true")) { funcs.Add("isEarly==true", d => { var earlyLevel = d.ContainsKey("isEarly") ? (bool)d["isEarly"] : false; return earlyLevel == true;}); }
 
 	}
 }

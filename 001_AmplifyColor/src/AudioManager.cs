@@ -435,17 +435,17 @@ public partial class AudioManager : MonoBehaviour
             }
         }
         
-        var c1 = GetChannel(defaultChannels[0]);
-        c1.category = defaultCategories[0];
+        var voxChannel = GetChannel(defaultChannels[0]);
+        voxChannel.category = defaultCategories[0];
 
-        var c2 = GetChannel(defaultChannels[1]);
-        c2.category = defaultCategories[1];
-        c2.loops = true;
-        c2.ignorePause = true;
+        var musicChannel = GetChannel(defaultChannels[1]);
+        musicChannel.category = defaultCategories[1];
+        musicChannel.loops = true;
+        musicChannel.ignorePause = true;
 
-        var c3 = GetChannel(defaultChannels[2]);
-        c3.category = defaultCategories[2];
-        c3.maxInstances = maxSFXInstances;
+        var sfxChannel = GetChannel(defaultChannels[2]);
+        sfxChannel.category = defaultCategories[2];
+        sfxChannel.maxInstances = maxSFXInstances;
 
         // register each category in order
         foreach (var cat in categories) {
