@@ -19,7 +19,7 @@ public class LoadingSceneController : SceneController
 	public virtual void Start()
 	{
 		// The load is deferred by sceneLoadDelay seconds.
-		Utility.PerformAction(this, sceneLoadDelay, () => StartLoad(), string.Empty);
+		Utility.PerformAction(this, sceneLoadDelay, () => StartLoad());
 	}
 
 	public virtual void StartLoad()

@@ -130,7 +130,7 @@ public abstract class MiniGameController : MonoBehaviour
         {
             // The delay gives the opening instruction half a second on screen before the bubble is
             // hidden.
-            Utility.PerformAction(this, 0.5f, () => characterInstructionUi.ShowSpeechBubble(false), string.Empty);
+            Utility.PerformAction(this, 0.5f, () => characterInstructionUi.ShowSpeechBubble(false));
         }
 
         // register device back button events
@@ -322,8 +322,8 @@ public abstract class MiniGameController : MonoBehaviour
             {
                 payoffDelayTimerComplete = true;
                 CheckPayoffDelayComplete ();
-            }, string.Empty);
-        }, string.Empty);
+            });
+        });
 
         AudioManager.Play ("vo_minigame_correct_group", 0, new TimedAction(() => {
             payoffVoComplete = true;
@@ -380,8 +380,8 @@ public abstract class MiniGameController : MonoBehaviour
                 {
                     explosion.Stop ();
                 }
-            }, string.Empty);
-        }, string.Empty);
+            });
+        });
 
         SendFailedTrackingEvent(miniGameType);
     }

@@ -117,7 +117,7 @@ public class MiniGameSceneController : SceneController
         }
         else
         {
-            SceneManager.LoadLevelWithLoadingScene ("TitleScene", string.Empty);
+            SceneManager.LoadLevelWithLoadingScene ("TitleScene");
         }
     }
 
@@ -145,7 +145,7 @@ public class MiniGameSceneController : SceneController
         // Scene direct load; Currently only used for dev purposes
         else
         {
-            SceneManager.LoadLevelWithLoadingScene("TitleScene", string.Empty);
+            SceneManager.LoadLevelWithLoadingScene("TitleScene");
         }
     }
 

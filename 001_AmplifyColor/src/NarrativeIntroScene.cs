@@ -94,7 +94,7 @@ public class NarrativeIntroScene : SceneController
 		// Last Panel? Go to next scene
 		if (currentPanelIndex == panels.Length - 1)
 		{
-			SceneManager.LoadLevelWithLoadingScene("RunnerScene", string.Empty);
+			SceneManager.LoadLevelWithLoadingScene("RunnerScene");
 			return;
 		}
 
@@ -161,7 +161,7 @@ public class NarrativeIntroScene : SceneController
 					"easetype", iTween.EaseType.easeOutQuad,
 					"oncomplete", "OnMoveToPanelComplete",
 					"oncompleteparams", index,
-					"oncompletetarget", this.gameObject));
+					"oncompletetarget", gameObject));
 
 				StartNextButtonTimer();
 			}

@@ -524,7 +524,7 @@ public class RunnerSceneController : SceneController
 		}
 		else
 		{
-			SceneManager.LoadLevelWithLoadingScene(MiniGameSceneLoader.GetSceneNameByMiniGameType(type), string.Empty);
+			SceneManager.LoadLevelWithLoadingScene(MiniGameSceneLoader.GetSceneNameByMiniGameType(type));
 		}
 	}
 	
@@ -954,7 +954,7 @@ public class RunnerSceneController : SceneController
 	
 	void OnHomePressed()
 	{
-		SceneManager.LoadLevelWithLoadingScene( "TitleScene", string.Empty );
+		SceneManager.LoadLevelWithLoadingScene( "TitleScene" );
 	}
 
 	void OnLightingEnabledChanged(bool enabled)

@@ -14,7 +14,7 @@ public abstract class UIAbstractNavigateButton : UIBaseButton
 		if (this.pauseTime > 0f)
 		{
 			// Waits pauseTime seconds before changing scene.
-			Utility.PerformAction(this, this.pauseTime, this.ChangeScene, string.Empty);
+			Utility.PerformAction(this, this.pauseTime, this.ChangeScene);
 		}
 		else
 		{

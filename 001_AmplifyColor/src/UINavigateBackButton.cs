@@ -29,7 +29,7 @@ public class UINavigateBackButton : UIAbstractNavigateButton
 		{
 			if(string.IsNullOrEmpty(sceneLoaderSceneName))
 			{
-				SceneManager.LoadLevelWithLoadingScene(scene, string.Empty);
+				SceneManager.LoadLevelWithLoadingScene(scene);
 			}
 			else
 			{

@@ -16,7 +16,7 @@ public class UINavigateToButton : UIAbstractNavigateButton
 		{
 			if(string.IsNullOrEmpty(sceneLoaderSceneName))
 			{
-				SceneManager.LoadLevelWithLoadingScene(navigateToScene, string.Empty);
+				SceneManager.LoadLevelWithLoadingScene(navigateToScene);
 			}
 			else
 			{
