@@ -325,26 +325,26 @@ public class AccountantMiniGameController : MiniGameController
         PlayFailVo();
 
         var animationTrigger = string.Empty;
-        var voTrigger = string.Empty;
+        var animationStateName = string.Empty;
         // Overpaying plays the "void" animation. Underpaying or an equal-but-unmatched total plays
         // "law_suit".
         if (moneyTargetArea.CapturedMoneyTotal > moneyTarget)
         {
             animationTrigger = "void_anim";
-            voTrigger = "void";
+            animationStateName = "void";
         }
         else
         {
             animationTrigger = "law_suit_anim";
-            voTrigger = "law_suit";
+            animationStateName = "law_suit";
         }
 
         failAnimator.gameObject.SetActive(true);
-        AnimationUtility.PlayAnimationUsingTriggerWithCallback(failAnimator, animationTrigger, voTrigger, () =>
+        AnimationUtility.PlayAnimationUsingTriggerWithCallback(failAnimator, animationTrigger, animationStateName, () =>
             {
                 failAnimator.gameObject.SetActive(false);
                 // The paid-hint offer appears only after the fail animation ends.
-                ShowBuyHintUI(100);
+                ShowBuyHintUI(BUY_HINT_AMOUNT);
             }, this, "Base Layer");
     }
 
@@ -463,7 +463,7 @@ public class AccountantMiniGameController : MiniGameController
         // screen completes.
         delay += hintMoneyDelayTime;
 
-        Utility.PerformAction(this, delay, OnHelpScreenComplete, string.Empty);
+        Utility.PerformAction(this, delay, OnHelpScreenComplete);
     }
 
     ////////////////////////////////////////////////////////////////////////////
@@ -489,7 +489,7 @@ public class AccountantMiniGameController : MiniGameController
             ResolveSolution();
 
             goButtonObject.SetActive(false);
-        }, string.Empty);
+        });
     }
 
     ////////////////////////////////////////////////////////////////////////////

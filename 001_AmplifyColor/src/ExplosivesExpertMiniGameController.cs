@@ -9,7 +9,7 @@ using System.Collections.Generic;
 /// </summary>
 public class ExplosivesExpertMiniGameController : MiniGameController
 {
-	private const string INSTRUCTION_TEXT_FORMART = "Rotate the rocket to {0}° and launch.";
+	private const string INSTRUCTION_TEXT_FORMAT = "Rotate the rocket to {0}° and launch.";
 	private const string INSTRUCTION_TEXT_LEFT_RIGHT_FORMAT = "Fire the rocket to the {0}, at an angle of {1}° to the ground.";
 
 	public ExplosivesExpertCurriculumLevel[] curriculumLevels;
@@ -20,7 +20,7 @@ public class ExplosivesExpertMiniGameController : MiniGameController
 	public Animator countdownAnimtor;
 
 	private ExplosivesExpertCurriculumLevel curriculumLevel;
-	private Vector3 initalRocketPivotPosition;
+	private Vector3 initialRocketPivotPosition;
 	private int targetAngle = -1;
 	private float prevRocketAngle = -1;
 	private List<ProtractorScalePoint> protractorScalePoints = new List<ProtractorScalePoint>();
@@ -30,7 +30,7 @@ public class ExplosivesExpertMiniGameController : MiniGameController
 	{
 		base.Init();
 
-		initalRocketPivotPosition = rocket.transform.parent.position;
+		initialRocketPivotPosition = rocket.transform.parent.position;
 
 		SetUpScaleDisplay();
 		InitRocket();
@@ -76,7 +76,7 @@ public class ExplosivesExpertMiniGameController : MiniGameController
 				targetAngle += curriculumLevel.targetPlusN;
 			}
 
-			instructionText = string.Format(INSTRUCTION_TEXT_FORMART, targetAngle);
+			instructionText = string.Format(INSTRUCTION_TEXT_FORMAT, targetAngle);
 		}
 		else
 		{
@@ -112,11 +112,11 @@ public class ExplosivesExpertMiniGameController : MiniGameController
 			// minor prefab.
 			if ((currentAngle % curriculumLevel.angleScaleMajorIncrement == 0) && curriculumLevel.angleScaleMajorIncrement != -1)
 			{
-				scalePointGo = (GameObject) Instantiate(majorScalePrefab);
+				scalePointGo = Instantiate(majorScalePrefab);
 			}
 			else
 			{
-				scalePointGo = (GameObject) Instantiate(minorScalePrefab);
+				scalePointGo = Instantiate(minorScalePrefab);
 			}
 
 			scalePointGo.transform.SetParent(protractorDisplayRoot.transform, false);
@@ -161,7 +161,7 @@ public class ExplosivesExpertMiniGameController : MiniGameController
 		const float CIRCLE_RADIUS = 9;		
 		// Arc length of the highlight range on a radius-9 circle spanning maxRocketAngle degrees; it
 		// is used to turn each point's highlight extent into scale space.
-		float highlightRangeArcLength = (2 * Mathf.PI * CIRCLE_RADIUS) * (curriculumLevel.maxRocketAngle / (float)360.0);
+		float highlightRangeArcLength = (2 * Mathf.PI * CIRCLE_RADIUS) * (curriculumLevel.maxRocketAngle / 360f);
 		
 		int numOfPoints = protractorScalePoints.Count;
 		// Points are evenly spaced in scale space; with 19 points each step is 1/18.
@@ -201,7 +201,7 @@ public class ExplosivesExpertMiniGameController : MiniGameController
 	{
 		// The destination is 25 units out from the rocket along its current angle, measured from
 		// the world right axis.
-		Vector3 rotateDest = rocket.transform.position + (Quaternion.Euler(0, 0, rocket.Angle) * Vector3.right * 25);
+		Vector3 launchDestination = rocket.transform.position + (Quaternion.Euler(0, 0, rocket.Angle) * Vector3.right * 25);
 
 		rocket.rocketFx.Begin();
 
@@ -214,7 +214,7 @@ public class ExplosivesExpertMiniGameController : MiniGameController
 		// The pivot (parent) is moved rather than the rocket, so the shake on the rocket's local
 		// position does not conflict with the flight.
 		iTween.MoveTo(rocket.transform.parent.gameObject, iTween.Hash(
-			"position", rotateDest,
+			"position", launchDestination,
 			"time", 2.0f,
 			"delay", 1.0f,
 			"easetype", iTween.EaseType.easeInQuint,
@@ -239,7 +239,7 @@ public class ExplosivesExpertMiniGameController : MiniGameController
 
 		// Putting the pivot and rocket back undoes the flight and any rotation left by a hint or
 		// launch.
-		rocket.transform.parent.position = this.initalRocketPivotPosition;
+		rocket.transform.parent.position = initialRocketPivotPosition;
 		rocket.transform.localPosition = Vector3.zero;
 		rocket.transform.localRotation = Quaternion.identity;
 		rocket.rocketFx.End();

@@ -363,8 +363,8 @@ public class KeyGripMiniGameController : MiniGameController
 	private void UpdateScaleWeightDisplay()
 	{
 		// The camera display shows the camera mass plus whatever is on the left detector.
-		float scaleWeightRight = leftWeightDetector.CalculateTotalWeight();
-		cameraMassText.text = (scaleWeightRight + cameraMass).ToString();
+		float scaleWeightLeft = leftWeightDetector.CalculateTotalWeight();
+		cameraMassText.text = (scaleWeightLeft + cameraMass).ToString();
 	}
 	
 	private void LiftScales()
@@ -440,7 +440,7 @@ public class KeyGripMiniGameController : MiniGameController
 		{
 			Utility.PerformAction(this, 1.0f, () =>
 			{
-				ShowBuyHintUI(100);
+				ShowBuyHintUI(BUY_HINT_AMOUNT);
 			});
 		}, this);
 	}

@@ -101,14 +101,14 @@ public class Ramp : Draggable
 		// If the wheels are spinning, play the sound-- 'sfx_loop' is used as it should be removed when we stop spinning - NOTE: sound played here should be set to non-looping.
 		if (transform.position != wheelRotPrevPos)
 		{
-			if (AudioManager.GetChannel("sfx_loop").IsPlaying == false)
+			if (!AudioManager.GetChannel("sfx_loop").IsPlaying)
 			{
 				AudioManager.Play("sfx_minigames_stunt_move");
 			}
 		}
 		else
 		{
-			if (AudioManager.GetChannel("sfx_loop").IsPlaying == true)
+			if (AudioManager.GetChannel("sfx_loop").IsPlaying)
 			{
 				AudioManager.Stop("sfx_loop");
 			}

@@ -59,12 +59,12 @@ public class Rocket : BaseTouchReceiver
     {
         base.OnTouchBegin(touch);
 
-        Vector3 Offsetdir = Vector3.Normalize(touch.position - Camera.main.WorldToScreenPoint(transform.position));
-        Offsetdir.z = 0;
+        Vector3 offsetDir = Vector3.Normalize(touch.position - Camera.main.WorldToScreenPoint(transform.position));
+        offsetDir.z = 0;
 
-        offsetAngle = Vector3.Angle(Vector3.up, Offsetdir);
+        offsetAngle = Vector3.Angle(Vector3.up, offsetDir);
 
-        if (Offsetdir.x < 0)
+        if (offsetDir.x < 0)
             offsetAngle = -offsetAngle;
 
         AudioManager.Play("sfx_minigames_generic_tap");

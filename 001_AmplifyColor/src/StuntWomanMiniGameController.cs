@@ -128,9 +128,9 @@ public class StuntWomanMiniGameController : MiniGameController
 		if (currentCurriculumLevelIndex >= 4)
 		{
 			rightRamp.isLocked = true;
-			int radiusSubtraction = 100 - rampTarget;
+			int jumpDistance = 100 - rampTarget;
 			// Example: target 35 asks for a jump of 65m.
-			instructionText = string.Format(INSTRUCTION_SUBTRACTION_TEXT_FORMAT, radiusSubtraction.ToString("00"));
+			instructionText = string.Format(INSTRUCTION_SUBTRACTION_TEXT_FORMAT, jumpDistance.ToString("00"));
 		}
 		else
 		{
@@ -199,8 +199,7 @@ public class StuntWomanMiniGameController : MiniGameController
 	/** Checks answer. */
 	protected override bool CheckIfCorrect()
 	{
-		int curValue = -1;
-		curValue = GetRampPosition(activeRamp);
+		int curValue = GetRampPosition(activeRamp);
 
 		bool solvedProblem = Mathf.Abs(curValue - rampTarget) <= curriculumLevel.errorMargin;
 		return solvedProblem;
@@ -219,15 +218,15 @@ public class StuntWomanMiniGameController : MiniGameController
 	{
 		AudioManager.Play("sfx_minigame_stunt_wrong");
 		// Set the fall off point to end at the limit of the ramp.
-		BezierPoint fallOfPoint = bikePathFail[3];
+		BezierPoint fallOffPoint = bikePathFail[3];
 		Vector3 newFailPosition = Vector3.zero;
 		if (!curriculumLevel.subtraction)
 		{
 			// The fail landing point is placed at the target position on the ribbon, keeping the
 			// curve point's height and depth.
 			newFailPosition = GetRampWorldPosition(rightRamp, (float)rampTarget/100f);
-			newFailPosition.y = fallOfPoint.position.y;
-			newFailPosition.z = fallOfPoint.position.z;
+			newFailPosition.y = fallOffPoint.position.y;
+			newFailPosition.z = fallOffPoint.position.z;
 		}
 		else
 		{
@@ -235,10 +234,10 @@ public class StuntWomanMiniGameController : MiniGameController
 			// The fail landing point is placed 100 minus the target ribbon units to the right of
 			// the left ramp.
 			newFailPosition = GetRampWorldPosition(leftRamp, (float)(GetRampPosition(leftRamp) + diff)/100f);
-			newFailPosition.y = fallOfPoint.position.y;
-			newFailPosition.z = fallOfPoint.position.z;
+			newFailPosition.y = fallOffPoint.position.y;
+			newFailPosition.z = fallOffPoint.position.z;
 		}
-		fallOfPoint.position = newFailPosition;
+		fallOffPoint.position = newFailPosition;
 
 		StartCoroutine(BikeFollowPath(bikePathFail, bikeTimeFail, OnBikeFollowFailPathComplete));
 
@@ -294,7 +293,7 @@ public class StuntWomanMiniGameController : MiniGameController
 			}
 			explosion.Play();
 		}
-		Utility.PerformAction(this, explosionObscureTime, () => {  ShowBuyHintUI(100); explosion.Stop(); });
+		Utility.PerformAction(this, explosionObscureTime, () => {  ShowBuyHintUI(BUY_HINT_AMOUNT); explosion.Stop(); });
 	}
 
 	/** Reset the hint back to a normalised position of 0 to be used in the hint.*/
