@@ -27,11 +27,11 @@ public class CoinMagnet : MonoBehaviour
 		if(other.tag.Equals("Coin"))
 		{
 			// Start values are captured now, so the coin is pulled from where it was touched.
-			StartCoroutine(MagnatiseRoutine(other.transform, other.transform.position, other.transform.localScale, pullTime));
+			StartCoroutine(MagnetiseRoutine(other.transform, other.transform.position, other.transform.localScale, pullTime));
 		}
 	}
 
-	protected virtual IEnumerator MagnatiseRoutine(Transform objTransform, Vector3 initialPosition, Vector3 initialScale, float time)
+	protected virtual IEnumerator MagnetiseRoutine(Transform objTransform, Vector3 initialPosition, Vector3 initialScale, float time)
 	{
 		float timer = 0f;
 

@@ -47,11 +47,11 @@ public class ContinueUIView : MonoBehaviour {
 		DeviceBackButtonManager.DefaultBackActionKey = "continue_screen";
 
 		ShowDistanceView();
-		StartCoroutine(CountTextDisplayToValue(runDistanceText, 0, (int)runnerGameModel.Distance, 0f, countTime: 2f, prefix: "m"));
+		StartCoroutine(CountTextDisplayToValue(runDistanceText, 0, (int)runnerGameModel.Distance, 0f, countTime: 2f, suffix: "m"));
 		// Compared against the cached hi-score, not saveData.distance, which is what the else
 		// branch displays.
 		if(runnerGameModel.Distance > runnerGameModel.cachedDistanceHiScore) {
-			StartCoroutine(CountTextDisplayToValue(distanceHiScoreText, 0, (int)runnerGameModel.Distance, 0f, countTime: 2f, prefix: "m"));
+			StartCoroutine(CountTextDisplayToValue(distanceHiScoreText, 0, (int)runnerGameModel.Distance, 0f, countTime: 2f, suffix: "m"));
 			distanceHiScoreText.color = distanceHiScoreTextColor;
             distanceHiScoreHeaderText.text = "New Hi-Score!";
             distanceNewHiScoreHeader.SetActive(true);
@@ -93,11 +93,11 @@ public class ContinueUIView : MonoBehaviour {
 	/// Uses countPerSec when it is given, otherwise countTime; with neither, it jumps straight to
 	/// endVal. The final value is always written exactly at the end.
 	/// </summary>
-	private IEnumerator CountTextDisplayToValue(TextMesh textDisplay, int startVal, int endVal, float countStartDelay, float countPerSec = -1, float countTime = -1f, string prefix = "", Action onComplete = null) {
+	private IEnumerator CountTextDisplayToValue(TextMesh textDisplay, int startVal, int endVal, float countStartDelay, float countPerSec = -1, float countTime = -1f, string suffix = "", Action onComplete = null) {
 
 		textDisplay.text = startVal.ToString(numberFormat);
-		if(!string.IsNullOrEmpty(prefix)) {
-			textDisplay.text += prefix;
+		if(!string.IsNullOrEmpty(suffix)) {
+			textDisplay.text += suffix;
 		}
 
 		yield return new WaitForSeconds(countStartDelay);
@@ -109,8 +109,8 @@ public class ContinueUIView : MonoBehaviour {
 				// count may stall.
 				currentVal += (int)(countPerSec * Time.deltaTime);
 				textDisplay.text = currentVal.ToString(numberFormat);
-				if(!string.IsNullOrEmpty(prefix)) {
-					textDisplay.text += prefix;
+				if(!string.IsNullOrEmpty(suffix)) {
+					textDisplay.text += suffix;
 				}
 				yield return null;
 			}
@@ -122,16 +122,16 @@ public class ContinueUIView : MonoBehaviour {
 				// pass countTime, which is why endVal is written after the loop.
 				currentVal = startVal + (int)((endVal - startVal) * (timer/countTime));
 				textDisplay.text = currentVal.ToString(numberFormat);
-				if(!string.IsNullOrEmpty(prefix)) {
-					textDisplay.text += prefix;
+				if(!string.IsNullOrEmpty(suffix)) {
+					textDisplay.text += suffix;
 				}
 				yield return null;
 			}
 		}
 
 		textDisplay.text = endVal.ToString(numberFormat);
-		if(!string.IsNullOrEmpty(prefix)) {
-			textDisplay.text += prefix;
+		if(!string.IsNullOrEmpty(suffix)) {
+			textDisplay.text += suffix;
 		}
 
 		if(onComplete != null) {

@@ -17,7 +17,7 @@ public class CyclicList<T> : List<T>
 		return index % Count;
 	}
 	
-	public new int Offset
+	public int Offset
 	{
 		get
 		{

@@ -258,7 +258,7 @@ public class DeviceBackButtonManager : MonoBehaviour
 	/// </summary>
 	protected void RegisterBackButtonActionInternal(Action action, string key)
 	{
-        LambdaDeviceBackButtonAction backButtonAction = this.gameObject.AddComponent<LambdaDeviceBackButtonAction>();
+        LambdaDeviceBackButtonAction backButtonAction = gameObject.AddComponent<LambdaDeviceBackButtonAction>();
         backButtonAction.lamba = action;        
         backButtonAction.key = key;
 	}

@@ -6,7 +6,7 @@ using UnityEngine;
 public class loadingText : MonoBehaviour {
 	
 	private float timer;
-	private float increaseDot;
+	private float dotInterval;
 	private TextMesh text;
 	private int dotsAdded;
 
@@ -15,7 +15,7 @@ public class loadingText : MonoBehaviour {
 		text = GetComponent<TextMesh>();
 		Debug.Log(text);
 		timer = 0;
-		increaseDot = 1;
+		dotInterval = 1;
 		dotsAdded = 0;
 	}
 	
@@ -24,7 +24,7 @@ public class loadingText : MonoBehaviour {
 		timer += Time.deltaTime;
 		
 		// Cycles through one, two and three dots, then back to "Loading" on the fourth tick.
-		if(timer > increaseDot){
+		if(timer > dotInterval){
 			timer = 0;
 			
 			text.text = text.text + ".";

@@ -12,21 +12,21 @@ public class SocialTest : MonoBehaviour
 	{
 		// Each button is a quarter of the screen in each direction with 10-pixel gaps, so the four
 		// buttons and gaps take the full width plus 40 pixels.
-		int num = (int)((float)Screen.width * 0.25f);
-		int num2 = (int)((float)Screen.height * 0.25f);
-		if (GUI.Button(new Rect(10f, 0f, (float)num, (float)num2), "Facebook"))
+		int buttonWidth = (int)(Screen.width * 0.25f);
+		int buttonHeight = (int)(Screen.height * 0.25f);
+		if (GUI.Button(new Rect(10f, 0f, buttonWidth, buttonHeight), "Facebook"))
 		{
 			SocialManager.ShareImageViaFacebook();
 		}
-		if (GUI.Button(new Rect((float)(num + 20), 0f, (float)num, (float)num2), "Twitter"))
+		if (GUI.Button(new Rect(buttonWidth + 20, 0f, buttonWidth, buttonHeight), "Twitter"))
 		{
 			SocialManager.ShareImageViaTwitter(Application.streamingAssetsPath + "/twitterAppCard.png");
 		}
-		if (GUI.Button(new Rect((float)(num * 2 + 30), 0f, (float)num, (float)num2), "Instagram"))
+		if (GUI.Button(new Rect(buttonWidth * 2 + 30, 0f, buttonWidth, buttonHeight), "Instagram"))
 		{
-			base.StartCoroutine(this.AndroidShareRoutine(Application.streamingAssetsPath + "/instagramShareAndroid.jpg"));
+			StartCoroutine(AndroidShareRoutine(Application.streamingAssetsPath + "/instagramShareAndroid.jpg"));
 		}
-		if (GUI.Button(new Rect((float)(num * 3 + 40), 0f, (float)num, (float)num2), "Rate Dialogue"))
+		if (GUI.Button(new Rect(buttonWidth * 3 + 40, 0f, buttonWidth, buttonHeight), "Rate Dialogue"))
 		{
 			NativeBridge.DisplayRatingDialogue("Rate Star Dash Studios", "If you're enjoying Star Dash Studios, please take a moment to rate it. Thanks for your support!", "Rate now", "Remind me later", "Ignore", null);
 		}
@@ -37,7 +37,7 @@ public class SocialTest : MonoBehaviour
 		// The Instagram image is copied into persistent storage, which gives a real file path for
 		// the share.
 		string localPath = Application.persistentDataPath + "/shared/instagramShareAndroid.jpg";
-		UnityEngine.Debug.Log("Local Path: " + localPath);
+		Debug.Log("Local Path: " + localPath);
 		if (!System.IO.Directory.Exists(Application.persistentDataPath + "/shared"))
 		{
 			System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/shared");
@@ -48,9 +48,8 @@ public class SocialTest : MonoBehaviour
 			yield return null;
 		}
 		// The share starts only after the copy has finished.
-		yield return base.StartCoroutine(this.GetFile(imagePath, localPath));
+		yield return StartCoroutine(GetFile(imagePath, localPath));
 		SocialManager.ShareImageViaInstagram(localPath);
-		yield break;
 	}
 
 	/// <summary>
@@ -65,13 +64,7 @@ public class SocialTest : MonoBehaviour
 			// that finished with it.
 			if (!string.IsNullOrEmpty(request.error))
 			{
-				UnityEngine.Debug.Log(string.Concat(new string[]
-				{
-					"File ",
-					bundled,
-					" could not be retrieved! Error: ",
-					request.error
-				}));
+				Debug.Log("File " + bundled + " could not be retrieved! Error: " + request.error);
 				request.Dispose();
 				yield break;
 			}
@@ -79,19 +72,17 @@ public class SocialTest : MonoBehaviour
 		}
 		try
 		{
-			UnityEngine.Debug.Log("File " + bundled + " retrieved.");
+			Debug.Log("File " + bundled + " retrieved.");
 			System.IO.File.WriteAllBytes(local, request.bytes);
             if(System.IO.File.Exists(local))
-			    UnityEngine.Debug.Log("File written to " + local);
+			    Debug.Log("File written to " + local);
             else
-                UnityEngine.Debug.Log("File could not be written to " + local + "!");
+                Debug.Log("File could not be written to " + local + "!");
 		}
-		catch (System.Exception ex)
+		catch (System.Exception e)
 		{
-			System.Exception e = ex;
-			UnityEngine.Debug.Log(e.ToString());
+			Debug.Log(e.ToString());
 		}
 		request.Dispose();
-		yield break;
 	}
 }

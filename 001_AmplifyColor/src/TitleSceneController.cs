@@ -12,19 +12,19 @@ public class TitleSceneController : SceneController
 	{
 		// The voice cue plays at 1 second and the music at 3.5 seconds, so the voice has 2.5
 		// seconds before the music starts.
-		Utility.PerformAction(this, 1f, new System.Action(delegate ()
+		Utility.PerformAction(this, 1f, () =>
 		{
 			AudioManager.Play("vo_title_title");
-		}), string.Empty);
-		Utility.PerformAction(this, 3.5f, new System.Action(delegate ()
+		});
+		Utility.PerformAction(this, 3.5f, () =>
 		{
 			AudioManager.Play("mux_title");
-		}), string.Empty);
+		});
 		// The check prevents a second registration under the same key when the title screen is
 		// loaded again.
 		if (!DeviceBackButtonManager.IsRegistered("title_back"))
 		{
-			DeviceBackButtonManager.RegisterBackButtonAction(new System.Action(this.OnDeviceBackButtonPressed), "title_back");
+			DeviceBackButtonManager.RegisterBackButtonAction(OnDeviceBackButtonPressed, "title_back");
 		}
 		// Making this key the default routes back presses on the title screen to the quit dialog.
 		DeviceBackButtonManager.DefaultBackActionKey = "title_back";
@@ -39,7 +39,7 @@ public class TitleSceneController : SceneController
 		// Only a save that has already viewed the intro goes straight to the runner.
 		if (ApplicationModel.SaveData.hasViewedIntro)
 		{
-			SceneManager.LoadLevelWithLoadingScene("RunnerScene", string.Empty);
+			SceneManager.LoadLevelWithLoadingScene("RunnerScene");
 		}
 		else
 		{
@@ -48,14 +48,14 @@ public class TitleSceneController : SceneController
 			// loaded a second time.
 			if (!narrativeIntroScene.isLoaded)
 			{
-				base.StartCoroutine(this.LoadNarrativeIntroScene());
+				StartCoroutine(LoadNarrativeIntroScene());
 			}
 			else
 			{
 				UnityEngine.SceneManagement.SceneManager.SetActiveScene(narrativeIntroScene);
                 // The intro scene must have at least one root object, and its first root is the
                 // one switched on.
-                narrativeIntroScene.GetRootGameObjects()[0].gameObject.SetActive(true);
+                narrativeIntroScene.GetRootGameObjects()[0].SetActive(true);
                 UnityEngine.SceneManagement.SceneManager.UnloadScene("TitleScene");
 			}
 		}
@@ -72,19 +72,18 @@ public class TitleSceneController : SceneController
 		yield return loadOp;
 		Scene narrativeIntroScene = UnityEngine.SceneManagement.SceneManager.GetSceneByName("NarrativeIntroScene");
 		UnityEngine.SceneManagement.SceneManager.SetActiveScene(narrativeIntroScene);
-		narrativeIntroScene.GetRootGameObjects()[0].gameObject.SetActive(true);
+		narrativeIntroScene.GetRootGameObjects()[0].SetActive(true);
 		UnityEngine.SceneManagement.SceneManager.UnloadScene("TitleScene");
-		yield break;
 	}
 
 	private void OnDeviceBackButtonPressed()
 	{
-		this.ShowQuitAppNativeDialog();
+		ShowQuitAppNativeDialog();
 	}
 
 	private void ShowQuitAppNativeDialog()
 	{
-		NativeBridge.DisplayConfirmationDialogue("Quit game", "Are you sure you want to exit?", "Quit", "Cancel", this.OnQuitAppDialogResult);
+		NativeBridge.DisplayConfirmationDialogue("Quit game", "Are you sure you want to exit?", "Quit", "Cancel", OnQuitAppDialogResult);
 	}
 
 	private void OnQuitAppDialogResult(DialogueResult result)

@@ -487,12 +487,12 @@ public class TouchController : MonoBehaviour
 
 			if (isTouchClaimed)
 			{
-				GameObject temp = hit.target;
-				bool messageSent = SendTouchEvent(temp, temp, onTouchBeginMessage, touchData);
+				GameObject target = hit.target;
+				bool messageSent = SendTouchEvent(target, target, onTouchBeginMessage, touchData);
 
 				if(messageSent)
 				{
-					CaptureTouchObject(temp, 0); // fingerId for mouse is 0
+					CaptureTouchObject(target, 0); // fingerId for mouse is 0
 				}
 			}
 		}
@@ -511,8 +511,8 @@ public class TouchController : MonoBehaviour
 
 			if(capturedTouchObjects[0] != null)
 			{
-				GameObject temp = hit.target;
-				SendTouchEvent(capturedTouchObjects[0], temp, onTouchEndMessage, touchData);
+				GameObject target = hit.target;
+				SendTouchEvent(capturedTouchObjects[0], target, onTouchEndMessage, touchData);
 				ClearCapturedTouchObject(0);
 			}
 		}
@@ -529,8 +529,8 @@ public class TouchController : MonoBehaviour
 
 			if(capturedTouchObjects[0] != null)
 			{
-				GameObject temp = hit.target;
-				SendTouchEvent(capturedTouchObjects[0], temp, onTouchMoveMessage, touchData);
+				GameObject target = hit.target;
+				SendTouchEvent(capturedTouchObjects[0], target, onTouchMoveMessage, touchData);
 			}
 		}
 		else if (Input.GetMouseButton(btn))
@@ -546,8 +546,8 @@ public class TouchController : MonoBehaviour
 
 			if(capturedTouchObjects[0] != null)
 			{
-				GameObject temp = hit.target;
-				SendTouchEvent(capturedTouchObjects[0], temp, onTouchStationaryMessage, touchData);
+				GameObject target = hit.target;
+				SendTouchEvent(capturedTouchObjects[0], target, onTouchStationaryMessage, touchData);
 			}
 		}
 		// Stored for the next frame's delta and move test.

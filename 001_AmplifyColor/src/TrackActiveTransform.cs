@@ -109,19 +109,19 @@ public class TrackActiveTransform : MonoBehaviour {
 				trackScaleTransform = transformToTrack;
 			}
 			
-			// This shadows the field, which holds this object's own start-up scale.
-			var baseScale = trackScaleTransform.localScale;
-			cachedTransform.localScale = Vector3.Scale(baseScale, scaleOffsetLocal);
+			// The tracked scale; the baseScale field holds this object's own start-up scale.
+			var trackedScale = trackScaleTransform.localScale;
+			cachedTransform.localScale = Vector3.Scale(trackedScale, scaleOffsetLocal);
 			
 			if(overrideScaleWithOffset)
 			{
-				var baseScale2 = this.baseScale;
+				var signedBaseScale = baseScale;
 				// The size comes from the start-up scale and the sign from the tracked scale.
 				// Start (2,2,1) with tracked (-1,1,1) gives (-2,2,1).
-				baseScale2.x = baseScale.x < 0 ? -Mathf.Abs(baseScale2.x) : Mathf.Abs(baseScale2.x);
-				baseScale2.y = baseScale.y < 0 ? -Mathf.Abs(baseScale2.y) : Mathf.Abs(baseScale2.y);
-				baseScale2.z = baseScale.z < 0 ? -Mathf.Abs(baseScale2.z) : Mathf.Abs(baseScale2.z);
-				cachedTransform.localScale = Vector3.Scale(Vector3.Scale(baseScale2, scaleOffsetLocal), scaleOffset);
+				signedBaseScale.x = trackedScale.x < 0 ? -Mathf.Abs(signedBaseScale.x) : Mathf.Abs(signedBaseScale.x);
+				signedBaseScale.y = trackedScale.y < 0 ? -Mathf.Abs(signedBaseScale.y) : Mathf.Abs(signedBaseScale.y);
+				signedBaseScale.z = trackedScale.z < 0 ? -Mathf.Abs(signedBaseScale.z) : Mathf.Abs(signedBaseScale.z);
+				cachedTransform.localScale = Vector3.Scale(Vector3.Scale(signedBaseScale, scaleOffsetLocal), scaleOffset);
 				
 			}
 		}

@@ -395,12 +395,10 @@ public class TrackController : MonoBehaviour
             frontOfQueue = activeSegmentsQueue.Peek();
         }
 
-        bool recycled = false;
         // Start, continue, reward and mini-game segments have no pool and are only deactivated.
         if (segment.poolParent != null)
         {
             segment.poolParent.Recycle(segment);
-            recycled = true;
         }
     }
 

@@ -7,8 +7,8 @@ public class TurnOnDepthBuffer : MonoBehaviour
 	/// </summary>
 	public void Start()
 	{
-		Camera component = base.GetComponent<Camera>();
+		Camera cam = GetComponent<Camera>();
 		// Makes the camera render a depth texture that shaders can read.
-		component.depthTextureMode = DepthTextureMode.Depth;
+		cam.depthTextureMode = DepthTextureMode.Depth;
 	}
 }

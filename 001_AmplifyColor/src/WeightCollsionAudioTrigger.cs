@@ -10,11 +10,11 @@ public class WeightCollsionAudioTrigger : MonoBehaviour
 	private bool timeout;
 
 
-	public IEnumerator OnCollisionEnter2D(Collision2D collidedObjectCollider)
+	public IEnumerator OnCollisionEnter2D(Collision2D collision)
 	{
 		if ((allowAudioTrigger) && (!timeout))
 		{
-			if (collidedObjectCollider.gameObject.layer == LayerMask.NameToLayer("Weight"))
+			if (collision.gameObject.layer == LayerMask.NameToLayer("Weight"))
 			{
 				AudioManager.Play("sfx_minigames_camera_weightimpact");
 			}

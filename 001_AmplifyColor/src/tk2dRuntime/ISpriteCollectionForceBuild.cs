@@ -1,5 +1,4 @@
 using UnityEngine;
-using tk2dRuntime;
 
 namespace tk2dRuntime {
     /// <summary>

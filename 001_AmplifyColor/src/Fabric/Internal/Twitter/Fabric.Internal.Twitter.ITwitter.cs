@@ -1,4 +1,3 @@
-using Fabric.Internal.Twitter;
 using Fabric.Twitter;
 
 namespace Fabric.Internal.Twitter {
