@@ -7,20 +7,16 @@ public class Rot : MonoBehaviour
 {
 	private float offset;
 
-	public Rot()
-	{
-	}
-
 	public void Awake()
 	{
 		// A random start angle keeps several instances from turning in step.
-		this.offset = Random.Range(0f, 360f);
-		base.transform.rotation = Quaternion.Euler(0f, this.offset, 0f);
+		offset = Random.Range(0f, 360f);
+		transform.rotation = Quaternion.Euler(0f, offset, 0f);
 	}
 
 	public void Update()
 	{
 		// 45 degrees per second gives one full turn every 8 seconds.
-		base.transform.Rotate(Vector3.up, 45f * Time.deltaTime);
+		transform.Rotate(Vector3.up, 45f * Time.deltaTime);
 	}
 }

@@ -276,7 +276,7 @@ public class RunnerCharacterController : MonoBehaviour
         }
 
         // Force the land animation when no movement state is active but the jump animation is still playing
-        if (movementState == 0)
+        if (movementState == CharacterMovementState.Idle)
         {
             if (animator.GetCurrentAnimatorStateInfo(0).IsName("jump"))
             {

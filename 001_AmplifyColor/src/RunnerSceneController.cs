@@ -548,11 +548,11 @@ public class RunnerSceneController : SceneController
 			miniGamesSuccessful++;
 			
 			MiniGameType miniGameType = runnerGameModel.lastMiniGameType;
-			int screenUnlockedStarLevel = saveData.starLevels.GetUnlockedStarLevel(miniGameType);
+			int unlockedStarLevel = saveData.starLevels.GetUnlockedStarLevel(miniGameType);
 			int newEarnedStarLevel = saveData.starLevels.GetEarnedStarLevel(miniGameType) + 1;
 			
 			// Earned stars rise one per success but never above the unlocked star level.
-			if(newEarnedStarLevel <= screenUnlockedStarLevel)
+			if(newEarnedStarLevel <= unlockedStarLevel)
 			{
 				saveData.starLevels.SetEarnedStarLevel(miniGameType, newEarnedStarLevel);
 			}

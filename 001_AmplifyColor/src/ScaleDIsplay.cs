@@ -47,7 +47,7 @@ public class ScaleDisplay : MonoBehaviour
         // points, counting both ends.
         pointCount = Mathf.FloorToInt(numberRange / minorPointIncrement);
 
-        float dispMajorIncrementValue = 0;
+        float numberInc = 0;
         
         Vector3 scaleLine = maxPointTransform.position - minPointTransform.position; // number line line vector
         float scaleLineNormalisedPos = 0;
@@ -59,27 +59,27 @@ public class ScaleDisplay : MonoBehaviour
             scaleLineNormalisedPos = i == 0 ? 0 :(float)i / (float)pointCount;
 
             // number value
-            dispMajorIncrementValue = (float)i * minorPointIncrement;
+            numberInc = i * minorPointIncrement;
 
             // Add start point prefab if the prefab has been assigned in the inspector
             if (startScalePointPrefab != null && i == 0)
             {
-                InstantiateStartScalePoint(dispMajorIncrementValue, scaleLine, scaleLineNormalisedPos);
+                InstantiateStartScalePoint(numberInc, scaleLine, scaleLineNormalisedPos);
             }
             // Add end point prefab if the prefab has been assigned in the inspector
             else if (endScalePointPrefab != null && i == pointCount)
             {
-                InstantiateEndScalePoint(dispMajorIncrementValue, scaleLine, scaleLineNormalisedPos);
+                InstantiateEndScalePoint(numberInc, scaleLine, scaleLineNormalisedPos);
             }
             // Add major point if applicable
-            else if (majorScalePointPrefab != null && Mathf.Approximately(dispMajorIncrementValue % majorPointIncrement, 0))
+            else if (majorScalePointPrefab != null && Mathf.Approximately(numberInc % majorPointIncrement, 0))
             {
-                InstantiateMajorScalePoint(dispMajorIncrementValue, scaleLine, scaleLineNormalisedPos);
+                InstantiateMajorScalePoint(numberInc, scaleLine, scaleLineNormalisedPos);
             }
             // Else add smaller point
             else if (minorScalePointPrefab != null)
             {
-                InstantiateMinorScalePoint(dispMajorIncrementValue, scaleLine, scaleLineNormalisedPos);
+                InstantiateMinorScalePoint(numberInc, scaleLine, scaleLineNormalisedPos);
             }
         }
     }
@@ -108,29 +108,29 @@ public class ScaleDisplay : MonoBehaviour
         
         // Assumes evenly spaced points; with one point this divides by zero.
         float normalisedWidth = 1f / (scalePointCount - 1);
-        float normalisedPosition_P = 0f;
+        float pointNormalisedPosition = 0f;
         
         // check highlighted point
         for (int i = 0; i < scalePointCount; i++)
         {
             if (i == 0)
             {
-                normalisedPosition_P = 0;
+                pointNormalisedPosition = 0;
             }
             else
             {
-                normalisedPosition_P += normalisedWidth;
+                pointNormalisedPosition += normalisedWidth;
             }
             
-            float pointRangeMax = Mathf.Abs(scalePointInstances[i].highlightRangeMax.localPosition.x - scalePointInstances[i].highlightRangeMin.localPosition.x);
+            float pointHighlightWidth = Mathf.Abs(scalePointInstances[i].highlightRangeMax.localPosition.x - scalePointInstances[i].highlightRangeMin.localPosition.x);
             // Half of a point's highlight span, as a fraction of the whole line, sets its hit zone
             // on each side of the point.
-            float pointNormalisedWidth = (pointRangeMax * 0.5f) / scalePointWorldRange;
+            float pointNormalisedWidth = (pointHighlightWidth * 0.5f) / scalePointWorldRange;
             
             // The upper bound is exclusive, so a position on a shared edge selects the higher
             // point; points past the match keep their earlier state.
-            if (normalisedPosition >= normalisedPosition_P - pointNormalisedWidth &&
-                normalisedPosition < normalisedPosition_P + pointNormalisedWidth)
+            if (normalisedPosition >= pointNormalisedPosition - pointNormalisedWidth &&
+                normalisedPosition < pointNormalisedPosition + pointNormalisedWidth)
             {
                 scalePointInstances[i].SetActivePoint(true);
                 

@@ -2,8 +2,6 @@ using System;
 using Facebook.Unity;
 using Fabric.Twitter;
 using UnityEngine;
-using Random = System.Random;
-using Vector2 = UnityEngine.Vector2;
 
 /// <summary>
 /// Static entry points for sharing to Facebook, Twitter and Instagram. Login and share callbacks
@@ -24,7 +22,7 @@ public class SocialManager : MonoBehaviour
     #region Public Methods
     /// <summary>
     /// If the user is not logged in, this only starts the login. The feed share happens later, from
-    /// LoginSuccess.
+    /// LoginCallback.
     /// </summary>
     public static void ShareImageViaFacebook()
     {
@@ -45,10 +43,10 @@ public class SocialManager : MonoBehaviour
     {
         // Passing null asks for no specific publish permissions. Only the callback matters here,
         // because it continues to the share.
-        FB.LogInWithPublishPermissions(null, LoginSuccess);
+        FB.LogInWithPublishPermissions(null, LoginCallback);
     }
 
-    protected static void LoginSuccess(ILoginResult result)
+    protected static void LoginCallback(ILoginResult result)
     {
         if (result != null)
         {
@@ -85,9 +83,9 @@ public class SocialManager : MonoBehaviour
         }
         else
         {
-            // Loops back to LoginSuccess, which calls DoFeedShare again. Repeated login failures
-            // end in LoginSuccess's early return, not in a loop.
-            FB.LogInWithPublishPermissions(null, LoginSuccess);
+            // Loops back to LoginCallback, which calls DoFeedShare again. Repeated login failures
+            // end in LoginCallback's early return, not in a loop.
+            FB.LogInWithPublishPermissions(null, LoginCallback);
         }
     }
 
