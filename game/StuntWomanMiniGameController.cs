@@ -80,7 +80,7 @@ public class StuntWomanMiniGameController : MiniGameController
 			if (prevRampPosX != activeRamp.transform.position.x)
 			{
 				// Set both the base ribbon value, and the continuous ribbon value.
-				scaleDisplay.SetActiveScalePoint((float)GetRampPosition(activeRamp)/100f);
+				scaleDisplay.SetActiveScalePoint(GetRampPosition(activeRamp)/100f);
 
 				prevRampPosX = activeRamp.transform.position.x;
 
@@ -224,7 +224,7 @@ public class StuntWomanMiniGameController : MiniGameController
 		{
 			// The fail landing point is placed at the target position on the ribbon, keeping the
 			// curve point's height and depth.
-			newFailPosition = GetRampWorldPosition(rightRamp, (float)rampTarget/100f);
+			newFailPosition = GetRampWorldPosition(rightRamp, rampTarget/100f);
 			newFailPosition.y = fallOffPoint.position.y;
 			newFailPosition.z = fallOffPoint.position.z;
 		}
@@ -233,7 +233,7 @@ public class StuntWomanMiniGameController : MiniGameController
 			int diff = 100 - rampTarget;
 			// The fail landing point is placed 100 minus the target ribbon units to the right of
 			// the left ramp.
-			newFailPosition = GetRampWorldPosition(leftRamp, (float)(GetRampPosition(leftRamp) + diff)/100f);
+			newFailPosition = GetRampWorldPosition(leftRamp, (GetRampPosition(leftRamp) + diff)/100f);
 			newFailPosition.y = fallOffPoint.position.y;
 			newFailPosition.z = fallOffPoint.position.z;
 		}
@@ -313,7 +313,7 @@ public class StuntWomanMiniGameController : MiniGameController
 
 		// Hint movement takes 2.5s including its delay, matching the time before the help screen
 		// completes.
-		iTween.MoveTo(activeRamp.gameObject, iTween.Hash("position", GetRampWorldPosition(activeRamp, (float)rampTarget/100f), "time", 2.0f, "delay", 0.5f, "easetype", iTween.EaseType.easeOutQuad, "onupdate", "OnHintRampMoveUpdate", "onupdatetarget", gameObject));
+		iTween.MoveTo(activeRamp.gameObject, iTween.Hash("position", GetRampWorldPosition(activeRamp, rampTarget/100f), "time", 2.0f, "delay", 0.5f, "easetype", iTween.EaseType.easeOutQuad, "onupdate", "OnHintRampMoveUpdate", "onupdatetarget", gameObject));
 
 		Utility.PerformAction(this, 2.5f, OnHelpScreenComplete);
 	}
